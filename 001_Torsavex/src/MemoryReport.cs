@@ -1,0 +1,16 @@
+using Torsavex.Licensing;
+
+internal sealed class MemoryReport : ReportSection
+{
+    public MemoryReport(JsonObject id) : base(id)
+    {
+    }
+
+    public override void Refresh()
+    {
+        var sys = LicenseServices.Current.GetService(typeof(ISystemInformation)) as ISystemInformation;
+        if (sys == null) return;
+        Target.AddProperty("TotalPhysicalMemory", sys.TotalPhysicalMemory);
+        Target.AddProperty("CurrentMemoryUsage", sys.CurrentMemoryUsage);
+    }
+}

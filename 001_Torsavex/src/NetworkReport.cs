@@ -1,0 +1,10 @@
+internal sealed class NetworkReport : ReportSection
+{
+    public NetworkReport(JsonObject parent) : base(parent)
+    {
+    }
+
+    public override void Refresh()
+    {
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using Torsavex.Licensing;
+
+internal sealed class SystemReportBuilder : ReportSection
+{
+    private SystemReportOptions _options;
+    private ISystemInformation _systemInformation;
+
+    public SystemReportBuilder(JsonObject parent, SystemReportOptions options) : base(parent)
+    {
+        _options = options;
+    }
+
+    public override void Refresh()
+    {
+        if (_options == null) return;
+
+        var collector = new JsonObject();
+
+        _systemInformation = LicenseServices.Current.GetService(typeof(ISystemInformation)) as ISystemInformation;
+
+        AddSystemInformation(collector);
+
+        List<ReportSection> steps = new List<ReportSection>();
+        if (_options.CollectMemoryInformation) steps.Add(new MemoryReport(collector));
+        if (_options.CollectOsInformation) steps.Add(new OperatingSystemReport(collector));
+        if (_options.CollectProcessorInformation) steps.Add(new ProcessorReport(collector));
+        if (_options.CollectDiskInformation) steps.Add(new EmptyReportSection(collector));
+        if (_options.CollectDisplayInformation) steps.Add(new PlaceholderReportSection(collector));
+        if (_options.CollectNetworkInformation) steps.Add(new NetworkReport(collector));
+
+        foreach (ReportSection s in steps)
+        {
+            try
+            {
+                s.Refresh();
+            }
+            catch (Exception ex)
+            {
+                RecordException(ex);
+            }
+        }
+
+        AttachChildren(collector);
+        Target.AddProperty("SystemReport", collector);
+    }
+
+    private void AddSystemInformation(JsonObject generator)
+    {
+        if (!_options.CollectSystemInformation) return;
+        if (_systemInformation == null) return;
+
+        try
+        {
+            generator.AddIfNotEmpty("SystemName", _systemInformation.SystemName);
+            generator.AddIfNotEmpty("SystemManufacturer", _systemInformation.SystemManufacturer);
+            generator.AddIfNotEmpty("SystemProductName", _systemInformation.SystemProductName);
+            generator.AddIfNotEmpty("MotherboardSerialNumber", _systemInformation.MotherboardSerialNumber);
+            generator.AddIfNotEmpty("BiosSerialNumber", _systemInformation.BiosSerialNumber);
+        }
+        catch (Exception ex)
+        {
+            RecordException(ex);
+        }
+    }
+}

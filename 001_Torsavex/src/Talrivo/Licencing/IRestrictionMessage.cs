@@ -1,0 +1,7 @@
+namespace Talrivo.Licencing
+{
+    internal interface IRestrictionMessage
+    {
+        void ShowMessage();
+    }
+}

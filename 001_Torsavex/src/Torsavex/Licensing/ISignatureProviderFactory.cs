@@ -1,0 +1,7 @@
+namespace Torsavex.Licensing
+{
+    public interface ISignatureProviderFactory
+    {
+        ISignatureProvider CreateSignatureProvider(string name);
+    }
+}

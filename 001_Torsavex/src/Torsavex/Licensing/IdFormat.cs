@@ -1,0 +1,9 @@
+namespace Torsavex.Licensing
+{
+    public enum IdFormat
+    {
+        Hex,
+        Decimal,
+        Base32
+    }
+}

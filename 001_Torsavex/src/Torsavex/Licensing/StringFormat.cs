@@ -1,0 +1,8 @@
+namespace Torsavex.Licensing
+{
+    public enum StringFormat
+    {
+        Base32,
+        Ascii
+    }
+}

@@ -1,0 +1,10 @@
+namespace Torsavex.Licensing
+{
+    public enum ValidationResult
+    {
+        Valid,
+        BadFormat,
+        Expired,
+        Invalid
+    }
+}

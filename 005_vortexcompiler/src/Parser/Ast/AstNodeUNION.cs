@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using Vortex.Compiler.Parser;
+using vortex.compiler.Compiler;
+using vortex.compiler.ST_DeclarationParser;
+
+namespace vortex.compiler.Parser.Ast
+{
+    /// <summary>
+    /// A union whose members form one declaration list, exposed to the rest of the compiler as a
+    /// single-group var section.
+    /// </summary>
+    public class AstNodeUNION : AstConstructibleBlockNode
+    {
+        private AstVarDeclarationSection varDeclarationSection;
+        public override AstVarDeclarationSection VarDeclarationSection
+        {
+            get
+            {
+                // Built on first access and then cached.
+                if (varDeclarationSection == null)
+                {
+                    AstVarDeclarationGroup group = new AstVarDeclarationGroup();
+                    varDeclarationSection = new AstVarDeclarationSection();
+                    group.VarDeclarationList.AddRange(GetVarDeclarationList());
+                    varDeclarationSection.VarDeclarationGroups.Add(group);
+                }
+                return varDeclarationSection;
+            }
+        }
+
+        private AstVarDeclarationList varDeclarationList;
+        private AstVarDeclarationList GetVarDeclarationList()
+        {
+            return varDeclarationList;
+        }
+
+        private void SetVarDeclarationList(AstVarDeclarationList cs)
+        {
+            varDeclarationList = cs;
+        }
+
+        protected override void CodeMe(CodeContext context, VComplexType vtype)
+        {
+            // An unknown base type is reported, but coding still goes on.
+            if (IsExtended)
+                if (IsExtendedByKnownType) { } else Reporter.Instance.ExtendedByUnknownType(context, vtype, this);
+
+            // The declared members are coded before the added property members.
+            GetVarDeclarationList().Code(context, vtype);
+            vtype.PlcClass.CodeAddedPropertyMembers(this);
+        }
+
+        protected override void PreCodeMe(object param) { }
+    }
+}

@@ -1,0 +1,16 @@
+using Vortex.Compiler.Parser;
+
+namespace vortex.compiler.Parser.Ast
+{
+    /// <summary>
+    /// Flags for a declaration group; the setters are private, so only this class can change them.
+    /// </summary>
+    public class AstVarDeclarationGroupProperties : AstNodeBase
+    {
+        public bool Constant { get; private set; }
+
+        public bool IsRetain { get; private set; }
+
+        public bool IsPersistent { get; private set; }
+    }
+}

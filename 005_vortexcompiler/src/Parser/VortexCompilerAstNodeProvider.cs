@@ -1,0 +1,11 @@
+using Vortex.Compiler.Parser;
+
+namespace vortex.compiler.Parser
+{
+    /// <summary>
+    /// Declares no members of its own.
+    /// </summary>
+    public class VortexCompilerAstNodeProvider : IAstNodeProvider
+    {
+    }
+}
