@@ -59,7 +59,7 @@ namespace Torsavex.Licensing
         /// <returns>Returns the hardware Id of the current machine.</returns>
         public string ToMachineKey(int tokenSize = 5)
         {
-            return LicenseKeyCodec.ToMachineKey(ComputeMachineKey(this.RequiredComponents, this.Salt), tokenSize);
+            return LicenseKeyCodec.FormatKey(ComputeMachineKey(this.RequiredComponents, this.Salt), tokenSize);
         }
         /// <summary>
         /// Determines whether specified key equals to the current system's hardware id.
@@ -72,16 +72,16 @@ namespace Torsavex.Licensing
             if (key == null) throw new ArgumentNullException("key");
             if (key.Length == 0) throw new ArgumentException("key");
             var si = GetSystemInformation();
-            var components = (HardwareComponents)LicenseKeyCodec.ExtractHardwareComponents(key);
-            byte[] salt = LicenseKeyCodec.ExtractSalt(key);
-            byte[] hwId = LicenseKeyCodec.JustCompute(si, components, salt);
-            return LicenseKeyCodec.IsValid(key, hwId, salt);
+            var components = (HardwareComponents)LicenseKeyCodec.ExtractValue(key);
+            byte[] salt = LicenseKeyCodec.ExtractData(key);
+            byte[] hwId = LicenseKeyCodec.GetComputerSignature(si, components, salt);
+            return LicenseKeyCodec.ValidateKey(key, hwId, salt);
         }
 
         private string ComputeMachineKey(HardwareComponents components, byte[] salt)
         {
-            var hardwareId = LicenseKeyCodec.JustCompute(GetSystemInformation(), components, salt);
-            return LicenseKeyCodec.ComputeHardwareId((int)components, hardwareId, salt);
+            var hardwareId = LicenseKeyCodec.GetComputerSignature(GetSystemInformation(), components, salt);
+            return LicenseKeyCodec.GenerateKey((int)components, hardwareId, salt);
         }
         private static ISystemInformation GetSystemInformation()
         {

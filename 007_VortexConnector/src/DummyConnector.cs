@@ -1,0 +1,13 @@
+namespace Vortex.Connector
+{
+    /// <summary>
+    /// A connector that connects to nothing.
+    /// </summary>
+    public class DummyConnector : IConnector
+    {
+        public DummyConnector()
+        {
+
+        }
+    }
+}

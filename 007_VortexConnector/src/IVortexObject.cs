@@ -1,0 +1,9 @@
+namespace Vortex.Connector
+{
+    /// <summary>
+    /// Implemented by every generated block.
+    /// </summary>
+    public interface IVortexObject
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Vortex.Connector
+{
+    public enum TypeComplexityEnum
+    {
+        Unknown,
+        Base,
+        ComplexType,
+        Code,
+        Enum,
+        Class
+    }
+}
