@@ -44,7 +44,7 @@ namespace Vortex.Adapter.Project.Direct
         {
             if (projectName.StartsWith("Talrivo."))
             {
-                return projectName.Substring(6, projectName.Length - 6);
+                return projectName.Substring(8, projectName.Length - 8);
             }
 
             return projectName;

@@ -6,7 +6,7 @@ using Xml = Vortex.Adapter.Project.Xml;
 
 namespace Vortex.Adapter.Project.Direct
 {
-    public class DeclarationBlock : Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject.IDeclarationBlock
+    public class DeclarationBlock : Vortex.Adapter.Project.IDeclarationBlock
     {
         private string _declarationText;
         private readonly Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject.ITcPlcDeclaration Item;

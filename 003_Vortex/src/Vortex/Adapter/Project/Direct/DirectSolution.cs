@@ -167,7 +167,7 @@ namespace Vortex.Adapter.Project.Direct
                         // An empty PrjFilePath marks a detached controller project whose path must
                         // be read from its _Config\PLC file. Null from that lookup reaches
                         // Path.Combine below.
-                        var plcProjectPaths = plc.Select(p => string.IsNullOrEmpty(p.PrjFilePath) ? GetDetachedPlcProject(tcProjecFile.FullName, p) : p.PrjFilePath);
+                        var plcProjectPaths = plc.Select(p => string.IsNullOrEmpty(p.PrjFilePath) ? GetDetachedPlcProject(tcProjecFile.FullName, p) : ToLocalPath(p.PrjFilePath));
 
                         // Paths are resolved against the XAE project folder; an absolute path from
                         // the detached lookup is kept as is by Path.Combine.
@@ -190,7 +190,7 @@ namespace Vortex.Adapter.Project.Direct
             try
             {
                 var projectFileInfo = new FileInfo(tcProjecFile);
-                var detachedTcPlcFile = new FileInfo(Path.Combine(projectFileInfo.DirectoryName, @"_Config\PLC", plcProj.File));
+                var detachedTcPlcFile = new FileInfo(Path.Combine(projectFileInfo.DirectoryName, "_Config", "PLC", ToLocalPath(plcProj.File)));
                 var projRoot = System.Xml.Linq.XDocument.Load(detachedTcPlcFile.FullName).Root;
 
                 // Only the first Project element is used; a missing PrjFilePath attribute ends in
@@ -199,7 +199,7 @@ namespace Vortex.Adapter.Project.Direct
 
                 if (projElement != null)
                 {
-                    return Path.GetFullPath(Path.Combine(detachedTcPlcFile.DirectoryName, projElement.Attribute(System.Xml.Linq.XName.Get("PrjFilePath")).Value));
+                    return Path.GetFullPath(Path.Combine(detachedTcPlcFile.DirectoryName, ToLocalPath(projElement.Attribute(System.Xml.Linq.XName.Get("PrjFilePath")).Value)));
                 }
                 else
                 {

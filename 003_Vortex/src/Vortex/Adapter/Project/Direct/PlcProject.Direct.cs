@@ -141,7 +141,7 @@ namespace Vortex.Adapter.Project.Direct
         #endregion
         
         
-        public IEnumerable<(string, string, string)> GetPlcReferences()
+        public IEnumerable<(string library, string version, string vendor)> GetPlcReferences()
         {
             var result = new List<(string, string, string)>();
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.Xml.Linq;
 using System.Collections.Generic;
-using System.Windows.Forms;
 
 using Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject;
 
@@ -169,7 +168,7 @@ namespace Vortex.Adapter.Project.Direct
                                                 .Descendants(GetXName("Compile"))
                                                 .Select(p => p?.Attribute("Include")?.Value)
                                                 .Where(p => p != null)
-                                                .Select(p => Path.Combine(ProjectRootDirectory, p))
+                                                .Select(p => Path.Combine(ProjectRootDirectory, p.Replace('\\', Path.DirectorySeparatorChar)))
                                                 ;
             
 

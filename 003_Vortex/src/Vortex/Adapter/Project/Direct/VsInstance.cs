@@ -57,7 +57,7 @@ namespace Vortex.Adapter.Project.Direct
                     break;
 
                 Reporter.Instance.Logger.Information("Waiting for solution '" + solutionFile + "' to be opened...");
-                Thread.Sleep(2000);
+                System.Threading.Thread.Sleep(2000);
             }
 
 

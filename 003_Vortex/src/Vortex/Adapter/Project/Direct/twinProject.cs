@@ -116,11 +116,11 @@ namespace Vortex.Adapter.Project.Direct
             // The file is written beside the source output folder, in ..\loc, then moved into
             // Properties. The loc folder must already exist, because FileStream does not create
             // directories.
-            var fileToGenerate = Path.GetFullPath(Path.Combine(config.SourceOutputDirectory, "..\\loc", filename));
+            var fileToGenerate = Path.GetFullPath(Path.Combine(config.SourceOutputDirectory, "..", "loc", filename));
 
             using (var outStream = new FileStream(fileToGenerate, FileMode.Create))
             {
-                using (var rsxWriter = new System.Resources.ResXResourceWriter(outStream))
+                using (var rsxWriter = new System.Resources.NetStandard.ResXResourceWriter(outStream))
                 {
                     // Resource names are compared in upper case, so "Start" and "START" produce
                     // one entry, and the first one seen wins. Only Name and Value are written, and
@@ -128,7 +128,7 @@ namespace Vortex.Adapter.Project.Direct
                     var distinct = DistinctBy(localizables, p => p.Name.ToUpper());
                     foreach (var localizable in distinct)
                     {
-                        System.Resources.ResXDataNode rsxDataNode = new System.Resources.ResXDataNode(localizable.Name, localizable.Value);
+                        System.Resources.NetStandard.ResXDataNode rsxDataNode = new System.Resources.NetStandard.ResXDataNode(localizable.Name, localizable.Value);
                         rsxWriter.AddResource(rsxDataNode);
                     }
                 }
@@ -418,7 +418,7 @@ namespace Vortex.Adapter.Project.Direct
             public IEnumerable<IReference> References { get; internal set; } = new List<IReference>();
             public ProjectReference(string directory, string projectPath, TwinProject prj)
             {
-                ProjecFileInfo = new FileInfo(Path.GetFullPath(Path.Combine(directory, projectPath)));
+                ProjecFileInfo = new FileInfo(Path.GetFullPath(Path.Combine(directory, projectPath.Replace('\\', Path.DirectorySeparatorChar))));
                 _prj = prj;
             }
 
@@ -456,10 +456,9 @@ namespace Vortex.Adapter.Project.Direct
 
         private static string PackageReferenceNugetPath(PackageReference package)
         {
-            // This follows the global packages folder layout <root>\<id>\<version>. The id is used
-            // as written in the project, while the cache stores ids in lower case; on Windows the
-            // file system ignores case.
-            return Path.Combine(nugetDir, package.Name, package.Version);
+            // This follows the global packages folder layout <root>\<id>\<version>, which holds
+            // ids and versions in lower case.
+            return Path.Combine(nugetDir, package.Name.ToLowerInvariant(), package.Version.ToLowerInvariant());
         }
 
         /// <summary>

@@ -1,0 +1,51 @@
+// Stand-in for the Windows COM runtime pieces the code uses: the running object table, where a
+// running shell (DTE) registers with its open solution, and the OLE message filter of the calling
+// thread. No COM runs here; calls into the shell stand-in are direct, so the filter only keeps its
+// registration state.
+using System;
+using System.Collections.Generic;
+using EnvDTE80;
+
+/// <summary>Key of a running shell in the table: the solution it has open.</summary>
+public class RunningObjectEntry
+{
+    public RunningObjectEntry(string solutionPath)
+    {
+        SolutionPath = solutionPath;
+    }
+
+    public string SolutionPath { get; }
+}
+
+public static class ROTAccess
+{
+    private static readonly object _mutex = new object();
+    private static readonly Dictionary<RunningObjectEntry, DTE2> _table = new Dictionary<RunningObjectEntry, DTE2>();
+
+    /// <summary>Snapshot of the shells now running. Empty while no shell has registered.</summary>
+    public static IDictionary<RunningObjectEntry, DTE2> GetRunningDTETable()
+    {
+        lock (_mutex)
+        {
+            return new Dictionary<RunningObjectEntry, DTE2>(_table);
+        }
+    }
+}
+
+public static class MessageFilter
+{
+    [ThreadStatic]
+    private static bool _registered;
+
+    public static bool IsRegistered => _registered;
+
+    public static void Register()
+    {
+        _registered = true;
+    }
+
+    public static void Revoke()
+    {
+        _registered = false;
+    }
+}
