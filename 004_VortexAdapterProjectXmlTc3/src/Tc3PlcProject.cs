@@ -15,6 +15,7 @@ using System.Diagnostics;
 using Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject;
 using Vortex.Adapter.Project.Xml.Tc3;
 using Vortex.Adapter.Project.Xml.Tc3.FromTmc;
+using Vortex.Adapter.Project.Direct;
 using System.Xml.Linq;
 using TCatSysManagerLib;
 
@@ -171,6 +172,32 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             return this._solution
                 .SolutionDotNetProjects()
                 .ToList().Find(p => p.Name == this.OutputProjectName)?.Object as VSProject;
+        }
+        /// <summary>
+        /// The connector project "&lt;name&gt;Connector" of the open solution; null when it has none.
+        /// </summary>
+        private EnvDTE.Project GetOutputProject()
+        {
+            return this._solution
+                .SolutionDotNetProjects()
+                .ToList().Find(p => p.Name == this.OutputProjectName);
+        }
+        /// <summary>
+        /// True when the solution holds the connector project, so the generated files can be linked
+        /// into it; none is made here, and a missing one is reported when asked.
+        /// </summary>
+        private bool CreateOutputProject(OutputProjectConfig config, bool reportMissing)
+        {
+            if (this.GetOutputProject() != null)
+            {
+                return true;
+            }
+            if (reportMissing)
+            {
+                Reporter.Instance.Logger.Warning("Connector project '" + this.OutputProjectName + "' is not in the solution; the generated files in '"
+                    + config.SourceOutputDirectory + "' are not linked.");
+            }
+            return false;
         }
         public IEnumerable<TSource> DistinctBy<TSource, TKey>(IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
         {

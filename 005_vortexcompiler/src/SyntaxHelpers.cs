@@ -5,8 +5,6 @@ using System.Text;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.CodeAnalysis.CSharp.Syntax;
-using vortex.compiler.anonymous;
-using vortex.compiler.ast;
 using vortex.compiler.Compiler;
 using vortex.compiler.Coding;
 using vortex.compiler.Parser.Ast;

@@ -46,6 +46,7 @@ namespace TCatSysManagerLib
     public interface ITcPlcLibraryManager
     {
         ITcPlcLibRepositories Repositories { get; }
+        ITcPlcReferences References { get; }
         void InstallLibrary(string bstrRepositoryName, string bstrLibPath, bool bOverwrite);
         void RemoveReference(string bstrLibName, string bstrVersion = "", string bstrCompany = "");
         void AddPlaceholder(string bstrPlaceholderName, string bstrDefaultLibName, string bstrDefaultVersion, string bstrDefaultDistributor);
@@ -55,6 +56,18 @@ namespace TCatSysManagerLib
     {
         int Count { get; }
         ITcPlcLibRepository this[int index] { get; }
+    }
+
+    /// <summary>The libraries and placeholders a PLC project references.</summary>
+    public interface ITcPlcReferences : IEnumerable
+    {
+        int Count { get; }
+        ITcPlcLibRef this[int index] { get; }
+    }
+
+    public interface ITcPlcLibRef
+    {
+        string Name { get; }
     }
 
     /// <summary>A library repository: its name and its folder on disk.</summary>

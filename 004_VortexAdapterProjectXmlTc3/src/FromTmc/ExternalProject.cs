@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject;
+using Vortex.Adapter.Project.Direct;
 
 namespace Vortex.Adapter.Project.Xml.Tc3.FromTmc
 {
@@ -64,7 +65,7 @@ namespace Vortex.Adapter.Project.Xml.Tc3.FromTmc
         }
 
         public void GenerateLocalizationResources(OutputProjectConfig config,
-            List<(string Name, string Namespace, string LocaleFileAbsPath)> localizables)
+            List<(string, string, string)> localizables)
         {
         }
 

@@ -6,6 +6,8 @@ using System.Linq;
 using vortex.compiler.Compiler;
 using vortex.compiler.libraries;
 using vortex.compiler.Parser.Ast;
+using Vortex.Compiler.Parser;
+using VSolution = vortex.compiler.Compiler.VSolution;
 
 namespace vortex.compiler.Coding
 {
@@ -13,7 +15,7 @@ namespace vortex.compiler.Coding
     /// Collects the base types, attributes and members of the C# types generated for one
     /// constructible block.
     /// </summary>
-    public class BuilderCSharpBase
+    public partial class BuilderCSharpBase
     {
         #region Public Constructors
 

@@ -2,6 +2,7 @@ using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.CodeAnalysis.CSharp.Syntax;
 using System.Collections.Generic;
+using System.Linq;
 using Vortex.Connector;
 using Vortex.Localizations.Abstractions;
 using vortex.compiler.Compiler;
@@ -109,8 +110,8 @@ namespace vortex.compiler.Coding
                 // knowable, the FirstStatements assignment is left out of both constructors.
                 if (attr.AddedPropertyName == "FirstStatements" &&
                     string.IsNullOrEmpty(attr.AddedPropertyValue as string) &&
-                    block.IsExtended && block.ExtenderType != null &&
-                    block.ExtenderType.Knowable == false)
+                    block.IsExtended && block.VTypeExtended != null &&
+                    block.VTypeExtended.Knowable == KnowableEnum.NotKnowable)
                 {
                     continue;
                 }
@@ -279,7 +280,7 @@ namespace vortex.compiler.Coding
                     SyntaxFactory.ParseTypeName(""),
                     CopyToShadowMethodName)
                 .WithParameterList(SyntaxFactory.ParseParameterList(
-                    "" + AstConstructible.GetVType().GetCoderShell().GetPlainer().QualifiedTypeName + ""));
+                    "" + AstConstructible.GetVType().GetConstructibleDefinition().GetPlainer().QualifiedTypeName + ""));
             // The body is the single plainer copy call into the shadow.
             StatementSyntax[] statements = new StatementSyntax[1];
             statements[0] = SyntaxFactory.ParseStatement("" + BuilderPlainer.CopyPlainToShadowMethodName + "");
@@ -294,7 +295,7 @@ namespace vortex.compiler.Coding
                     SyntaxFactory.ParseTypeName(""),
                     FlushPlainToOnlineMethodName)
                 .WithParameterList(SyntaxFactory.ParseParameterList(
-                    "" + AstConstructible.GetVType().GetCoderShell().GetPlainer().QualifiedTypeName + ""));
+                    "" + AstConstructible.GetVType().GetConstructibleDefinition().GetPlainer().QualifiedTypeName + ""));
             StatementSyntax[] statements = new StatementSyntax[2];
             // Copies plain to cyclic first, then runs the second statement.
             statements[0] = SyntaxFactory.ParseStatement("" + BuilderPlainer.CopyPlainToCyclicMethodName + "");
@@ -310,7 +311,7 @@ namespace vortex.compiler.Coding
                     SyntaxFactory.ParseTypeName(""),
                     FlushOnlineToPlainMethodName)
                 .WithParameterList(SyntaxFactory.ParseParameterList(
-                    "" + AstConstructible.GetVType().GetCoderShell().GetPlainer().QualifiedTypeName + ""));
+                    "" + AstConstructible.GetVType().GetConstructibleDefinition().GetPlainer().QualifiedTypeName + ""));
             StatementSyntax[] statements = new StatementSyntax[2];
             statements[0] = SyntaxFactory.ParseStatement("");
             // The call passes `plain`, so it depends on the parameter declared in the list above
@@ -476,7 +477,7 @@ namespace vortex.compiler.Coding
             foreach (var varDeclarationGroup in methodDeclaration.VarDeclarationSection.VarDeclarationGroups)
             {
                 // Only Input groups become parameters; outputs and locals are ignored.
-                if (varDeclarationGroup.GroupType != VarTypeEnum.Input)
+                if (varDeclarationGroup.GroupType != VarDeclarationGroupTypeEnumerator.VAR_INPUT)
                 {
                     continue;
                 }
@@ -588,8 +589,6 @@ namespace vortex.compiler.Coding
                 constructorDeclarationSyntax3 = constructorDeclarationSyntax3.WithInitializer(
                     SyntaxFactory.ConstructorInitializer(
                         SyntaxKind.BaseConstructorInitializer,
-                        SyntaxFactory.ParseToken(""),
-                        SyntaxFactory.ParseToken("base"),
                         SyntaxFactory.ParseArgumentList("(cookie, inputIdentityToken, copyDirectiveInternal)")));
             }
 
@@ -619,8 +618,6 @@ namespace vortex.compiler.Coding
                 constructorDeclarationSyntax3 = constructorDeclarationSyntax3.WithInitializer(
                     SyntaxFactory.ConstructorInitializer(
                         SyntaxKind.BaseConstructorInitializer,
-                        SyntaxFactory.ParseToken(""),
-                        SyntaxFactory.ParseToken("base"),
                         SyntaxFactory.ParseArgumentList("(cookie, inputIdentityToken, copyDirectiveInternal)")));
             }
 
@@ -686,6 +683,7 @@ namespace vortex.compiler.Coding
                     .WithBaseList(
                         SyntaxFactory.BaseList(
                             default(SeparatedSyntaxList<BaseTypeSyntax>))
+                        .AddTypes(BaseTypes.ToArray())
                         .AddTypes(onlinerDeclSyntaxItems));
 
             SyntaxList<MemberDeclarationSyntax> members = default(SyntaxList<MemberDeclarationSyntax>);
@@ -693,7 +691,7 @@ namespace vortex.compiler.Coding
             // Members are added first, then the attribute lists from the base builder.
             DeclarationSyntax = item
                 .WithMembers(members.AddRange(WithConnectorMembers(vtype)))
-                .AddAttributeLists(Attributes);
+                .AddAttributeLists(Attributes.ToArray());
         }
 
         public string QualifiedTypeName

@@ -25,8 +25,9 @@ namespace vortex.compiler.Coding
             get
             {
                 // For a constructible named "Motor" in namespace "Plant", TypeName is
-                // "$OnlinerMotor" and QualifiedTypeName is "Plant.$OnlinerMotor".
-                return "$Onliner" + AstConstructible.Name;
+                // "IMotor" and QualifiedTypeName is "Plant.IMotor", the names members of this type
+                // are typed with.
+                return "I" + AstConstructible.Name;
             }
         }
 
@@ -82,7 +83,7 @@ namespace vortex.compiler.Coding
             CodeLazyCopyMethods(vtype, coderShell);
             // Lists this interface as a base type of the live class, so that class must implement
             // every flush method declared here.
-            coderShell.CoderOnliner().AddInterfacesList(new SeparatedSyntaxList<BaseTypeSyntax>().Add(SyntaxFactory.SimpleBaseType(SyntaxFactory.ParseTypeName(TypeName))));
+            coderShell.GetOnliner().AddInterfacesList(new SeparatedSyntaxList<BaseTypeSyntax>().Add(SyntaxFactory.SimpleBaseType(SyntaxFactory.ParseTypeName(TypeName))));
         }
 
         public void CreateDeclarations(VComplexType vtype, CoderShellConstructible coderShell)
@@ -128,7 +129,7 @@ namespace vortex.compiler.Coding
                         Parameter(
                             Identifier("shadow"))
                         .WithType(
-                            IdentifierName(AstConstructible.GetVType().CoderShell().CoderPlain().QualifiedTypeName)
+                            IdentifierName(AstConstructible.GetVType().GetConstructibleDefinition().GetPlainer().QualifiedTypeName)
                             .WithTrailingTrivia(
                                 TriviaList(
                                     Space)))})))
@@ -138,7 +139,7 @@ namespace vortex.compiler.Coding
                         Parameter(
                             Identifier("shadow"))
                         .WithType(
-                            IdentifierName(AstConstructible.GetVType().CoderShell().CoderPlain().QualifiedTypeName)
+                            IdentifierName(AstConstructible.GetVType().GetConstructibleDefinition().GetPlainer().QualifiedTypeName)
                             .WithTrailingTrivia(
                                 TriviaList(
                                     Space)))})))
@@ -221,8 +222,8 @@ namespace vortex.compiler.Coding
                 TokenList(mtokens));
 
             // LazyCopy is added to the live (onliner) class, not to this interface.
-            var onliner = coderShell.CoderOnliner();
-            var currentMethods = coderShell.CoderOnliner().MemberMethods;
+            var onliner = coderShell.GetOnliner();
+            var currentMethods = coderShell.GetOnliner().MemberMethods;
             onliner.AddMethods(currentMethods.Add(memberDecl));
         }
     }

@@ -127,7 +127,7 @@ namespace vortex.compiler.Coding
         private void BuildCopyPlainMethods(VComplexType vtype, CoderShellConstructible l,
             List<StatementSyntax> arrayCodeStatements)
         {
-            var createIdentifierName = vtype.GetCoderShell().GetBuilderPlainer().TypeName;
+            var createIdentifierName = vtype.GetConstructibleDefinition().GetPlainer().TypeName;
             var complexType = vtype.AstNode;
 
             List<StatementSyntax> cStatementSyntaxes = new List<StatementSyntax>();
@@ -163,7 +163,7 @@ namespace vortex.compiler.Coding
             }
 
             // The return type is the plainer name of vtype, and the parameter type is this
-            // builder's TypeName. For Name "Drive" the parameter list is "(_pDrive p)".
+            // builder's TypeName. For Name "Drive" the parameter list is "(PlainerDrive p)".
             MethodDeclarationSyntax methodDeclaration =
                 SyntaxFactory.MethodDeclaration(
                         SyntaxFactory.ParseTypeName(createIdentifierName),
@@ -178,10 +178,10 @@ namespace vortex.compiler.Coding
                             SyntaxFactory.Token(SyntaxKind
                                 .PublicKeyword)));
 
-            BuilderOnliner builderOnliner = l.GetBuilderOnliner();
+            BuilderOnliner builderOnliner = l.GetOnliner();
             // The generated method is added to the onliner's member list, not to this plainer's.
             SyntaxList<MemberDeclarationSyntax> onlinerMembers =
-                ((BuilderCSharpBase) l.GetBuilderOnliner()).ConstructMembers();
+                ((BuilderCSharpBase) l.GetOnliner()).ConstructMembers();
             ((BuilderCSharpBase) builderOnliner).ConstructMembers(
                 onlinerMembers.Add(methodDeclaration)
             );
@@ -216,7 +216,7 @@ namespace vortex.compiler.Coding
 
         public void CodeCrossObjects(VComplexType vtype, CoderShellConstructible coderShell)
         {
-            BuildCopyPlainMethods(vtype, coderShell);
+            BuildCopyPlainMethods(vtype, coderShell, _copyToCyclicStatements);
         }
 
 
@@ -328,9 +328,10 @@ namespace vortex.compiler.Coding
         }
 
         /// <summary>
-        /// Name "Drive" gives "_pDrive". With Namespace "Plc", QualifiedTypeName is "Plc._pDrive".
+        /// Name "Drive" gives "PlainerDrive". With Namespace "Plc", QualifiedTypeName is
+        /// "Plc.PlainerDrive", the names members of this type are typed with.
         /// </summary>
-        public string TypeName => "_p" + AstConstructible.Name;
+        public string TypeName => "Plainer" + AstConstructible.Name;
 
         public string QualifiedTypeName => AstConstructible.Namespace + "." + TypeName;
 

@@ -40,7 +40,7 @@ namespace vortex.compiler.Coding
         {
             SyntaxList<MemberDeclarationSyntax> members;
             members = GetMembers();
-            SetMembers(members.Add(SyntaxHelpers.CreateAddedPropertiesInterface(block)));
+            SetMembers(members.AddRange(SyntaxHelpers.CreateAddedPropertiesInterface(block)));
         }
 
         /// <inheritdoc />
@@ -104,7 +104,7 @@ namespace vortex.compiler.Coding
             // The default SeparatedSyntaxList is empty, so the only base type added here is this
             // type's shadower interface.
             baseTypes = default(SeparatedSyntaxList<BaseTypeSyntax>);
-            ((BuilderCSharpBase)onliner).SetBaseList(baseTypes.Add(SimpleBaseType(ParseTypeName(vtype.GetCoderShell().GetShadowerInterface().TypeName))));
+            ((BuilderCSharpBase)onliner).SetBaseList(baseTypes.Add(SimpleBaseType(ParseTypeName(vtype.GetConstructibleDefinition().GetShadower().TypeName))));
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace vortex.compiler.Coding
             // in any namespace.
             AddMember(
                 MethodDeclaration(ParseTypeName("void"), BuilderOnliner.CopyToShadowMethodName)
-                    .WithParameterList(ParseParameterList("(" + AstConstructible.GetVType().GetCoderShell().GetShadower().QualifiedTypeName + " source)"))
+                    .WithParameterList(ParseParameterList("(" + AstConstructible.GetVType().GetConstructibleDefinition().GetShadower().QualifiedTypeName + " source)"))
                     .WithSemicolonToken(Token(SyntaxKind.SemicolonToken)));
         }
 

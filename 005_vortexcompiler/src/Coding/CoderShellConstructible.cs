@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using vortex.compiler.Coding;
 using vortex.compiler.Compiler;
-using vortex.compiler.Compiler.Ast;
-using vortex.compiler.Parser.Analysis;
 using vortex.compiler.Parser.Ast;
 
 namespace vortex.compiler.Coding
@@ -94,6 +92,14 @@ namespace vortex.compiler.Coding
             }
         }
 
+        public void CodeAddedPropertyMembers(AstConstructibleBlockNode block)
+        {
+            foreach (var b in _allBuilderCoders)
+            {
+                b.Value.CodeAddedPropertyMembers(block);
+            }
+        }
+
         public void CodeMethod(AstMethodDeclaration method)
         {
             foreach (var b in _allBuilderCoders)
@@ -132,6 +138,7 @@ namespace vortex.compiler.Coding
                 case KnowableEnum.Unknown:
                     break;
 
+                case KnowableEnum.Source:
                 case KnowableEnum.Known:
                     switch (ofType.TypeComplexity)
                     {
@@ -141,9 +148,9 @@ namespace vortex.compiler.Coding
                         case Vortex.Connector.TypeComplexityEnum.Base:
                             break;
 
-                        case Vortex.Connector.TypeComplexityEnum.ComplexType:
-                            // A ComplexType is handled as an enumerator. If the node is not an
-                            // AstNodeENUM, null is passed on.
+                        case Vortex.Connector.TypeComplexityEnum.Enum:
+                            // An enumeration type is coded as its enumerator. If the node is not
+                            // an AstNodeENUM, null is passed on.
                             AstNodeENUM astNode = (ofType as VComplexType).AstNode as AstNodeENUM;
                             declaration.MakeEnumeratorType(astNode);
                             break;
@@ -249,7 +256,6 @@ namespace vortex.compiler.Coding
         BuilderOnlinerInterface onlinerInterface;
         BuilderPlainer plainer;
         BuilderShadowerInterface shadowerInterface;
-        BuilderSignalHubs signalHubs;
 
         internal void CleanBackulsFiles()
         {
@@ -261,12 +267,11 @@ namespace vortex.compiler.Coding
 
         #region accessors for interface,extension classes
 
-        internal BuilderOnliner GetOnliner => onliner;
-        internal BuilderOnlinerInterface GetOnlinerInterface => onlinerInterface;
+        internal BuilderOnliner GetOnliner() => onliner;
+        internal BuilderOnlinerInterface GetOnlinerInterface() => onlinerInterface;
 
-        internal BuilderPlainer GetPlainer => plainer;
-        internal BuilderShadowerInterface GetShadower => shadowerInterface;
-        internal BuilderSignalHubs GetSignalHubs => signalHubs;
+        internal BuilderPlainer GetPlainer() => plainer;
+        internal BuilderShadowerInterface GetShadower() => shadowerInterface;
         #endregion
     }
 }

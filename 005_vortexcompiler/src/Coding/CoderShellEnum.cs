@@ -6,10 +6,11 @@ using System.Collections.Generic;
 using System.Linq;
 using vortex.compiler.Compiler;
 using vortex.compiler.Parser.Ast;
+using VSolution = vortex.compiler.Compiler.VSolution;
 
 namespace vortex.compiler.Coding
 {
-    public class CoderShellEnum : ICoderShell
+    public partial class CoderShellEnum : ICoderShell
     {
         public CSharpSyntaxNode TypeDeclaration
         {

@@ -18,7 +18,7 @@ namespace vortex.compiler.Coding
             ct.MakeConnectorType();
             ct.ParseAndCompile();
 
-            return ct.Coder.CSharpDeclarationSyntaxNodes;
+            return ct.AstNode.TypeDeclarationTrees.CSharpDeclarationSyntaxNodes;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using vortex.compiler.Compiler;
 using vortex.compiler.Compiler.VSolution;
 using vortex.compiler.Compiler.VSolution.Config;
 using vortex.compiler.ST_DeclarationParser;
@@ -47,8 +48,8 @@ namespace vortex.compiler.Coding
 
         public IEnumerable<AstClrAttribute> TypeAttributes(System.Type builderType)
         {
-            // Looked up by the builder's simple type name, then filtered by this type's name.
-            return Solution.Config.TypeAttributesContainer.AttributesDictionary[builderType.Name].GetAttributes(TypeName);
+            // Looked up by the builder's full type name, then filtered by this type's name.
+            return Solution.Config.TypeAttributesContainer.AttributesDictionary[builderType.FullName].GetAttributes(TypeName);
         }
 
         public string DefaultNamespace => string.Empty;

@@ -10,17 +10,16 @@ using vortex.compiler.Coding;
 using vortex.compiler.Config;
 using vortex.compiler.Messaging.CompilerMessaging;
 using vortex.compiler.Parser.Ast;
-using vortex.compiler.Recording;
 using vortex.compiler.ST_DeclarationParser;
 using vortex.compiler.SourceProvider;
-using VSolution.Solution;
+using vortex.compiler.Compiler.VSolution;
 
 namespace vortex.compiler.Compiler {
     /// <summary>
     /// Parsed form of one project type. Method, property and declaration sources are parsed once
     /// per compile cycle, and parse errors mark the type as not knowable.
     /// </summary>
-    public class VComplexType : IVTypeInfo {
+    public partial class VComplexType : IVTypeInfo {
         private bool compiled;
 
         private VComplexType() { }

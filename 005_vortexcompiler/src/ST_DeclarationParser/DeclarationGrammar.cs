@@ -3,7 +3,7 @@ namespace vortex.compiler.ST_DeclarationParser
     using Irony.Ast;
     using Irony.Parsing;
     using vortex.compiler.Parser.Ast;
-    using vortex.compiler.Parser.Grammar;
+    using Vortex.Compiler.Parser;
 
     public partial class DeclarationGrammar : Grammar
     {
@@ -74,7 +74,7 @@ namespace vortex.compiler.ST_DeclarationParser
         /// captured value is the text 5 + 3.
         /// </summary>
         public readonly FreeTextLiteral InitValue = new FreeTextLiteral("InitValue", FreeTextOptions.AllowEof, ";");
-        public readonly FreeTextLiteral TypeInitializerTextLiteral = new FreeTextLiteral("TypeInitializerTextLiteral", FreeTextOptions.IncludeEofInErrorReport, ")");
+        public readonly FreeTextLiteral TypeInitializerTextLiteral = new FreeTextLiteral("TypeInitializerTextLiteral", FreeTextOptions.ConsumeTerminator, ")");
         public readonly NonTerminal VariableInitialized = new NonTerminal("VariableInitialized");
         /// <summary>
         /// The address after AT is taken verbatim up to the ':' that starts the type. In "in AT %I*
@@ -180,7 +180,7 @@ namespace vortex.compiler.ST_DeclarationParser
         public readonly NonTerminal VAR_GLOBAL = new NonTerminal("VAR_GLOBAL", typeof(AstVarSectionNode));
         public readonly NonTerminal ENUM_BLOCK = new NonTerminal("ENUM_BLOCK", typeof(AstNodeENUM));
         public readonly IdentifierTerminal ENUMERATOR_IDENTIFIER = new IdentifierTerminal("ENUMERATOR_IDENTIFIER");
-        public readonly IdentifierTerminal ENUMERATOR_ITEM_IDENTIFIER = new IdentifierTerminal("ENUMERATOR_ITEM_IDENTIFIER", IdOptions.AllowsEscapes | IdOptions.AllowDotAfterName);
+        public readonly IdentifierTerminal ENUMERATOR_ITEM_IDENTIFIER = new IdentifierTerminal("ENUMERATOR_ITEM_IDENTIFIER", IdOptions.AllowsEscapes);
         public readonly NonTerminal ENUMERATOR_ITEM = new NonTerminal("ENUMERATOR_ITEM", typeof(AstEnumItem));
         public readonly NonTerminal ENUMERATOR_ITEMS = new NonTerminal("ENUM_KEY_VALUE_LIST");
         public readonly NumberLiteral ENUMERATOR_VALUE = new NumberLiteral("ENUMERATOR_VALUE", NumberOptions.AllowSign | NumberOptions.AllowLetterAfter);
@@ -461,7 +461,9 @@ namespace vortex.compiler.ST_DeclarationParser
                 TYPE +
                 BLOCK_ACCESS_MODIFIER +
                 DERIVABILITY_MODIFIER +
+                FORCED_DERIVABILITY_MODIFIER +
                 IDENTIFIER +
+                BlockExtensions +
                 colon +
                 BUILT_IN_OR_QUALIFIED +
                 (semiColon | Empty) +
@@ -509,9 +511,9 @@ namespace vortex.compiler.ST_DeclarationParser
             #endregion
 
             // CreateAst makes Irony build nodes of the types given to the NonTerminal constructors
-            // above. SupportsBigIntegers lets number literals exceed the long range, as ULINT
+            // above. SupportsBigInt lets number literals exceed the long range, as ULINT
             // values such as 18446744073709551615 do.
-            LanguageFlags = LanguageFlags.CreateAst | LanguageFlags.SupportsBigIntegers | LanguageFlags.SupportsUnicodeCharactersInIdentifiers;
+            LanguageFlags = LanguageFlags.CreateAst | LanguageFlags.SupportsBigInt;
         }
 
         /// <summary>

@@ -214,6 +214,22 @@ namespace vortex.compiler.connector
             // itself.
             return item.Value.BaseType;
         }
+
+        /// <summary>
+        /// "INT" gives "new Vortex.Connector.ValueTypes.OnlinerInt()".
+        /// </summary>
+        public string GetValueTypeParameterlessCreationExpression(string type)
+        {
+            return $"new {GetBuiltInOnLineType(type).FullName}()";
+        }
+
+        /// <summary>
+        /// The Onliner of the type made with its readable name and its identifier.
+        /// </summary>
+        public string GetValueTypeCreationExpression(string type, string humanReadable, string identifier)
+        {
+            return $"new {GetBuiltInOnLineType(type).FullName}(@\"{humanReadable}\", @\"{identifier}\")";
+        }
         #endregion
     }
 }

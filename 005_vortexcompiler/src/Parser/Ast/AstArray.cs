@@ -5,11 +5,8 @@ using System.Linq;
 using System.Text;
 using Vortex.Compiler.Parser;
 using vortex.compiler.Compiler;
-using vortex.compiler.Connector.Interface;
 using vortex.compiler.Helper;
 using vortex.compiler.Parser.Ast;
-using vortex.compiler.Scope;
-using vortex.compiler.VortexType;
 
 namespace vortex.compiler.Parser.Ast
 {
@@ -17,7 +14,7 @@ namespace vortex.compiler.Parser.Ast
     /// Array member. Its type names are the element variable's type names plus a suffix with one
     /// slot per dimension.
     /// </summary>
-    public class AstArray : AstNodeBase
+    public partial class AstArray : AstNodeBase
     {
         internal static AstArray AstArrayFactory(AstArray arrayDeclaration, AstVarDeclaration varDeclaration)
         {
@@ -28,7 +25,7 @@ namespace vortex.compiler.Parser.Ast
 
         public AstExtending[] Array { get; set; }
         public IEnumerable<string> UpperBounds { get; private set; } = new List<string>(); 
-        public IList<int> EndIndex { get; } 
+        public IList<int> EndIndex { get; } = new List<int>();
 
         public string OnlinerTypeName => Var.VarType.OnlinerTypeName + GetIECArrayType();
         
@@ -40,10 +37,28 @@ namespace vortex.compiler.Parser.Ast
 
         protected override void CodeMe(CodeContext context, VComplexType type)
         {
-            type.VortexTypeProvider.CodeMember(this, context);
+            type.GetConstructibleDefinition().CodeMember(this, context);
         }
 
         public AstVarDeclaration Var { get; private set; }
+
+        /// <summary>
+        /// Reads each rank's end index of this array (not of a nested one): EndIndex holds the
+        /// number, UpperBounds the C# size, the end plus one, so PLC indices stay valid.
+        /// </summary>
+        protected override void InitMe(DefaultAstContext context, ParseTreeNode treeNode)
+        {
+            var sizes = treeNode.GetThisLevelNode(Grammar.Instance.ARRAY_MULTIDIM_SIZE_DECLARATION.Name)
+                .GetAllNodes(Grammar.Instance.ARRAY_END_INDEX.Name);
+            var upperBounds = new List<string>();
+            foreach (var endIndex in sizes)
+            {
+                upperBounds.Add(GetNumberLiteral(endIndex));
+                if (endIndex.ChildNodes[0].AstNode as AstBuiltInOrQualified == null)
+                    EndIndex.Add((int)endIndex.ChildNodes[0].Token.Value);
+            }
+            UpperBounds = upperBounds;
+        }
 
         public IEnumerable<string> Indexers
         {

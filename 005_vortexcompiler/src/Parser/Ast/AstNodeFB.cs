@@ -29,7 +29,7 @@ namespace vortex.compiler.Parser.Ast
             }
 
             // Add all property members.
-            vtype.Project.CodeAddedPropertyMembers(this);
+            vtype.GetConstructibleDefinition().CodeAddedPropertyMembers(this);
         }
 
         protected override void InitMe(DefaultAstContext context, ParseTreeNode treeNode)

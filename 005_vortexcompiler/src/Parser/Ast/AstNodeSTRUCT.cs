@@ -42,6 +42,12 @@ namespace vortex.compiler.Parser.Ast
             set { _varDeclList = value; }
         }
 
+        protected override void InitMe(DefaultAstContext context, ParseTreeNode treeNode)
+        {
+            base.InitMe(context, treeNode);
+            VarDeclarationList = treeNode.GetThisLevelNode(Grammar.Instance.VAR_DECLARATION_LIST.Name).AstNode as AstVarDeclarationList;
+        }
+
         protected override void CodeMe(CodeContext context, VComplexType vtype)
         {
             // Report an extension that could not be resolved to a known type.
@@ -55,7 +61,7 @@ namespace vortex.compiler.Parser.Ast
             VarDeclarationList.Code(context, vtype);
             
             // Add all property members.
-            vtype.Project.CodeAddedPropertyMembers(this);
+            vtype.GetConstructibleDefinition().CodeAddedPropertyMembers(this);
         }
         
         protected override void PreCodeMe(object param)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Irony.Parsing;
 using Vortex.Compiler.Parser;
 using vortex.compiler.Compiler;
 using vortex.compiler.ST_DeclarationParser;
@@ -21,7 +22,7 @@ namespace vortex.compiler.Parser.Ast
                 {
                     AstVarDeclarationGroup group = new AstVarDeclarationGroup();
                     varDeclarationSection = new AstVarDeclarationSection();
-                    group.VarDeclarationList.AddRange(GetVarDeclarationList());
+                    group.VarDeclarationList.Add(GetVarDeclarationList());
                     varDeclarationSection.VarDeclarationGroups.Add(group);
                 }
                 return varDeclarationSection;
@@ -39,6 +40,12 @@ namespace vortex.compiler.Parser.Ast
             varDeclarationList = cs;
         }
 
+        protected override void InitMe(DefaultAstContext context, ParseTreeNode treeNode)
+        {
+            base.InitMe(context, treeNode);
+            SetVarDeclarationList(treeNode.GetThisLevelNode(Grammar.Instance.VAR_DECLARATION_LIST.Name).AstNode as AstVarDeclarationList);
+        }
+
         protected override void CodeMe(CodeContext context, VComplexType vtype)
         {
             // An unknown base type is reported, but coding still goes on.
@@ -47,7 +54,7 @@ namespace vortex.compiler.Parser.Ast
 
             // The declared members are coded before the added property members.
             GetVarDeclarationList().Code(context, vtype);
-            vtype.PlcClass.CodeAddedPropertyMembers(this);
+            vtype.GetConstructibleDefinition().CodeAddedPropertyMembers(this);
         }
 
         protected override void PreCodeMe(object param) { }

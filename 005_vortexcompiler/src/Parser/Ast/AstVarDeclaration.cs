@@ -5,14 +5,11 @@ using Irony.Parsing;
 using Vortex.Compiler.Parser;
 using Vortex.Connector.ValueTypes;
 using vortex.compiler.Coding;
-using vortex.adapter.project;
-using vortex.connector.AccessPath.Typing;
-using vortex.connector.DataAccess.Typing;
-using vortex.adapter;
+using Vortex.Adapter.Project;
 using vortex.compiler.Compiler;
-using vortex.compiler.libraries;
+using vortex.compiler.Helper;
 using vortex.compiler.ST_DeclarationParser;
-using vortex.connector;
+using Vortex.Connector;
 
 namespace vortex.compiler.Parser.Ast
 {
@@ -20,7 +17,7 @@ namespace vortex.compiler.Parser.Ast
     /// Node for one variable declaration line; several comma-separated names share one type, set of
     /// attributes, comment and initial value.
     /// </summary>
-    public class AstVarDeclaration : AstNodeBase
+    public partial class AstVarDeclaration : AstNodeBase
     {
         private string _physicalAddressPointer;
 
@@ -64,7 +61,7 @@ namespace vortex.compiler.Parser.Ast
             var arrayDeclarationTerminal = TreeNodeHelpers.GetTheOnlyNodeOrNull(treeNode, VortexGrammar.GetNodeName_ARRAY_DECLARATION());
             if (arrayDeclarationTerminal != null)
             {
-                Array = AstArray.GetBaseOfArrayItem(arrayDeclarationTerminal.AstNode as AstArray, this);
+                Array = AstArray.AstArrayFactory(arrayDeclarationTerminal.AstNode as AstArray, this);
                 var typeNode =
                     TreeNodeHelpers.GetThisLevelNode(arrayDeclarationTerminal,
                         VortexGrammar.GetNodeName_TYPE_IDENTIFIER());
@@ -286,8 +283,8 @@ namespace vortex.compiler.Parser.Ast
 
         /// <summary>
         /// Requires VarType; a type that is not built-in is public only when its complex type is
-        /// known and was declared with the enum modifier.
+        /// known and was declared with the public modifier.
         /// </summary>
-        public bool IsTypePublic { get { return (VarType.IsBuiltIn || (GetComplexType().Knowable == KNOWN.Yes && GetComplexType().AstNode.Modifier == VortexGrammar.ModifierEnum)); } }
+        public bool IsTypePublic { get { return (VarType.IsBuiltIn || (GetComplexType().Knowable != KnowableEnum.NotKnowable && GetComplexType().AstNode.Modifier == VortexGrammar.ModifierEnum)); } }
     }
 }

@@ -1,3 +1,4 @@
+using Irony.Parsing;
 using Vortex.Compiler.Parser;
 
 namespace vortex.compiler.Parser.Ast
@@ -12,5 +13,12 @@ namespace vortex.compiler.Parser.Ast
         public bool IsRetain { get; private set; }
 
         public bool IsPersistent { get; private set; }
+
+        protected override void InitMe(DefaultAstContext context, ParseTreeNode treeNode)
+        {
+            Constant = treeNode.GetAllNodes(Grammar.Instance.CONSTANT.Name).Count > 0;
+            IsRetain = treeNode.GetAllNodes(Grammar.Instance.RETAIN.Name).Count > 0;
+            IsPersistent = treeNode.GetAllNodes(Grammar.Instance.PERSISTENT.Name).Count > 0;
+        }
     }
 }

@@ -65,7 +65,7 @@ namespace vortex.compiler.console
 
         static void Direct(string[] args)
         {
-            Parser.Default.ParseArguments<Options>(args).WithParsed(RunOptions)
+            CommandLine.Parser.Default.ParseArguments<Options>(args).WithParsed(RunOptions)
                .WithNotParsed(HandleParseError);
         }
         static void RunOptions(Options opts)
@@ -75,7 +75,7 @@ namespace vortex.compiler.console
 
         private static IEnumerable<string> InferSolutionFile()
         {
-            var files = (from file in Directory.EnumerateFiles(Path.GetFullPath(Path.Combine(Environment.CurrentDirectory, "..\\")))
+            var files = (from file in Directory.EnumerateFiles(Path.GetFullPath(Path.Combine(Environment.CurrentDirectory, "..")))
                          select file).ToList<string>();
             var solutionFiles = files.FindAll(p => p.EndsWith(".sln"));
             return solutionFiles;
@@ -139,7 +139,7 @@ namespace vortex.compiler.console
             .As('n')
             .SetDefault(true);
 
-            var files = (from file in Directory.EnumerateFiles(Path.GetFullPath(Path.Combine(currentPath, "..\\")))
+            var files = (from file in Directory.EnumerateFiles(Path.GetFullPath(Path.Combine(currentPath, "..")))
                          select file).ToList<string>();
             var output = files.FindAll(f => f.EndsWith(".sln"));
 

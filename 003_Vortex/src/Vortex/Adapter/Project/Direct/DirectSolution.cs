@@ -247,13 +247,23 @@ namespace Vortex.Adapter.Project.Direct
         {
         }
 
+        /// <summary>
+        /// (version, library name, company) of each project with a connector: the connector's
+        /// assembly version and the project's company.
+        /// </summary>
         public IEnumerable<Tuple<string, string, string>> GetLibrariesVersionInfoForLateUpdate()
         {
-            return new List<Tuple<string, string, string>>();
+            return PlcProjectsList.Cast<PlcProject>()
+                .Select(p => new Tuple<string, string, string>(p.Twin.GetAssemblyVersion(), p.Name, (p.Source as ProjectSource).GetPlcCompanyInfo()))
+                .ToList();
         }
 
         public void UpdateLibraryVersionInfo(IEnumerable<Tuple<string, string, string>> controllerlibraries)
         {
+            foreach (var library in controllerlibraries)
+            {
+                (InternalPlcProjects.First(p => p.Name == library.Item2).Source as ProjectSource).UpdateLibraryInfo(library.Item1, library.Item2, library.Item3);
+            }
         }
     }
 }

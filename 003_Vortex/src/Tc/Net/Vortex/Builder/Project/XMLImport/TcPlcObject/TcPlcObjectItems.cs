@@ -156,7 +156,7 @@ namespace Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject {
     /// pragmas (PROGRAM, FUNCTION_BLOCK, FUNCTION), or for TYPE what follows its colon (STRUCT,
     /// UNION, "(" for ENUM, any other type for ALIAS). Anything else is UNKNOWN.
     /// </summary>
-    internal static class DeclarationKind {
+    public static class DeclarationKind {
 
         private static readonly Regex Noise = new Regex(@"\(\*.*?\*\)|//[^\n]*|\{[^}]*\}", RegexOptions.Singleline);
         private static readonly Regex Pou = new Regex(@"^\s*(PROGRAM|FUNCTION_BLOCK|FUNCTION)\b", RegexOptions.IgnoreCase);
@@ -185,6 +185,10 @@ namespace Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject {
             }
 
             return BlockTypeEnum.UNKNOWN;
+        }
+
+        public static BlockTypeEnum DetermineBlockType(this ITcPlcDeclaration item) {
+            return Of(item.Declaration);
         }
     }
 }

@@ -1,0 +1,124 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Vortex.Adapter.Project.Direct;
+using vortex.compiler;
+using vortex.compiler.console.runner;
+using Xunit;
+
+namespace Vortex.Tests
+{
+    /// <summary>
+    /// The built program as a process, as the README starts it.
+    /// </summary>
+    public class CommandLineTests
+    {
+        internal static string CopySample()
+        {
+            var source = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(source, "tests", "Sample", "Sample.sln")))
+            {
+                source = Path.GetDirectoryName(source);
+            }
+            source = Path.Combine(source, "tests", "Sample");
+
+            var target = Directory.CreateTempSubdirectory("sample").FullName;
+            foreach (var file in Directory.EnumerateFiles(source, "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(target, Path.GetRelativePath(source, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            return target;
+        }
+
+        private static (int ExitCode, string Output) RunProgram(string workingDirectory, params string[] args)
+        {
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = workingDirectory, RedirectStandardOutput = true, RedirectStandardError = true };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "vortex.compiler.console.dll"));
+            foreach (var arg in args)
+                start.ArgumentList.Add(arg);
+
+            using var process = Process.Start(start);
+            var error = process.StandardError.ReadToEndAsync();
+            var output = process.StandardOutput.ReadToEnd() + error.Result;
+            process.WaitForExit();
+            return (process.ExitCode, output);
+        }
+
+        [Fact]
+        public void MissingRequiredSolutionExitsWith4AndTheParsersMessage()
+        {
+            // No single .sln in the parent folder, so -s is required.
+            var folder = Directory.CreateTempSubdirectory("cli").CreateSubdirectory("vortex").FullName;
+
+            var (exitCode, output) = RunProgram(folder);
+
+            Assert.Equal(4, exitCode);
+            Assert.Contains("'-s|--solution' is required", output);
+        }
+
+        [Fact]
+        public void ConfigFileAndVerbosityReachTheRunAndAFailingLoadExitsWith707()
+        {
+            var folder = Directory.CreateTempSubdirectory("cli").FullName;
+            var config = Path.Combine(folder, "settings.json");
+            File.WriteAllText(config, "{ \"UpdateControllerVersionInfo\": true }");
+            var missing = Path.Combine(folder, "Missing.sln");
+
+            // Without the file's setting, the default mode swallows the failed load.
+            Assert.Equal(0, RunProgram(folder, "-s", missing).ExitCode);
+
+            // The OS keeps the low byte of the code.
+            var (exitCode, output) = RunProgram(folder, "-c", config, "-s", missing);
+            Assert.Equal(707 & 0xFF, exitCode);
+            Assert.Contains("Builder version", output);
+
+            // -v Warning drops the information lines.
+            (exitCode, output) = RunProgram(folder, "-c", config, "-s", missing, "-v", "Warning");
+            Assert.Equal(707 & 0xFF, exitCode);
+            Assert.DoesNotContain("Builder version", output);
+        }
+    }
+
+    [CollectionDefinition("Solution of the run", DisableParallelization = true)]
+    public class SolutionOfTheRun
+    {
+    }
+
+    /// <summary>
+    /// In the test's own process, where the compiler's solution is loaded once; no shell runs, so
+    /// the test turns off the open solution requirement after the load.
+    /// </summary>
+    [Collection("Solution of the run")]
+    public class ExtensionRunnerTests
+    {
+        [Fact]
+        public void RunCompilesTheFolderSolutionAndVersionInfoUpdatesThePlcProject()
+        {
+            var sample = CommandLineTests.CopySample();
+            var connector = Path.Combine(sample, "DemoConnector", "DemoConnector.csproj");
+            File.WriteAllText(connector, File.ReadAllText(connector).Replace("<InformationalVersion>1.0.0<", "<InformationalVersion>2.3.4<"));
+            Adapters.GetSolution(Path.Combine(sample, "Sample.sln"));
+            VsInstance.DoRequireOpenSolution = false;
+
+            new ExtensionRunner().Run(Path.Combine(sample, "vortex"));
+
+            var generated = Path.Combine(sample, "DemoConnector", "out", "_generated");
+            foreach (var type in new[] { "FB_Motor", "MAIN", "ST_Settings", "U_Raw", "E_Mode", "GVL_Demo", "DemoSignalR" })
+            {
+                var file = Directory.EnumerateFiles(Path.Combine(sample, "vortex", "out"), type + ".cs", SearchOption.AllDirectories).Single();
+                Assert.Contains("namespace Demo", File.ReadAllText(file));
+                Assert.True(File.Exists(Path.Combine(generated, type + ".cs")));
+            }
+            Assert.True(File.Exists(Path.Combine(sample, "DemoConnector", "Properties", "Localizations.resx")));
+
+            new ExtensionRunner().ControllerLibrariesVersionInfo();
+
+            var plcProject = XDocument.Load(Path.Combine(sample, "Sample", "Demo", "Demo.plcproj"));
+            Assert.Equal("2.3.4.0", plcProject.Descendants().Single(e => e.Name.LocalName == "ProjectVersion").Value);
+        }
+    }
+}
