@@ -20,25 +20,6 @@ namespace Vortex.Tests
             VsInstance.DoRequireOpenSolution = false;
         }
 
-        private static string CopySample()
-        {
-            var source = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(source, "tests", "Sample", "Sample.sln")))
-            {
-                source = Path.GetDirectoryName(source);
-            }
-            source = Path.Combine(source, "tests", "Sample");
-
-            var target = Directory.CreateTempSubdirectory("sample").FullName;
-            foreach (var file in Directory.EnumerateFiles(source, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(target, Path.GetRelativePath(source, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            return target;
-        }
-
         private static IPlcProject Load(string sample)
         {
             return DirectSolution.Create(Path.Combine(sample, "Sample.sln")).PlcProjectsList.Single();
@@ -47,7 +28,7 @@ namespace Vortex.Tests
         [Fact]
         public void CreateReadsEveryBlockOfThePlcProject()
         {
-            var project = Load(CopySample());
+            var project = Load(CommandLineTests.CopySample());
 
             Assert.Equal(("Demo", "Demo"), (project.Name, project.Namespace));
             Assert.StartsWith("[NS : 'Demo' NAME : 'ST_Settings'] [STRUCT]\nTYPE ST_Settings :\nSTRUCT", project.StructBlocks.Single().DeclarationText);
@@ -78,7 +59,7 @@ namespace Vortex.Tests
         [Fact]
         public void ConnectorGetsGeneratedSourcesAndLocalizations()
         {
-            var sample = CopySample();
+            var sample = CommandLineTests.CopySample();
             var project = Load(sample);
             var output = Directory.CreateDirectory(Path.Combine(sample, "out", "Demo", "src")).FullName;
             Directory.CreateDirectory(Path.Combine(sample, "out", "Demo", "loc"));
@@ -98,7 +79,7 @@ namespace Vortex.Tests
         [Fact]
         public void MissingCompileItemFileThrowsFileNotFound()
         {
-            var sample = CopySample();
+            var sample = CommandLineTests.CopySample();
             var missing = Path.Combine(sample, "Sample", "Demo", "POUs", "MAIN.TcPOU");
             File.Delete(missing);
 
