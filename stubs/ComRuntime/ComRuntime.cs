@@ -1,9 +1,11 @@
 // Stand-in for the Windows COM runtime pieces the code uses: the running object table, where a
 // running shell (DTE) registers with its open solution, and the OLE message filter of the calling
 // thread. No COM runs here; calls into the shell stand-in are direct, so the filter only keeps its
-// registration state.
+// registration state. The one shell that runs is stubs/XaeShell, with the solution named by the
+// XAE_SOLUTION environment variable open.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using EnvDTE80;
 
 /// <summary>Key of a running shell in the table: the solution it has open.</summary>
@@ -20,7 +22,19 @@ public class RunningObjectEntry
 public static class ROTAccess
 {
     private static readonly object _mutex = new object();
-    private static readonly Dictionary<RunningObjectEntry, DTE2> _table = new Dictionary<RunningObjectEntry, DTE2>();
+    private static readonly Dictionary<RunningObjectEntry, DTE2> _table = RegisteredShells();
+
+    /// <summary>The shell of XAE_SOLUTION, under its solution's full path; none without it.</summary>
+    private static Dictionary<RunningObjectEntry, DTE2> RegisteredShells()
+    {
+        var table = new Dictionary<RunningObjectEntry, DTE2>();
+        var solution = Environment.GetEnvironmentVariable(XaeShell.Shell.SolutionVariable);
+        if (!string.IsNullOrEmpty(solution))
+        {
+            table.Add(new RunningObjectEntry(Path.GetFullPath(solution)), XaeShell.Shell.Open(solution));
+        }
+        return table;
+    }
 
     /// <summary>Snapshot of the shells now running. Empty while no shell has registered.</summary>
     public static IDictionary<RunningObjectEntry, DTE2> GetRunningDTETable()

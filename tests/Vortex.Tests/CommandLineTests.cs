@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -35,17 +36,44 @@ namespace Vortex.Tests
         }
 
         private static (int ExitCode, string Output) RunProgram(string workingDirectory, params string[] args)
+            => RunProgram(new Dictionary<string, string>(), workingDirectory, args);
+
+        private static (int ExitCode, string Output) RunProgram(IDictionary<string, string> environment, string workingDirectory, params string[] args)
         {
             var start = new ProcessStartInfo("dotnet") { WorkingDirectory = workingDirectory, RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var variable in environment)
+                start.Environment[variable.Key] = variable.Value;
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "vortex.compiler.console.dll"));
             foreach (var arg in args)
                 start.ArgumentList.Add(arg);
 
             using var process = Process.Start(start);
+            var output = process.StandardOutput.ReadToEndAsync();
             var error = process.StandardError.ReadToEndAsync();
-            var output = process.StandardOutput.ReadToEnd() + error.Result;
+            // A run that waits for a shell never ends by itself.
+            if (!process.WaitForExit(180000))
+                process.Kill(true);
             process.WaitForExit();
-            return (process.ExitCode, output);
+            return (process.ExitCode, output.Result + error.Result);
+        }
+
+        [Fact]
+        public void CompilesTheSolutionThatTheShellHasOpen()
+        {
+            var sample = CopySample();
+            var solution = Path.Combine(sample, "Sample.sln");
+            var output = Path.Combine(sample, "out");
+
+            var (exitCode, log) = RunProgram(new Dictionary<string, string> { ["XAE_SOLUTION"] = solution }, sample, "-s", solution, "-o", output);
+
+            Assert.True(exitCode == 0, log);
+            Assert.Contains("Tc system manager", log);
+            foreach (var type in new[] { "FB_Motor", "MAIN", "ST_Settings", "U_Raw", "E_Mode", "GVL_Demo", "DemoSignalR" })
+            {
+                Assert.Single(Directory.EnumerateFiles(output, type + ".cs", SearchOption.AllDirectories));
+                Assert.True(File.Exists(Path.Combine(sample, "DemoConnector", "out", "_generated", type + ".cs")));
+            }
+            Assert.True(File.Exists(Path.Combine(sample, "DemoConnector", "Properties", "Localizations.resx")));
         }
 
         [Fact]

@@ -1,0 +1,146 @@
+// Stand-in for the XAE shell (Visual Studio with TwinCAT) that has one solution open: its DTE2 with
+// the solution, its projects (from the .sln) and their items (from the files on disk), and the
+// English command names. Not the maker's shell: only the members the compiler calls, written from
+// its callers. ROTAccess (stubs/ComRuntime) registers it for the solution named by XAE_SOLUTION.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using EnvDTE;
+using EnvDTE80;
+
+namespace XaeShell
+{
+    public static class Shell
+    {
+        /// <summary>The environment variable naming the solution the shell has open.</summary>
+        public const string SolutionVariable = "XAE_SOLUTION";
+
+        // Project("{type}") = "Name", "relative\path.ext", "{guid}"
+        private static readonly Regex SolutionProjectLine = new Regex("^Project\\(\"\\{([^}]*)\\}\"\\)\\s*=\\s*\"[^\"]*\"\\s*,\\s*\"([^\"]*)\"", RegexOptions.Multiline);
+
+        // Solution folders are listed like projects but name no file.
+        private const string SolutionFolderType = "2150E333-8FDC-42A3-9474-1A3956D46DE8";
+
+        private static readonly XNamespace MsBuild = "http://schemas.microsoft.com/developer/msbuild/2003";
+
+        /// <summary>The shell with the solution file open.</summary>
+        public static DTE2 Open(string solutionFile)
+        {
+            var solution = CreateSolution(Path.GetFullPath(solutionFile));
+            var commands = ShellObject.Create<Commands>(new Dictionary<string, Func<object[], object>>
+            {
+                // The English shell: a command's localized name is its name.
+                ["Item"] = a => ShellObject.Create<Command>(new Dictionary<string, Func<object[], object>>
+                {
+                    ["get_LocalizedName"] = _ => (string)a[0],
+                }),
+            });
+
+            return ShellObject.Create<DTE2>(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_Solution"] = _ => solution,
+                ["get_Commands"] = _ => commands,
+            });
+        }
+
+        private static Solution CreateSolution(string solutionFile)
+        {
+            var directory = Path.GetDirectoryName(solutionFile);
+            var projects = SolutionProjectLine.Matches(File.ReadAllText(solutionFile))
+                                              .Where(m => !string.Equals(m.Groups[1].Value, SolutionFolderType, StringComparison.OrdinalIgnoreCase))
+                                              .Select(m => CreateProject(Path.GetFullPath(Path.Combine(directory, ToLocalPath(m.Groups[2].Value)))))
+                                              .ToList();
+
+            return ShellObject.Create<Solution>(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_FileName"] = _ => solutionFile,
+                ["get_Projects"] = _ => CreateCollection<Projects>(projects),
+            });
+        }
+
+        /// <summary>
+        /// An XAE project (.tsproj) holds its system manager and nests its PLC projects; a PLC
+        /// project's object is its IEC project node; any other project is a .NET project whose items
+        /// are the entries of its folder.
+        /// </summary>
+        private static Project CreateProject(string projectFile, IecProject plcProject = null)
+        {
+            object projectObject;
+            Func<IEnumerable<ProjectItem>> items;
+
+            switch (Path.GetExtension(projectFile))
+            {
+                case ".tsproj":
+                {
+                    var manager = new SystemManager(projectFile);
+                    projectObject = manager;
+                    var plcProjects = manager.PlcProjects.Select(p => CreateProjectItem(CreateProject(p.ProjectFile, p))).ToList();
+                    items = () => plcProjects;
+                    break;
+                }
+
+                case ".plcproj":
+                {
+                    projectObject = plcProject;
+                    items = () => PlcObjectFiles(projectFile).Select(f => CreateProjectItem(null));
+                    break;
+                }
+
+                default:
+                {
+                    projectObject = ShellObject.Create<VSLangProj.VSProject>(new Dictionary<string, Func<object[], object>>());
+                    items = () => Directory.EnumerateFileSystemEntries(Path.GetDirectoryName(projectFile))
+                                           .Where(e => Path.GetFileName(e) != "bin" && Path.GetFileName(e) != "obj")
+                                           .Select(e => CreateProjectItem(null));
+                    break;
+                }
+            }
+
+            return ShellObject.Create<Project>(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_FullName"] = _ => projectFile,
+                ["get_Object"] = _ => projectObject,
+                ["get_ProjectItems"] = _ => CreateCollection<ProjectItems>(items().ToList()),
+            });
+        }
+
+        private static ProjectItem CreateProjectItem(Project subProject)
+        {
+            return ShellObject.Create<ProjectItem>(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_SubProject"] = _ => subProject,
+            });
+        }
+
+        /// <summary>A shell collection: Count, and Item by its 1-based index.</summary>
+        private static T CreateCollection<T>(IList<object> elements) where T : class
+        {
+            return ShellObject.Create<T>(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_Count"] = _ => elements.Count,
+                ["Item"] = a => elements[(int)a[0] - 1],
+            });
+        }
+
+        private static T CreateCollection<T>(IEnumerable<Project> elements) where T : class => CreateCollection<T>(elements.Cast<object>().ToList());
+
+        private static T CreateCollection<T>(IEnumerable<ProjectItem> elements) where T : class => CreateCollection<T>(elements.Cast<object>().ToList());
+
+        /// <summary>The files a PLC project compiles (its POUs, DUTs and GVLs), as full paths.</summary>
+        internal static IEnumerable<string> PlcObjectFiles(string plcProjectFile)
+        {
+            return XDocument.Load(plcProjectFile).Root.Elements(MsBuild + "ItemGroup").Elements(MsBuild + "Compile")
+                            .Select(c => Path.Combine(Path.GetDirectoryName(plcProjectFile), ToLocalPath(c.Attribute("Include").Value)))
+                            .ToList();
+        }
+
+        /// <summary>Solution and project files separate folders with '\'.</summary>
+        internal static string ToLocalPath(string path)
+        {
+            return path.Replace('\\', Path.DirectorySeparatorChar);
+        }
+    }
+}
