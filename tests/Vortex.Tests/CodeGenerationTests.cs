@@ -3,6 +3,8 @@ using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.CodeAnalysis.CSharp.Syntax;
 using vortex.compiler.Compiler;
+using vortex.compiler.Compiler.VSolution;
+using vortex.compiler.Config;
 using vortex.compiler.SourceProvider;
 using Xunit;
 
@@ -26,6 +28,7 @@ END_VAR";
 
         private static VComplexType Compile(string name, params (string name, string source)[] types)
         {
+            Solution.Config.Load(new BuilderArgs { AttributeDirectives = "wpf+clr" });
             var project = new VProject("Plc", "Plc");
             foreach (var (typeName, source) in types)
             {

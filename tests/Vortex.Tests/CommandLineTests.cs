@@ -74,6 +74,8 @@ namespace Vortex.Tests
                 Assert.True(File.Exists(Path.Combine(sample, "DemoConnector", "out", "_generated", type + ".cs")));
             }
             Assert.True(File.Exists(Path.Combine(sample, "DemoConnector", "Properties", "Localizations.resx")));
+            // The default directives (-d wpf+clr) put the block's clr attribute on its types.
+            Assert.Contains("[System.ComponentModel.Category(\"Drives\")]", File.ReadAllText(Directory.EnumerateFiles(output, "FB_Motor.cs", SearchOption.AllDirectories).Single()));
         }
 
         [Fact]

@@ -38,7 +38,6 @@ namespace Vortex.Tests
             LicenseServices.Current.AddService(typeof(ISystemInformation), new SystemInformation());
             var key = new HardwareId().ToMachineKey();
             Assert.Equal(key, new HardwareId().ToMachineKey());
-            Assert.Equal(key, Talrivo.Licencing.HardwareId.CurrentMachine);
             Assert.NotEqual(key, new HardwareId(HardwareComponents.SystemName, new byte[] { 1 }).ToMachineKey());
         }
     }

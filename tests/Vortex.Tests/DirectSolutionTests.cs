@@ -42,7 +42,7 @@ namespace Vortex.Tests
             Assert.StartsWith("Motor(Enable := GVL_Demo.Running", main.ImplementationText);
 
             var fb = project.FunctionBlocks.Single();
-            Assert.StartsWith("[NS : 'Demo' NAME : 'FB_Motor']\nFUNCTION_BLOCK FB_Motor\nVAR_INPUT", fb.DeclarationText);
+            Assert.StartsWith("[NS : 'Demo' NAME : 'FB_Motor']\n{attribute clr [System.ComponentModel.Category(\"Drives\")]}\nFUNCTION_BLOCK FB_Motor\nVAR_INPUT", fb.DeclarationText);
             var method = fb.Methods.Single();
             Assert.Equal(("FB_Motor", "Start"), (method.BlockName, method.MethodName));
             Assert.StartsWith("\n[NS : 'Demo' NAME : 'FB_Motor']\nMETHOD Start : BOOL\nVAR_INPUT", method.Declaration);

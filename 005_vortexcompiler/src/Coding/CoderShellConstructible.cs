@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using vortex.compiler.Coding;
 using vortex.compiler.Compiler;
 using vortex.compiler.Parser.Ast;
@@ -68,6 +69,11 @@ namespace vortex.compiler.Coding
             foreach (var b in _allBuilderCoders)
             {
                 b.Value.CodeConstructible(block);
+
+                // The type's attributes that the directives (-d) give this builder.
+                var typeAttributes = block.GetVType().TypeAttributes(b.Key);
+                if (typeAttributes.Any() && b.Value is BuilderCSharpBase builder)
+                    builder.AddAttribute(SyntaxHelpers.CreateAttributeSyntax(typeAttributes));
             }
         }
 

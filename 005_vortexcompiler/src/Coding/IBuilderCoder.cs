@@ -8,10 +8,6 @@ namespace vortex.compiler.Coding
     /// </summary>
     public interface IBuilderCoder
     {
-        string TypeName { get; }
-
-        string QualifiedTypeName { get; }
-
         void CodeConstructible(AstConstructibleBlockNode block);
 
         void CodeAddedPropertyMembers(AstConstructibleBlockNode block);

@@ -13,8 +13,6 @@ namespace vortex.compiler.Coding
 
         IEnumerable<CSharpSyntaxNode> CSharpDeclarationSyntaxNodes { get; }
 
-        IEnumerable<string> TypeScriptSources { get; }
-
         CSharpSyntaxNode OnlineCSharpDeclarationSyntaxNodes { get; }
 
         CSharpSyntaxNode IOnlineCSharpDeclarationSyntaxNodes { get; }
@@ -23,10 +21,6 @@ namespace vortex.compiler.Coding
 
         CSharpSyntaxNode PlainCSharpDeclarationSyntaxNodes { get; }
 
-        CSharpSyntaxNode PlainExchangeMethodsPartialCSharpDeclarationSyntaxNodes { get; }
-
         CSharpSyntaxNode EnumCSharpDeclarationSyntaxNodes { get; }
-
-        CSharpSyntaxNode PlcDocumentationTypeDeclarationSyntax { get; }
     }
 }

@@ -1,8 +1,5 @@
-using System;
-using System.Collections.Generic;
 using Vortex.Connector;
 using vortex.compiler.Compiler;
-using vortex.compiler.ST_DeclarationParser;
 
 namespace vortex.compiler.Coding
 {
@@ -12,16 +9,10 @@ namespace vortex.compiler.Coding
     /// </summary>
     public interface IVTypeInfo
     {
-        string TypeName { get; }
-
-        string DefaultNamespace { get; }
-
         KnowableEnum Knowable { get; }
 
         TypeComplexityEnum TypeComplexity { get; }
 
         void ParseAndCompile();
-
-        IEnumerable<AstClrAttribute> TypeAttributes(Type builderType);
     }
 }

@@ -13,7 +13,7 @@ namespace Vortex.Compiler.Parser
     /// Base of every node the declaration grammar builds. Irony creates each node with the
     /// parameterless constructor and calls Init, which hands on to InitMe.
     /// </summary>
-    public partial class AstNodeBase : IAstNodeInit
+    public class AstNodeBase : IAstNodeInit
     {
         public enum AccessModifiersEnum
         {
@@ -39,8 +39,6 @@ namespace Vortex.Compiler.Parser
 
         protected string _modifier;
 
-        public ParseTreeNode TreeNode { get; private set; }
-
         public List<AstCodeSysAttribute> CodeSysAttributes { get; protected set; } = new List<AstCodeSysAttribute>();
 
         public List<AstClrAttribute> ClrAttributes { get; protected set; } = new List<AstClrAttribute>();
@@ -53,7 +51,6 @@ namespace Vortex.Compiler.Parser
         {
             var astContext = context as DefaultAstContext;
             _parseTree = astContext?.ParseTree;
-            TreeNode = parseNode;
 
             // Block documentation sits right under the node; members read their own.
             var documentation = parseNode.ChildNodes.Find(node => node.Term.Name == MyGrammar.DOCUMENTATION_BLOCK.Name);
@@ -77,11 +74,6 @@ namespace Vortex.Compiler.Parser
 
         protected virtual void CodeMe(CodeContext context, VComplexType type)
         {
-        }
-
-        public void PreCode(object param)
-        {
-            PreCodeMe(param);
         }
 
         protected virtual void PreCodeMe(object param)

@@ -83,7 +83,6 @@ namespace vortex.compiler.ST_DeclarationParser
             ENUMERATOR_ITEM.Rule = DOCUMENTATION_MEMBER + ENUMERATOR_ITEM_IDENTIFIER + ((assign + ENUMERATOR_VALUE) | Empty);
             ENUMERATOR_ITEMS.Rule = MakePlusRule(ENUMERATOR_ITEMS, comma, ENUMERATOR_ITEM);
             ENUM_VALUE_MODIFIER.Rule = BUILT_IN_TYPE | Empty;
-            ANONYMOUS_ENUM.Rule = bracketOpen + ENUMERATOR_ITEMS + bracketClose;
 
             ENUM_BLOCK.Rule =
                 UNIT_MANIFEST +

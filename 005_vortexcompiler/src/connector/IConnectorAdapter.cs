@@ -4,16 +4,12 @@ using System.Collections.Generic;
 namespace vortex.compiler.connector
 {
     /// <summary>
-    /// What the coder asks of the connector library: its PLC type mapping, and the references,
-    /// namespaces and interfaces the generated code needs.
+    /// What the coder asks of the connector library: its PLC type mapping, and the namespaces
+    /// and interfaces the generated code needs.
     /// </summary>
     public interface IConnectorAdapter
     {
         IEnumerable<string> RequiredNamespaces { get; }
-
-        IEnumerable<string> RequiredReferences { get; }
-
-        IEnumerable<string> RequiredWpfReferences { get; }
 
         IEnumerable<string> RequiredBlockInterfaces { get; }
 

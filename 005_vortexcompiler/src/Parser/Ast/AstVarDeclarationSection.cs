@@ -9,7 +9,7 @@ namespace vortex.compiler.Parser.Ast
     /// <summary>
     /// The VAR_* sections of a block, in source order.
     /// </summary>
-    public partial class AstVarDeclarationSection : AstNodeBase
+    public class AstVarDeclarationSection : AstNodeBase
     {
         public List<AstVarDeclarationGroup> VarDeclarationGroups { get; private set; } = new List<AstVarDeclarationGroup>();
 

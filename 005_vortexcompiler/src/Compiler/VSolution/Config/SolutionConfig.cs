@@ -22,7 +22,6 @@ namespace vortex.compiler.Compiler.VSolution.Config
         public bool XmlRetrieval { get; set; }
         public bool BuildConnectorProjects { get; set; }
         public bool DoInferUnknownTypes { get; set; }
-        public bool DoesRequireVsInstance { get; set; }
 
         /// <summary>
         /// When set, the generated types carry the library descriptors of their declarations.
@@ -54,7 +53,6 @@ namespace vortex.compiler.Compiler.VSolution.Config
             XmlRetrieval = args.XmlRetrieval;
             BuildConnectorProjects = args.BuildConnectorProjects;
             DoInferUnknownTypes = args.DoInferUnknownTypes;
-            DoesRequireVsInstance = args.DoesRequireVsInstance;
 
             if (ConfigFile != null && File.Exists(ConfigFile))
             {

@@ -59,8 +59,6 @@ namespace vortex.compiler.Runner
                 ConfigFile = Path.Combine(vortexDirectory, "vortex_config.json"),
                 AttributeDirectives = "wpf+clr",
                 OutputDirectory = Path.Combine(vortexDirectory, "out"),
-                Verbosity = "Info",
-                DoesRequireVsInstance = true,
                 SolutionFile = Directory.EnumerateFiles(Path.GetFullPath(Path.Combine(vortexDirectory, "..")), "*.sln").Single()
             };
 
