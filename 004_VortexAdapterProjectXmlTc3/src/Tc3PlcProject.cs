@@ -184,7 +184,7 @@ namespace Vortex.Adapter.Project.Xml.Tc3
         }
         /// <summary>
         /// True when the solution holds the connector project, so the generated files can be linked
-        /// into it; none is made here, and a missing one is reported when asked.
+        /// into it; none is made here, and a missing one is reported.
         /// </summary>
         private bool CreateOutputProject(OutputProjectConfig config, bool reportMissing)
         {
@@ -192,11 +192,8 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             {
                 return true;
             }
-            if (reportMissing)
-            {
-                Reporter.Instance.Logger.Warning("Connector project '" + this.OutputProjectName + "' is not in the solution; the generated files in '"
-                    + config.SourceOutputDirectory + "' are not linked.");
-            }
+            Reporter.Instance.Logger.Warning("Connector project '" + this.OutputProjectName + "' is not in the solution; the generated files in '"
+                + config.SourceOutputDirectory + "' are not linked.");
             return false;
         }
         public IEnumerable<TSource> DistinctBy<TSource, TKey>(IEnumerable<TSource> source, Func<TSource, TKey> keySelector)

@@ -7,6 +7,7 @@ using System.Xml.Serialization;
 using EnvDTE;
 using EnvDTE80;
 using TCatSysManagerLib;
+using Vortex.Adapter.Project.Direct;
 using Vortex.Adapter.Project.Direct.Tc3Xml;
 using Vortex.Adapter.Project.Xml.Dtos;
 
@@ -99,22 +100,14 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             var tmcFilePath = entry.TmcFilePath;
             if (string.IsNullOrEmpty(projectPath))
             {
-                var detachedFile = Path.Combine(folder, "_Config", "PLC", ToLocalPath(entry.File));
+                var detachedFile = Path.Combine(folder, "_Config", "PLC", DirectSolution.ToLocalPath(entry.File));
                 var projElement = XDocument.Load(detachedFile).Root.Descendants(XName.Get("Project")).First();
                 folder = Path.GetDirectoryName(detachedFile);
                 projectPath = projElement.Attribute(XName.Get("PrjFilePath")).Value;
                 tmcFilePath = projElement.Attribute(XName.Get("TmcFilePath"))?.Value;
             }
-            return TcPlcProject.Load(Path.GetFullPath(Path.Combine(folder, ToLocalPath(projectPath))),
-                string.IsNullOrEmpty(tmcFilePath) ? null : Path.GetFullPath(Path.Combine(folder, ToLocalPath(tmcFilePath))));
-        }
-
-        /// <summary>
-        /// Project files separate folders with '\'.
-        /// </summary>
-        private static string ToLocalPath(string path)
-        {
-            return path.Replace('\\', Path.DirectorySeparatorChar);
+            return TcPlcProject.Load(Path.GetFullPath(Path.Combine(folder, DirectSolution.ToLocalPath(projectPath))),
+                string.IsNullOrEmpty(tmcFilePath) ? null : Path.GetFullPath(Path.Combine(folder, DirectSolution.ToLocalPath(tmcFilePath))));
         }
 
         /// <summary>

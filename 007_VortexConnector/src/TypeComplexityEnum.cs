@@ -4,7 +4,6 @@ namespace Vortex.Connector
     {
         Unknown,
         Base,
-        ComplexType,
         Code,
         Enum,
         Class

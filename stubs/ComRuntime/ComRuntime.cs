@@ -21,7 +21,6 @@ public class RunningObjectEntry
 
 public static class ROTAccess
 {
-    private static readonly object _mutex = new object();
     private static readonly Dictionary<RunningObjectEntry, DTE2> _table = RegisteredShells();
 
     /// <summary>The shell of XAE_SOLUTION, under its solution's full path; none without it.</summary>
@@ -39,10 +38,7 @@ public static class ROTAccess
     /// <summary>Snapshot of the shells now running. Empty while no shell has registered.</summary>
     public static IDictionary<RunningObjectEntry, DTE2> GetRunningDTETable()
     {
-        lock (_mutex)
-        {
-            return new Dictionary<RunningObjectEntry, DTE2>(_table);
-        }
+        return new Dictionary<RunningObjectEntry, DTE2>(_table);
     }
 }
 

@@ -35,7 +35,7 @@ namespace Fclp
         public string Display => LongName == null ? "-" + ShortName : "-" + ShortName + "|--" + LongName;
     }
 
-    internal class Option<T, TProperty> : Option, ICommandLineParserFluentArgument<TProperty>
+    internal class Option<TProperty> : Option, ICommandLineParserFluentArgument<TProperty>
     {
         private readonly PropertyInfo property;
         private bool hasDefault;
@@ -99,7 +99,7 @@ namespace Fclp
         public ICommandLineParserFluentArgument<TProperty> Setup<TProperty>(Expression<Func<T, TProperty>> propertyPicker)
         {
             var property = (PropertyInfo)((MemberExpression)propertyPicker.Body).Member;
-            var option = new Option<T, TProperty>(property);
+            var option = new Option<TProperty>(property);
             options.Add(option);
             return option;
         }

@@ -21,7 +21,7 @@ namespace Torsavex.Licensing
         /// </summary>
         public void AddService(Type serviceType, object service)
         {
-            lock (services) services[serviceType] = service;
+            services[serviceType] = service;
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace Torsavex.Licensing
         /// </summary>
         public object GetService(Type serviceType)
         {
-            lock (services) return services.TryGetValue(serviceType, out var service) ? service : null;
+            return services.TryGetValue(serviceType, out var service) ? service : null;
         }
     }
 }

@@ -58,9 +58,9 @@ namespace Vortex.Adapter.Project.Direct
         }
 
         /// <summary>
-        /// Solution files separate folders with '\'.
+        /// Solution and project files separate folders with '\'.
         /// </summary>
-        private static string ToLocalPath(string path)
+        public static string ToLocalPath(string path)
         {
             return path.Replace('\\', Path.DirectorySeparatorChar);
         }

@@ -168,7 +168,7 @@ namespace Vortex.Adapter.Project.Direct
                                                 .Descendants(GetXName("Compile"))
                                                 .Select(p => p?.Attribute("Include")?.Value)
                                                 .Where(p => p != null)
-                                                .Select(p => Path.Combine(ProjectRootDirectory, p.Replace('\\', Path.DirectorySeparatorChar)))
+                                                .Select(p => Path.Combine(ProjectRootDirectory, DirectSolution.ToLocalPath(p)))
                                                 ;
             
 

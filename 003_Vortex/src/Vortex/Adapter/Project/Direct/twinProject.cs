@@ -418,7 +418,7 @@ namespace Vortex.Adapter.Project.Direct
             public IEnumerable<IReference> References { get; internal set; } = new List<IReference>();
             public ProjectReference(string directory, string projectPath, TwinProject prj)
             {
-                ProjecFileInfo = new FileInfo(Path.GetFullPath(Path.Combine(directory, projectPath.Replace('\\', Path.DirectorySeparatorChar))));
+                ProjecFileInfo = new FileInfo(Path.GetFullPath(Path.Combine(directory, DirectSolution.ToLocalPath(projectPath))));
                 _prj = prj;
             }
 

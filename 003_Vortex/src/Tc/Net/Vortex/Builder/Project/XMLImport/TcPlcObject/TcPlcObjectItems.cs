@@ -17,12 +17,6 @@ namespace Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject {
         [System.Xml.Serialization.XmlElementAttribute("Visu", typeof(TcPlcObjectVisu))]
         [System.Xml.Serialization.XmlElementAttribute("VisuManager", typeof(TcPlcObjectVisuManager))]
         public object Item { get; set; }
-
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Version { get; set; }
-
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string ProductVersion { get; set; }
     }
 
     /// <summary>
@@ -46,12 +40,6 @@ namespace Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject {
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Name { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Id { get; set; }
-
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string SpecialFunc { get; set; }
-
         public string Declaration { get; set; }
 
         public ImplementationType Implementation { get; set; }
@@ -65,7 +53,7 @@ namespace Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject {
         string ITcPlcImplementation.Implementation => Implementation?.ToString();
 
         public BlockTypeEnum BlockType() {
-            return DeclarationKind.Of(Declaration);
+            return this.DetermineBlockType();
         }
     }
 
@@ -75,9 +63,6 @@ namespace Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject {
 
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Name { get; set; }
-
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Id { get; set; }
 
         public string Declaration { get; set; }
 
@@ -89,9 +74,6 @@ namespace Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject {
 
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Name { get; set; }
-
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Id { get; set; }
 
         public string Declaration { get; set; }
 
@@ -106,14 +88,6 @@ namespace Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject {
     [System.SerializableAttribute()]
     public class PropertyAccessorType {
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Name { get; set; }
-
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Id { get; set; }
-
-        public string Declaration { get; set; }
-
         public ImplementationType Implementation { get; set; }
     }
 
@@ -124,13 +98,10 @@ namespace Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject {
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Name { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Id { get; set; }
-
         public string Declaration { get; set; }
 
         public BlockTypeEnum BlockType() {
-            return DeclarationKind.Of(Declaration);
+            return this.DetermineBlockType();
         }
     }
 
@@ -141,13 +112,10 @@ namespace Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject {
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Name { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string Id { get; set; }
-
         public string Declaration { get; set; }
 
         public BlockTypeEnum BlockType() {
-            return DeclarationKind.Of(Declaration);
+            return this.DetermineBlockType();
         }
     }
 
@@ -162,8 +130,8 @@ namespace Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject {
         private static readonly Regex Pou = new Regex(@"^\s*(PROGRAM|FUNCTION_BLOCK|FUNCTION)\b", RegexOptions.IgnoreCase);
         private static readonly Regex Type = new Regex(@"^\s*TYPE\b[^:]*:\s*(STRUCT\b|UNION\b|\()?", RegexOptions.IgnoreCase);
 
-        internal static BlockTypeEnum Of(string declaration) {
-            var text = Noise.Replace(declaration ?? string.Empty, " ");
+        public static BlockTypeEnum DetermineBlockType(this ITcPlcDeclaration item) {
+            var text = Noise.Replace(item.Declaration ?? string.Empty, " ");
 
             var pou = Pou.Match(text);
             if (pou.Success) {
@@ -185,10 +153,6 @@ namespace Tc.Net.Vortex.Builder.Project.XMLImport.TcPlcObject {
             }
 
             return BlockTypeEnum.UNKNOWN;
-        }
-
-        public static BlockTypeEnum DetermineBlockType(this ITcPlcDeclaration item) {
-            return Of(item.Declaration);
         }
     }
 }
