@@ -99,12 +99,20 @@ namespace XaeShell
                 }
             }
 
-            return ShellObject.Create<Project>(new Dictionary<string, Func<object[], object>>
+            var project = ShellObject.Create<Project>(new Dictionary<string, Func<object[], object>>
             {
                 ["get_FullName"] = _ => projectFile,
                 ["get_Object"] = _ => projectObject,
                 ["get_ProjectItems"] = _ => CreateCollection<ProjectItems>(items().ToList()),
+                ["Save"] = _ =>
+                {
+                    (projectObject as SystemManager)?.Save();
+                    return null;
+                },
             });
+            if (projectObject is SystemManager systemManager)
+                systemManager.VsProject = project;
+            return project;
         }
 
         private static ProjectItem CreateProjectItem(Project subProject)

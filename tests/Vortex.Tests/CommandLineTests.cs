@@ -79,6 +79,37 @@ namespace Vortex.Tests
         }
 
         [Fact]
+        public void InstallsTheReferencedLibraryIntoTheRepositoryAndReferencesItOnce()
+        {
+            var sample = CopySample();
+            var solution = Path.Combine(sample, "Sample.sln");
+            var plcProject = Path.Combine(sample, "Sample", "Demo", "Demo.plcproj");
+            var original = File.ReadAllText(plcProject);
+            var repository = Path.Combine(sample, "repository");
+            var environment = new Dictionary<string, string> { ["XAE_SOLUTION"] = solution, ["XAE_LIBRARY_REPOSITORY"] = repository };
+            string Resolution() => XDocument.Load(plcProject).Descendants().SingleOrDefault(e => e.Name.LocalName == "Resolution")?.Value;
+
+            var (exitCode, log) = RunProgram(environment, sample, "-s", solution, "-o", Path.Combine(sample, "out"), "-l");
+
+            Assert.True(exitCode == 0, log);
+            Assert.True(File.Exists(Path.Combine(repository, "Vortex.Library", "AxisLib", "1.2.0.0", "AxisLib.library")), log);
+            Assert.Equal("AxisLib, 1.2.0.0 (Vortex.Library)", Resolution());
+            Assert.Contains("AxisLib", File.ReadAllText(Path.Combine(sample, "DemoConnector", "_meta", "echac", "refs.tmp")));
+
+            // Referenced and cached: nothing changes.
+            var installed = File.ReadAllText(plcProject);
+            log = RunProgram(environment, sample, "-s", solution, "-o", Path.Combine(sample, "out"), "-l").Output;
+            Assert.Contains("Library 'AxisLib [1.2.0.0(Vortex.Library)]' is already referenced by the project 'Demo'", log);
+            Assert.Equal(installed, File.ReadAllText(plcProject));
+
+            // The same file in the repository is not installed again, but the reference is added.
+            File.WriteAllText(plcProject, original);
+            log = RunProgram(environment, sample, "-s", solution, "-o", Path.Combine(sample, "out"), "-l").Output;
+            Assert.Contains("Installation of the library 'AxisLib' into repository bypassed. (same file)", log);
+            Assert.Equal("AxisLib, 1.2.0.0 (Vortex.Library)", Resolution());
+        }
+
+        [Fact]
         public void MissingRequiredSolutionExitsWith4AndTheParsersMessage()
         {
             // No single .sln in the parent folder, so -s is required.

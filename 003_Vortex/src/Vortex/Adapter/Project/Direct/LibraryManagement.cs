@@ -180,7 +180,7 @@ namespace Vortex.Adapter.Project.Direct
                         {
                             
                             FileInfo fileCandidate = new FileInfo(libraryFile.ControllerLibraryFile);
-                            string installedLibraryFile = libPath + "\\" + fileCandidate.Name;
+                            string installedLibraryFile = Path.Combine(libPath, fileCandidate.Name);
                              
                             if(File.Exists(installedLibraryFile))
                             {
