@@ -330,7 +330,8 @@ namespace Vortex.Adapter.Project.Xml.Tc3
                 vsproject = this.GetVsLangProject();
             }
             var resourceFileName = "Localizations.resx";
-            var filePath=Path.Combine(config.SourceOutputDirectory, "..\\..\\loc", resourceFileName);
+            var filePath=Path.GetFullPath(Path.Combine(config.SourceOutputDirectory, "..", "..", "loc", resourceFileName));
+            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
             // FileMode.Create truncates an existing resx, so all previous entries are replaced by
             // this run's set.
             using (var fileStream = new FileStream(filePath, FileMode.Create))
@@ -507,7 +508,7 @@ namespace Vortex.Adapter.Project.Xml.Tc3
                                      result.Add(new ControllerLibrary
                                     {
                                         MetaPath = matajson?.FullName,
-                                        LocalizationFolder = System.IO.Path.GetFullPath(parentFolder.FullName + "..\\..\\..\\assets\\loc") is var z && System.IO.Directory.Exists(z) ? z : null,
+                                        LocalizationFolder = System.IO.Path.GetFullPath(Path.Combine(parentFolder.FullName, "..", "..", "..", "assets", "loc")) is var z && System.IO.Directory.Exists(z) ? z : null,
                                         ControllerLibraryFile = plcLibFile?.FullName,
                                         LibraryName = plcLibFile?.Name.Replace(".library", string.Empty).Replace(".compiled-library", string.Empty),
                                         Version = version,
@@ -527,7 +528,7 @@ namespace Vortex.Adapter.Project.Xml.Tc3
                                      result.Add(new ControllerLibrary
                                     {
                                         MetaPath = matajson?.FullName,
-                                        LocalizationFolder = System.IO.Path.GetFullPath(parentFolder.FullName + "..\\..\\..\\assets\\loc") is var z && System.IO.Directory.Exists(z) ? z : null,
+                                        LocalizationFolder = System.IO.Path.GetFullPath(Path.Combine(parentFolder.FullName, "..", "..", "..", "assets", "loc")) is var z && System.IO.Directory.Exists(z) ? z : null,
                                         ControllerLibraryFile = plcLibFile?.FullName,
                                         LibraryName = plcLibFile?.Name.Replace(".library", string.Empty).Replace(".compiled-library", string.Empty),
                                         Version = version,
@@ -905,7 +906,7 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             var vsproject = this.GetVsLangProject();
             return  Path.Combine(
                 vsproject.Project.Properties.Item("FullPath").Value.ToString(),
-                vsproject.Project.ConfigurationManager.ActiveConfiguration.Properties.Item("OutputPath").Value.ToString());
+                DirectSolution.ToLocalPath(vsproject.Project.ConfigurationManager.ActiveConfiguration.Properties.Item("OutputPath").Value.ToString()));
         }
         public EnvDTE.ProjectItem LinkGeneratedFilesToProject(OutputProjectConfig config)
         {
@@ -1183,7 +1184,8 @@ namespace Vortex.Adapter.Project.Xml.Tc3
                     Reporter.Instance.Logger.Information("Library '"+ reference.LibraryName+ " ["+
                         reference.Version+"(Vortex.Library)]' is already referenced by the project '" + this.Name + "'");
                 }
-                
+                // The placeholders reach the project file when the XAE project is saved.
+                (PlcProject.SystemManager?.VsProject as EnvDTE.Project)?.Save("");
             }
             SaveLibraryCache();
         }

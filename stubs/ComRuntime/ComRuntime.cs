@@ -23,14 +23,15 @@ public static class ROTAccess
 {
     private static readonly Dictionary<RunningObjectEntry, DTE2> _table = RegisteredShells();
 
-    /// <summary>The shell of XAE_SOLUTION, under its solution's full path; none without it.</summary>
+    /// <summary>The shell of XAE_SOLUTION, under its solution's full path; none without it. It leaves the table when it closes.</summary>
     private static Dictionary<RunningObjectEntry, DTE2> RegisteredShells()
     {
         var table = new Dictionary<RunningObjectEntry, DTE2>();
         var solution = Environment.GetEnvironmentVariable(XaeShell.Shell.SolutionVariable);
         if (!string.IsNullOrEmpty(solution))
         {
-            table.Add(new RunningObjectEntry(Path.GetFullPath(solution)), XaeShell.Shell.Open(solution));
+            var entry = new RunningObjectEntry(Path.GetFullPath(solution));
+            table.Add(entry, XaeShell.Shell.Open(solution, () => _table.Remove(entry)));
         }
         return table;
     }

@@ -1,6 +1,7 @@
 // Stand-in for the XAE shell (Visual Studio with TwinCAT) that has one solution open: its DTE2 with
-// the solution, its projects (from the .sln) and their items (from the files on disk), and the
-// English command names. Not the maker's shell: only the members the compiler calls, written from
+// the solution, its projects (from the .sln) and their items (from the files on disk), the
+// solution's active build configuration, and the English command names. It does not build: asked
+// to build a project, it says so. Not the maker's shell: only the members the compiler calls, written from
 // its callers. ROTAccess (stubs/ComRuntime) registers it for the solution named by XAE_SOLUTION.
 using System;
 using System.Collections.Generic;
@@ -19,15 +20,18 @@ namespace XaeShell
         public const string SolutionVariable = "XAE_SOLUTION";
 
         // Project("{type}") = "Name", "relative\path.ext", "{guid}"
-        private static readonly Regex SolutionProjectLine = new Regex("^Project\\(\"\\{([^}]*)\\}\"\\)\\s*=\\s*\"[^\"]*\"\\s*,\\s*\"([^\"]*)\"", RegexOptions.Multiline);
+        private static readonly Regex SolutionProjectLine = new Regex("^Project\\(\"\\{([^}]*)\\}\"\\)\\s*=\\s*\"[^\"]*\"\\s*,\\s*\"([^\"]*)\"\\s*,\\s*\"\\{([^}]*)\\}\"", RegexOptions.Multiline);
+
+        // The solution configurations ("Debug|Any CPU = Debug|Any CPU"); the first is the active one.
+        private static readonly Regex SolutionConfigurationLine = new Regex("^\\s*([^=\\r\\n]+?)\\s*=\\s*\\1\\s*$", RegexOptions.Multiline);
 
         // Solution folders are listed like projects but name no file.
         private const string SolutionFolderType = "2150E333-8FDC-42A3-9474-1A3956D46DE8";
 
         private static readonly XNamespace MsBuild = "http://schemas.microsoft.com/developer/msbuild/2003";
 
-        /// <summary>The shell with the solution file open.</summary>
-        public static DTE2 Open(string solutionFile)
+        /// <summary>The shell with the solution file open; onQuit runs when it closes.</summary>
+        public static DTE2 Open(string solutionFile, Action onQuit)
         {
             var solution = CreateSolution(Path.GetFullPath(solutionFile));
             var commands = ShellObject.Create<Commands>(new Dictionary<string, Func<object[], object>>
@@ -43,30 +47,71 @@ namespace XaeShell
             {
                 ["get_Solution"] = _ => solution,
                 ["get_Commands"] = _ => commands,
+                ["Quit"] = _ =>
+                {
+                    Console.WriteLine($"XAE shell: closed, with solution '{solution.FileName}'.");
+                    onQuit();
+                    return null;
+                },
             });
         }
 
         private static Solution CreateSolution(string solutionFile)
         {
             var directory = Path.GetDirectoryName(solutionFile);
-            var projects = SolutionProjectLine.Matches(File.ReadAllText(solutionFile))
-                                              .Where(m => !string.Equals(m.Groups[1].Value, SolutionFolderType, StringComparison.OrdinalIgnoreCase))
-                                              .Select(m => CreateProject(Path.GetFullPath(Path.Combine(directory, ToLocalPath(m.Groups[2].Value)))))
-                                              .ToList();
+            var text = File.ReadAllText(solutionFile);
+            var active = SolutionConfigurationLine.Match(text).Groups[1].Value;
+            var contexts = new List<object>();
+            var projects = new List<Project>();
+            foreach (Match m in SolutionProjectLine.Matches(text))
+            {
+                if (string.Equals(m.Groups[1].Value, SolutionFolderType, StringComparison.OrdinalIgnoreCase))
+                    continue;
+
+                // {guid}.Debug|Any CPU.ActiveCfg = Debug|Any CPU: the project's configuration in the active one.
+                var configuration = Regex.Match(text, Regex.Escape("{" + m.Groups[3].Value + "}." + active + ".ActiveCfg") + "\\s*=\\s*([^|\\r\\n]*)\\|([^\\r\\n]*)", RegexOptions.IgnoreCase);
+                var configurationName = configuration.Success ? configuration.Groups[1].Value : active.Split('|')[0];
+                if (configuration.Success)
+                {
+                    contexts.Add(ShellObject.Create<SolutionContext>(new Dictionary<string, Func<object[], object>>
+                    {
+                        ["get_ProjectName"] = _ => m.Groups[2].Value,
+                        ["get_ConfigurationName"] = _ => configurationName,
+                        ["set_ConfigurationName"] = a => configurationName = (string)a[0],
+                        ["get_PlatformName"] = _ => configuration.Groups[2].Value.Trim(),
+                    }));
+                }
+                projects.Add(CreateProject(Path.GetFullPath(Path.Combine(directory, ToLocalPath(m.Groups[2].Value))), m.Groups[2].Value, () => configurationName));
+            }
+
+            var activeConfiguration = ShellObject.Create<SolutionConfiguration>(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_Name"] = _ => active.Split('|')[0],
+                ["get_SolutionContexts"] = _ => CreateCollection<SolutionContexts>(contexts),
+            });
+            var solutionBuild = ShellObject.Create<SolutionBuild>(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_ActiveConfiguration"] = _ => activeConfiguration,
+                ["BuildProject"] = a =>
+                {
+                    Console.WriteLine($"XAE shell: build of project '{a[1]}' in configuration '{a[0]}' requested.");
+                    return null;
+                },
+            });
 
             return ShellObject.Create<Solution>(new Dictionary<string, Func<object[], object>>
             {
                 ["get_FileName"] = _ => solutionFile,
                 ["get_Projects"] = _ => CreateCollection<Projects>(projects),
+                ["get_SolutionBuild"] = _ => solutionBuild,
             });
         }
 
         /// <summary>
         /// An XAE project (.tsproj) holds its system manager and nests its PLC projects; a PLC
-        /// project's object is its IEC project node; any other project is a .NET project whose items
-        /// are the entries of its folder.
+        /// project's object is its IEC project node; any other project is a .NET project.
         /// </summary>
-        private static Project CreateProject(string projectFile, IecProject plcProject = null)
+        private static Project CreateProject(string projectFile, string uniqueName, Func<string> configuration = null, IecProject plcProject = null)
         {
             object projectObject;
             Func<IEnumerable<ProjectItem>> items;
@@ -77,7 +122,7 @@ namespace XaeShell
                 {
                     var manager = new SystemManager(projectFile);
                     projectObject = manager;
-                    var plcProjects = manager.PlcProjects.Select(p => CreateProjectItem(CreateProject(p.ProjectFile, p))).ToList();
+                    var plcProjects = manager.PlcProjects.Select(p => CreateProjectItem(CreateProject(p.ProjectFile, Path.GetRelativePath(Path.GetDirectoryName(projectFile), p.ProjectFile), null, p))).ToList();
                     items = () => plcProjects;
                     break;
                 }
@@ -90,13 +135,7 @@ namespace XaeShell
                 }
 
                 default:
-                {
-                    projectObject = ShellObject.Create<VSLangProj.VSProject>(new Dictionary<string, Func<object[], object>>());
-                    items = () => Directory.EnumerateFileSystemEntries(Path.GetDirectoryName(projectFile))
-                                           .Where(e => Path.GetFileName(e) != "bin" && Path.GetFileName(e) != "obj")
-                                           .Select(e => CreateProjectItem(null));
-                    break;
-                }
+                    return DotNetProject.Create(projectFile, uniqueName, configuration);
             }
 
             var project = ShellObject.Create<Project>(new Dictionary<string, Func<object[], object>>
@@ -123,14 +162,14 @@ namespace XaeShell
             });
         }
 
-        /// <summary>A shell collection: Count, and Item by its 1-based index.</summary>
-        private static T CreateCollection<T>(IList<object> elements) where T : class
+        /// <summary>A shell collection: Count, Item by its 1-based index, foreach; and the members given.</summary>
+        internal static T CreateCollection<T>(IList<object> elements, Dictionary<string, Func<object[], object>> members = null) where T : class
         {
-            return ShellObject.Create<T>(new Dictionary<string, Func<object[], object>>
-            {
-                ["get_Count"] = _ => elements.Count,
-                ["Item"] = a => elements[(int)a[0] - 1],
-            });
+            members ??= new Dictionary<string, Func<object[], object>>();
+            members.TryAdd("Item", a => elements[(int)a[0] - 1]);
+            members["get_Count"] = _ => elements.Count;
+            members["GetEnumerator"] = _ => elements.GetEnumerator();
+            return ShellObject.Create<T>(members);
         }
 
         private static T CreateCollection<T>(IEnumerable<Project> elements) where T : class => CreateCollection<T>(elements.Cast<object>().ToList());

@@ -135,13 +135,14 @@ namespace XaeShell
             return true;
         }
 
-        /// <summary>Saves the project file and its objects, by their paths in the project, into a zip archive.</summary>
+        /// <summary>Saves the project file and its objects, by their paths in the project, into a zip archive; makes its folder.</summary>
         public void SaveAsLibrary(string bstrLibraryPath, bool bInstall)
         {
             if (bInstall)
                 throw NotImplemented(nameof(SaveAsLibrary) + " with install");
 
             var directory = Path.GetDirectoryName(ProjectFile);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(bstrLibraryPath)));
             using (var archive = new ZipArchive(File.Create(bstrLibraryPath), ZipArchiveMode.Create))
             {
                 foreach (var file in Shell.PlcObjectFiles(ProjectFile).Prepend(ProjectFile))

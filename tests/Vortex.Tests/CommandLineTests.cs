@@ -109,6 +109,73 @@ namespace Vortex.Tests
             Assert.Equal("AxisLib, 1.2.0.0 (Vortex.Library)", Resolution());
         }
 
+        private static (int ExitCode, string Output) RunThroughAutomationInterface(string sample, params string[] args)
+        {
+            var solution = Path.Combine(sample, "Sample.sln");
+            var environment = new Dictionary<string, string> { ["XAE_SOLUTION"] = solution, ["XAE_LIBRARY_REPOSITORY"] = Path.Combine(sample, "repository") };
+            return RunProgram(environment, sample, new[] { "-s", solution, "-o", Path.Combine(sample, "out"), "-r" }.Concat(args).ToArray());
+        }
+
+        [Fact]
+        public void AutomationInterfacePathLinksTheSourcesIntoTheConnectorOrWarnsWithoutOne()
+        {
+            var sample = CopySample();
+
+            var (exitCode, log) = RunThroughAutomationInterface(sample);
+
+            Assert.True(exitCode == 0, log);
+            var connector = XDocument.Load(Path.Combine(sample, "DemoConnector", "DemoConnector.csproj"));
+            var links = connector.Descendants("Compile").Select(c => (string)c.Attribute("Link")).ToList();
+            foreach (var type in new[] { "FB_Motor", "MAIN", "ST_Settings", "U_Raw", "E_Mode", "GVL_Demo", "DemoSignalR" })
+            {
+                Assert.True(File.Exists(Path.Combine(sample, "out", "Demo", "src", type + ".cs")), log);
+                Assert.Contains($"_generated\\Demo\\{type}.cs", links);
+            }
+            Assert.True(File.Exists(Path.Combine(sample, "DemoConnector", "Properties", "Localizations.resx")));
+            Assert.Contains(connector.Descendants("EmbeddedResource"), e => (string)e.Attribute("Update") == "Properties\\Localizations.resx");
+
+            // A PLC project whose connector is not in the solution still gets its sources.
+            sample = CopySample();
+            var solution = Path.Combine(sample, "Sample.sln");
+            File.WriteAllLines(solution, File.ReadAllLines(solution).Where(l => !l.Contains("DemoConnector")));
+
+            (exitCode, log) = RunThroughAutomationInterface(sample);
+
+            Assert.True(exitCode == 0, log);
+            Assert.Contains("Connector project 'DemoConnector' is not in the solution", log);
+            Assert.True(File.Exists(Path.Combine(sample, "out", "Demo", "src", "FB_Motor.cs")));
+        }
+
+        [Fact]
+        public void AutomationInterfacePathUpdatesVersionsPublishesInstallsBuildsAndCloses()
+        {
+            var sample = CopySample();
+            var connector = Path.Combine(sample, "DemoConnector");
+            var plcProject = Path.Combine(sample, "Sample", "Demo", "Demo.plcproj");
+            File.WriteAllText(Path.Combine(connector, "DemoConnector.csproj"), File.ReadAllText(Path.Combine(connector, "DemoConnector.csproj")).Replace("<InformationalVersion>1.0.0<", "<InformationalVersion>2.3.4<"));
+
+            var log = RunThroughAutomationInterface(sample, "-i").Output;
+            Assert.True(XDocument.Load(plcProject).Descendants().Single(e => e.Name.LocalName == "ProjectVersion").Value == "2.3.4.0", log);
+
+            // The libraries go to the Release output and are copied to the active configuration's, as a build left it.
+            Directory.CreateDirectory(Path.Combine(connector, "bin", "Debug"));
+            log = RunThroughAutomationInterface(sample, "-p").Output;
+            foreach (var file in new[] { "Demo.library", "Demo.compiled-library" })
+            {
+                Assert.True(File.Exists(Path.Combine(connector, "bin", "Release", file)), log);
+                Assert.True(File.Exists(Path.Combine(connector, "bin", "Debug", file)), log);
+            }
+
+            // The library beside the referenced assembly.
+            log = RunThroughAutomationInterface(sample, "-l").Output;
+            Assert.True(File.Exists(Path.Combine(sample, "repository", "Vortex.Library", "AxisLib", "1.2.0.0", "AxisLib.library")), log);
+            Assert.Contains(XDocument.Load(plcProject).Descendants(), e => e.Name.LocalName == "PlaceholderReference" && (string)e.Attribute("Include") == "AxisLib");
+
+            log = RunThroughAutomationInterface(sample, "-b", "-q").Output;
+            Assert.Contains("XAE shell: build of project 'DemoConnector\\DemoConnector.csproj' in configuration 'Debug' requested.", log);
+            Assert.Contains("XAE shell: closed", log);
+        }
+
         [Fact]
         public void MissingRequiredSolutionExitsWith4AndTheParsersMessage()
         {
