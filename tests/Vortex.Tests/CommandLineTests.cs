@@ -133,6 +133,9 @@ namespace Vortex.Tests
             }
             Assert.True(File.Exists(Path.Combine(sample, "DemoConnector", "Properties", "Localizations.resx")));
             Assert.Contains(connector.Descendants("EmbeddedResource"), e => (string)e.Attribute("Update") == "Properties\\Localizations.resx");
+            // Without -x, the .tmc's types are not inferred.
+            Assert.False(Directory.Exists(Path.Combine(sample, "out", "Demo", "externals")));
+            Assert.DoesNotContain(links, l => l.Contains("externals"));
 
             // A PLC project whose connector is not in the solution still gets its sources.
             sample = CopySample();
@@ -144,6 +147,24 @@ namespace Vortex.Tests
             Assert.True(exitCode == 0, log);
             Assert.Contains("Connector project 'DemoConnector' is not in the solution", log);
             Assert.True(File.Exists(Path.Combine(sample, "out", "Demo", "src", "FB_Motor.cs")));
+        }
+
+        [Fact]
+        public void InferredTypesFromTheTmcAreWrittenAndLinkedUnderExternals()
+        {
+            var sample = CopySample();
+
+            var (exitCode, log) = RunThroughAutomationInterface(sample, "-x");
+
+            Assert.True(exitCode == 0, log);
+            var externals = Path.Combine(sample, "out", "Demo", "externals", "Axes");
+            Assert.Contains("public enum E_AxisState", File.ReadAllText(Path.Combine(externals, "E_AxisState.cs")));
+            Assert.Contains("partial class ST_AxisInfo", File.ReadAllText(Path.Combine(externals, "ST_AxisInfo.cs")));
+            // The sources declare E_Mode, so it stays theirs.
+            Assert.Empty(Directory.EnumerateFiles(Path.Combine(sample, "out", "Demo", "externals", "Demo")));
+            var links = XDocument.Load(Path.Combine(sample, "DemoConnector", "DemoConnector.csproj")).Descendants("Compile").Select(c => (string)c.Attribute("Link")).ToList();
+            Assert.Contains("_generated\\externals\\Axes\\E_AxisState.cs", links);
+            Assert.Contains("_generated\\externals\\Axes\\ST_AxisInfo.cs", links);
         }
 
         [Fact]

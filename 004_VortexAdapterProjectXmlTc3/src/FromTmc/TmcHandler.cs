@@ -51,7 +51,8 @@ namespace Vortex.Adapter.Project.Xml.Tc3.FromTmc
         }
 
         /// <summary>
-        /// Created empty on first read when null; this class never adds anything to the list.
+        /// Made on first read: one project for each namespace of Types (the root project's for a
+        /// type without one), named after it, and each handed the others.
         /// </summary>
         public IEnumerable<ExternalProject> ExternalProjects
         {
@@ -59,7 +60,12 @@ namespace Vortex.Adapter.Project.Xml.Tc3.FromTmc
             {
                 if (_externalProjects == null)
                 {
-                    _externalProjects = new List<ExternalProject>();
+                    _externalProjects = Types.GroupBy(p => p.Namespace ?? RootProjectNamespace)
+                        .Select(p => ExternalProject.Create(p.Key, p.Key, p.ToList())).ToList();
+                    foreach (var externalProject in _externalProjects)
+                    {
+                        externalProject.InjectExternalProjects(_externalProjects.Where(p => p != externalProject).ToList());
+                    }
                 }
 
                 return _externalProjects;

@@ -26,31 +26,42 @@ namespace vortex.compiler.Compiler.VSolution
             Config.XmlRetrieval ? Adapters.RetrieverType.AIXML : Adapters.RetrieverType.DIRECT);
 
         /// <summary>
-        /// Each PLC project with its compiler project and the names of its own blocks; the other
-        /// types come from its references and are there to be extended.
+        /// Each PLC project with its compiler project, the names of its own blocks and, with -x, a
+        /// compiler project for each of its external projects; the other types come from its
+        /// references and external projects and are there to be extended.
         /// </summary>
-        private static List<(IPlcProject Plc, VProject Project, List<string> Own)> projects = new List<(IPlcProject, VProject, List<string>)>();
+        private static List<(IPlcProject Plc, VProject Project, List<string> Own, List<VProject> Externals)> projects = new List<(IPlcProject, VProject, List<string>, List<VProject>)>();
 
         public static IEnumerable<VProject> Projects => projects.Select(p => p.Project);
 
         public static void CompileSolutionProject()
         {
-            projects = new List<(IPlcProject, VProject, List<string>)>();
+            projects = new List<(IPlcProject, VProject, List<string>, List<VProject>)>();
             foreach (var plcProject in AdapterSolution.PlcProjectsList)
             {
                 var project = new VProject(plcProject.Name, plcProject.Namespace);
+                var externals = new List<VProject>();
+                foreach (var external in Config.DoInferUnknownTypes ? plcProject.ExternalProjects : new List<IPlcProject>())
+                {
+                    // Known to the project, and coded in their own namespace to be written.
+                    var blocks = external.EnumBlocks.Concat(external.FunctionBlocks).ToList();
+                    AddTypes(project, blocks);
+                    var externalProject = new VProject(external.Name, external.Namespace);
+                    AddTypes(externalProject, blocks);
+                    externals.Add(externalProject);
+                }
                 foreach (var reference in plcProject.References.Where(r => r.PseudoProject != null))
                 {
-                    AddTypes(project, reference.PseudoProject);
+                    AddTypes(project, reference.PseudoProject.DeclarationBlocks);
                 }
-                projects.Add((plcProject, project, AddTypes(project, plcProject)));
+                projects.Add((plcProject, project, AddTypes(project, plcProject.DeclarationBlocks), externals));
             }
         }
 
-        private static List<string> AddTypes(VProject project, IPlcProject plcProject)
+        private static List<string> AddTypes(VProject project, IEnumerable<IDeclarationBlock> blocks)
         {
             var names = new List<string>();
-            foreach (var block in plcProject.DeclarationBlocks)
+            foreach (var block in blocks)
             {
                 var implementation = block as IImplementationBlock;
                 project.UpdateOrAddVType(new SType(block.Name, block.DeclarationText,
@@ -63,7 +74,7 @@ namespace vortex.compiler.Compiler.VSolution
 
         public static void ParseAndCompile()
         {
-            foreach (var type in projects.SelectMany(p => p.Project.Types).ToList())
+            foreach (var type in projects.SelectMany(p => p.Project.Types.Concat(p.Externals.SelectMany(e => e.Types))).ToList())
             {
                 type.ParseAndCompile();
             }
@@ -71,12 +82,13 @@ namespace vortex.compiler.Compiler.VSolution
 
         /// <summary>
         /// Writes out/&lt;project&gt;/src/&lt;type&gt;.cs for each of the project's own knowable types and
-        /// the project's twin class, then hands the folder to the project's connector and writes
-        /// its localization resources (out/&lt;project&gt;/loc).
+        /// the project's twin class, and out/&lt;project&gt;/externals/&lt;namespace&gt;/&lt;type&gt;.cs for
+        /// each knowable external type the sources do not declare, then hands the folders to the
+        /// project's connector and writes its localization resources (out/&lt;project&gt;/loc).
         /// </summary>
         public static void GenerateSources()
         {
-            foreach (var (plcProject, project, own) in projects)
+            foreach (var (plcProject, project, own, externals) in projects)
             {
                 var outputConfig = OutputProjectConfig.Create();
                 outputConfig.ProjectOutputDirectory = Path.Combine(Config.OutputDirectory, plcProject.Name);
@@ -87,19 +99,34 @@ namespace vortex.compiler.Compiler.VSolution
                 Directory.CreateDirectory(outputConfig.LibraryOutputDirectory);
                 Directory.CreateDirectory(Path.Combine(outputConfig.ProjectOutputDirectory, "loc"));
 
-                foreach (var type in project.Types.Where(t => own.Contains(t.TypeName) && t.Knowable != KnowableEnum.NotKnowable))
+                WriteSources(project.Types.Where(t => own.Contains(t.TypeName)), outputConfig.SourceOutputDirectory);
+                foreach (var external in externals)
                 {
-                    var unit = SyntaxFactory.CompilationUnit()
-                        .AddUsings(Adapters.Connector.RequiredNamespaces.Select(n => SyntaxFactory.UsingDirective(SyntaxFactory.ParseName(n))).ToArray())
-                        .AddMembers(SyntaxFactory.NamespaceDeclaration(SyntaxFactory.ParseName(project.DefaultNamespace))
-                            .AddMembers(type.AstNode.TypeDeclarationTrees.CSharpDeclarationSyntaxNodes.OfType<MemberDeclarationSyntax>().ToArray()));
-                    File.WriteAllText(Path.Combine(outputConfig.SourceOutputDirectory, type.TypeName + ".cs"), unit.NormalizeWhitespace().ToFullString());
+                    var directory = Directory.CreateDirectory(Path.Combine(outputConfig.ProjectOutputDirectory, "externals", external.DefaultNamespace)).FullName;
+                    WriteSources(external.Types.Where(t => !own.Contains(t.TypeName)), directory);
+                    outputConfig.ExternalSourcesOutput = outputConfig.ExternalSourcesOutput.Append((external.DefaultNamespace, directory)).ToList();
                 }
+                outputConfig.LinkInferredTypes = Config.DoInferUnknownTypes;
                 File.WriteAllText(Path.Combine(outputConfig.SourceOutputDirectory, project.ProjectName + ConnectorBuilder.TwinObjectSuffix + ".cs"),
                     SyntaxFactory.ParseCompilationUnit(ConnectorBuilder.GetConnectorSource(project)).NormalizeWhitespace().ToFullString());
 
                 plcProject.AddOrUpdateConnectorProject(outputConfig);
                 plcProject.GenerateLocalizationResources(outputConfig, new List<(string, string, string)>());
+            }
+        }
+
+        /// <summary>
+        /// &lt;directory&gt;/&lt;type&gt;.cs for each knowable type, in the namespace of its compiler project.
+        /// </summary>
+        private static void WriteSources(IEnumerable<VComplexType> types, string directory)
+        {
+            foreach (var type in types.Where(t => t.Knowable != KnowableEnum.NotKnowable))
+            {
+                var unit = SyntaxFactory.CompilationUnit()
+                    .AddUsings(Adapters.Connector.RequiredNamespaces.Select(n => SyntaxFactory.UsingDirective(SyntaxFactory.ParseName(n))).ToArray())
+                    .AddMembers(SyntaxFactory.NamespaceDeclaration(SyntaxFactory.ParseName(type.DefaultNamespace))
+                        .AddMembers(type.AstNode.TypeDeclarationTrees.CSharpDeclarationSyntaxNodes.OfType<MemberDeclarationSyntax>().ToArray()));
+                File.WriteAllText(Path.Combine(directory, type.TypeName + ".cs"), unit.NormalizeWhitespace().ToFullString());
             }
         }
     }
