@@ -144,10 +144,14 @@ namespace XaeShell
                     Directory.CreateDirectory(item.FullPath);
                     return CreateProjectItem(item);
                 },
-                // A file outside the project is linked; the project's own files are its already.
+                // A file outside the project is linked; the project's own files are its already. A
+                // folder holds one file of a name.
                 ["AddFromFile"] = a =>
                 {
                     var file = Path.GetFullPath((string)a[0]);
+                    if (Child(folder, Path.GetFileName(file)) != null)
+                        throw new IOException($"Cannot add the file '{Path.GetFileName(file)}'. There is already a linked file in this folder with the same name.");
+
                     var item = Add(folder, new Item { Name = Path.GetFileName(file), FullPath = file });
                     if (!file.StartsWith(_directory + Path.DirectorySeparatorChar))
                     {

@@ -137,6 +137,15 @@ namespace Vortex.Tests
             Assert.False(Directory.Exists(Path.Combine(sample, "out", "Demo", "externals")));
             Assert.DoesNotContain(links, l => l.Contains("externals"));
 
+            // A second run drops the link to a source that is gone and replaces the resx, once each.
+            var connectorFile = Path.Combine(sample, "DemoConnector", "DemoConnector.csproj");
+            File.WriteAllText(connectorFile, File.ReadAllText(connectorFile).Replace("<Compile ", "<Compile Include=\"..\\out\\Demo\\src\\Gone.cs\" Link=\"_generated\\Demo\\Gone.cs\" /><Compile ", StringComparison.Ordinal));
+            Assert.True(RunThroughAutomationInterface(sample).ExitCode == 0);
+            connector = XDocument.Load(connectorFile);
+            Assert.Equal(links, connector.Descendants("Compile").Select(c => (string)c.Attribute("Link")).ToList());
+            Assert.Single(connector.Descendants("EmbeddedResource"));
+            Assert.True(File.Exists(Path.Combine(sample, "DemoConnector", "Properties", "Localizations.resx")));
+
             // A PLC project whose connector is not in the solution still gets its sources.
             sample = CopySample();
             var solution = Path.Combine(sample, "Sample.sln");
