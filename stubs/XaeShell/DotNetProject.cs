@@ -186,8 +186,7 @@ namespace XaeShell
                 ["get_Properties"] = _ => CreateProperties(
                     ("FullPath", () => item.IsFolder ? item.FullPath + Path.DirectorySeparatorChar : item.FullPath, null),
                     // The custom tool generates code from the file when it is built.
-                    ("CustomTool", () => _document.Root.Descendants("Generator").FirstOrDefault(g => (string)g.Parent.Attribute("Update") == ProjectPath(item))?.Value ?? "",
-                        value => AddToProject(new XElement("EmbeddedResource", new XAttribute("Update", ProjectPath(item)), new XElement("Generator", value))))),
+                    ("CustomTool", null, value => AddToProject(new XElement("EmbeddedResource", new XAttribute("Update", ProjectPath(item)), new XElement("Generator", value))))),
                 // Removes the item and what the .csproj says of it; a file stays on disk.
                 ["Remove"] = _ =>
                 {
@@ -201,19 +200,22 @@ namespace XaeShell
             });
         }
 
-        /// <summary>Properties by name, each with its value and, if settable, what setting it does.</summary>
+        /// <summary>Properties by name, each with what reading it gives and what setting it does, where it has them.</summary>
         private static Properties CreateProperties(params (string Name, Func<object> Get, Action<object> Set)[] properties)
         {
-            var all = properties.Select(p => (object)ShellObject.Create<Property>(new Dictionary<string, Func<object[], object>>
+            var all = properties.Select(p =>
             {
-                ["get_Name"] = _ => p.Name,
-                ["get_Value"] = _ => p.Get(),
-                ["set_Value"] = a =>
-                {
-                    p.Set(a[0]);
-                    return null;
-                },
-            })).ToList();
+                var members = new Dictionary<string, Func<object[], object>>();
+                if (p.Get != null)
+                    members["get_Value"] = _ => p.Get();
+                if (p.Set != null)
+                    members["set_Value"] = a =>
+                    {
+                        p.Set(a[0]);
+                        return null;
+                    };
+                return (object)ShellObject.Create<Property>(members);
+            }).ToList();
             return Shell.CreateCollection<Properties>(all, new Dictionary<string, Func<object[], object>>
             {
                 ["Item"] = a => all[Array.FindIndex(properties, p => p.Name == (string)a[0])],

@@ -1,8 +1,8 @@
 // Stand-in for the XAE shell (Visual Studio with TwinCAT) that has one solution open: its DTE2 with
 // the solution, its projects (from the .sln) and their items (from the files on disk), the
 // solution's active build configuration, and the English command names. It does not build: asked
-// to build a project, it says so. Not the maker's shell: only the members the compiler calls, written from
-// its callers. ROTAccess (stubs/ComRuntime) registers it for the solution named by XAE_SOLUTION.
+// to build a project, it says so. Not the maker's shell: only the members the compiler calls,
+// written from its callers. ROTAccess (stubs/ComRuntime) registers it for the solution named by XAE_SOLUTION.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -122,7 +122,7 @@ namespace XaeShell
                 {
                     var manager = new SystemManager(projectFile);
                     projectObject = manager;
-                    var plcProjects = manager.PlcProjects.Select(p => CreateProjectItem(CreateProject(p.ProjectFile, Path.GetRelativePath(Path.GetDirectoryName(projectFile), p.ProjectFile), null, p))).ToList();
+                    var plcProjects = manager.PlcProjects.Select(p => CreateProjectItem(CreateProject(p.ProjectFile, null, null, p))).ToList();
                     items = () => plcProjects;
                     break;
                 }
