@@ -2,7 +2,8 @@
 // the solution, its projects (from the .sln) and their items (from the files on disk), the
 // solution's active build configuration, and the English command names. It does not build: asked
 // to build a project, it says so. Not the maker's shell: only the members the compiler calls,
-// written from its callers. ROTAccess (stubs/ComRuntime) registers it for the solution named by XAE_SOLUTION.
+// written from its callers. ROTAccess (stubs/ComRuntime) registers it for the solution named by
+// XAE_SOLUTION.
 using System;
 using System.Collections.Generic;
 using System.IO;
