@@ -196,10 +196,15 @@ namespace Vortex.Tests
                 Assert.True(File.Exists(Path.Combine(connector, "bin", "Debug", file)), log);
             }
 
-            // The library beside the referenced assembly.
+            // The library beside the referenced assembly, at the version of the assembly that marks itself its counterpart.
             log = RunThroughAutomationInterface(sample, "-l").Output;
+            Assert.Contains("Loading reference meta file from dll", log);
             Assert.True(File.Exists(Path.Combine(sample, "repository", "Vortex.Library", "AxisLib", "1.2.0.0", "AxisLib.library")), log);
-            Assert.Contains(XDocument.Load(plcProject).Descendants(), e => e.Name.LocalName == "PlaceholderReference" && (string)e.Attribute("Include") == "AxisLib");
+            Assert.Equal("AxisLib, 1.2.0.0 (Vortex.Library)", XDocument.Load(plcProject).Descendants().Single(e => e.Name.LocalName == "Resolution").Value);
+            var installed = File.ReadAllText(plcProject);
+            log = RunThroughAutomationInterface(sample, "-l").Output;
+            Assert.Contains("Library 'AxisLib [1.2.0.0(Vortex.Library)]' is already referenced by the project 'Demo'", log);
+            Assert.Equal(installed, File.ReadAllText(plcProject));
 
             log = RunThroughAutomationInterface(sample, "-b", "-q").Output;
             Assert.Contains("XAE shell: build of project 'DemoConnector\\DemoConnector.csproj' in configuration 'Debug' requested.", log);
