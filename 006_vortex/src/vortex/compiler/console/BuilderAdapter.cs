@@ -14,7 +14,7 @@ namespace vortex.compiler.console
         {
             try
             {
-                Console.Clear();
+                if (!Console.IsOutputRedirected) Console.Clear();
                 Reporter.Instance.Information("Updating solution...");
 
                 // The solution project is compiled first, before sources are parsed and generated.
