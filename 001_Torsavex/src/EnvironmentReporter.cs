@@ -191,6 +191,7 @@ internal sealed class EnvironmentReporter : ReportSection
                 catch
                 {
                 }
+                process.Dispose();
                 ++processCount;
             }
         }

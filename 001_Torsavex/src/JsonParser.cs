@@ -148,7 +148,7 @@ internal sealed class JsonParser
                     break;
                 case ':':
                     {
-                        if (sb.Length == 0)
+                        if (sb.Length == 0 && false == isEscape)
                             throw new ErrorCodeException("Failed to deserialize <" + str + "> startPosition [" + i + "], invalid obj context.", i);
 
                         if (false == isEscape)
@@ -237,7 +237,10 @@ internal sealed class JsonParser
 
         if (false == isEscape)
         {
-            // bool, number
+            // null, bool, number
+
+            if (value == "null")
+                return null;
 
             int value_int;
             if (int.TryParse(value, out value_int))
@@ -248,7 +251,7 @@ internal sealed class JsonParser
                 return value_longlong;
 
             double value_double;
-            if (double.TryParse(value, out value_double))
+            if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out value_double))
                 return value_double;
 
             bool value_boolean;
@@ -326,7 +329,8 @@ internal sealed class JsonParser
                 }
                 else
                 {
-                    strValue.Append('\\');
+                    if (ch != '"' && ch != '/')
+                        strValue.Append('\\');
                     strValue.Append(ch);
                 }
             }

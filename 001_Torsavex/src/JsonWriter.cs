@@ -174,7 +174,7 @@ internal sealed partial class JsonWriter
     private void WriteName(string name)
     {
         this.builder.Append('"');
-        this.builder.Append(name);
+        this.WriteEscaped(name);
         this.builder.Append('"');
     }
 

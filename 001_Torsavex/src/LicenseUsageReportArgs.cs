@@ -23,7 +23,7 @@ internal sealed class EnvironmentReportSection : ReportSection
 
         this.Target.AddProperty("IsDebuggerAttached", Debugger.IsAttached);
 
-        Process currentProcess = Process.GetCurrentProcess();
+        using Process currentProcess = Process.GetCurrentProcess();
         this.Target.AddProperty("ProcessDateTimeStarted", Utilities.BuildProcessReport(currentProcess, environmentReportOptions.CollectLoadeModules));
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Reflection;
 
@@ -16,16 +18,17 @@ internal static class ObjectCloner
         {
             throw new ArgumentNullException(StringDecoder.DecodeString("\x27a\x277\x27\x263\x27b\x277\x27\x265\x27.\x27a\x270\x27\x261\x27.\x270", 62725));
         }
-        return (T)CloneObject(source);
+        return (T)CloneObject(source, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
     }
 
     /// <summary>
     /// Deep clone object.
     /// </summary>
     /// <param name="source">Object to clone</param>
+    /// <param name="clones">Clones already made, by source object</param>
     /// <returns>Cloned object</returns>
     static private Object CloneObject
-    (Object source)
+    (Object source, Dictionary<object, object> clones)
     {
         for (; source != null; )
         {
@@ -43,15 +46,21 @@ internal static class ObjectCloner
                     }
                     break;
                 }
+                object clone;
+                if (clones.TryGetValue(source, out clone))
+                {
+                    return clone;
+                }
                 for (; sourceBaseType.IsArray; )
                 {
                     Type resultType = sourceType.GetElementType();
 
                     var sourceArray = source as Array;
                     var resultArray = Array.CreateInstance(resultType, sourceArray.Length);
+                    clones[source] = resultArray;
                     for (int i = 0; i < sourceArray.Length; i++)
                     {
-                        resultArray.SetValue(CloneObject(sourceArray.GetValue(i)), i);
+                        resultArray.SetValue(CloneObject(sourceArray.GetValue(i), clones), i);
                     }
 
                     return resultArray;
@@ -63,16 +72,19 @@ internal static class ObjectCloner
                 }
                 // Handle everything else
                 // This handles subclasses, structs, and classes
-                var result = Activator.CreateInstance(source.GetType());
-                FieldInfo[] fields = sourceType.GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+                var result = RuntimeHelpers.GetUninitializedObject(source.GetType());
+                clones[source] = result;
+                var fields = new List<FieldInfo>();
+                for (Type fieldOwner = sourceType; fieldOwner != null; fieldOwner = fieldOwner.BaseType)
+                    fields.AddRange(fieldOwner.GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly));
 
-                for (int i = 0; i < fields.Length; i++)
+                for (int i = 0; i < fields.Count; i++)
                 {
                     var sourceField = fields[i];
                     var sourceValue = sourceField.GetValue(source);
                     for (;sourceValue != null;)
                     {
-                        sourceField.SetValue(result, CloneObject(sourceValue));
+                        sourceField.SetValue(result, CloneObject(sourceValue, clones));
                         break;
                     }
                 }

@@ -264,7 +264,7 @@ internal static class Utilities
     private static string[] StackTraceToArray(string stackTrace)
     {
         if (string.IsNullOrEmpty(stackTrace)) { return null; }
-        return stackTrace.Split(new[] { "\r\n", "\r" }, StringSplitOptions.RemoveEmptyEntries);
+        return stackTrace.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
     }
 
     public static JsonObject BuildAssemblyReport(Assembly assembly)
@@ -338,13 +338,14 @@ internal static class Utilities
         if (print && (process.Modules != null))
         {
             var modules = process.Modules;
+            var main = process.MainModule;
             var list = new List<JsonNode>();
             for (int i = 0; i < modules.Count; i++)
             {
                 var self = modules[i];
                 try
                 {
-                    if (self != process.MainModule)
+                    if (self.BaseAddress != main?.BaseAddress)
                     {
                         list.Add((JsonNode)BuildModuleReport(self));
                     }

@@ -104,7 +104,7 @@ namespace Torsavex.Licensing
 			hash.Append(this.prefix);
 			IdFormat format = this.format;
 
-			byte[] bytes = new byte[(this.length / 2) + 1];
+			byte[] bytes = new byte[(this.length * 5 / 8) + 1];
 			this.generator.NextBytes(bytes);
 			switch (format)
 			{

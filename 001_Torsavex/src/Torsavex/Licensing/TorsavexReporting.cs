@@ -91,7 +91,7 @@ namespace Torsavex.Licensing
                 {
                     try
                     {
-                        var webResponse = this.CreateRequest(report).GetResponse() as HttpWebResponse;
+                        using var webResponse = this.CreateRequest(report).GetResponse() as HttpWebResponse;
 
                         if (webResponse != null)
                         {

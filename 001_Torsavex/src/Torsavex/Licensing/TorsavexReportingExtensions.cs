@@ -22,6 +22,7 @@ namespace Torsavex.Licensing
             lock (self)
             {
                 reportExceptionsConfigAction = configureOptions;
+                AppDomain.CurrentDomain.UnhandledException -= HandleUnhandledException;
                 AppDomain.CurrentDomain.UnhandledException += HandleUnhandledException;
             }
 
