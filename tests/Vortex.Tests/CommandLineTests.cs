@@ -107,6 +107,14 @@ namespace Vortex.Tests
             log = RunProgram(environment, sample, "-s", solution, "-o", Path.Combine(sample, "out"), "-l").Output;
             Assert.Contains("Installation of the library 'AxisLib' into repository bypassed. (same file)", log);
             Assert.Equal("AxisLib, 1.2.0.0 (Vortex.Library)", Resolution());
+
+            // A repository that is a file, not a folder, fails the run, and the library is not referenced.
+            File.WriteAllText(plcProject, original);
+            environment["XAE_LIBRARY_REPOSITORY"] = Path.Combine(sample, "repository.txt");
+            File.WriteAllText(environment["XAE_LIBRARY_REPOSITORY"], "");
+            (exitCode, log) = RunProgram(environment, sample, "-s", solution, "-o", Path.Combine(sample, "out"), "-l");
+            Assert.True(exitCode != 0, log);
+            Assert.Null(Resolution());
         }
 
         private static (int ExitCode, string Output) RunThroughAutomationInterface(string sample, params string[] args)

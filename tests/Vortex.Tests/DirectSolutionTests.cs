@@ -28,7 +28,14 @@ namespace Vortex.Tests
         [Fact]
         public void CreateReadsEveryBlockOfThePlcProject()
         {
-            var project = Load(CommandLineTests.CopySample());
+            var sample = CommandLineTests.CopySample();
+            // A reference group with an item that is no "name, version, vendor" triple, and a pre-release connector.
+            var plcProject = Path.Combine(sample, "Sample", "Demo", "Demo.plcproj");
+            File.WriteAllText(plcProject, File.ReadAllText(plcProject).Replace("</Project>", "<ItemGroup><LibraryReference Include=\"Tc2_Standard\" /><LibraryReference Include=\"Tc3_Module, 3.3.21.0, Beckhoff\" /></ItemGroup>"
+                + "<ItemGroup><PlaceholderResolution Include=\"AxisLib\"><Resolution>AxisLib, 1.2.0.0 (Vortex.Library)</Resolution></PlaceholderResolution></ItemGroup></Project>"));
+            var connector = Path.Combine(sample, "DemoConnector", "DemoConnector.csproj");
+            File.WriteAllText(connector, File.ReadAllText(connector).Replace("<InformationalVersion>1.0.0<", "<InformationalVersion>1.0.0-beta.5<"));
+            var project = Load(sample);
 
             Assert.Equal(("Demo", "Demo"), (project.Name, project.Namespace));
             Assert.StartsWith("[NS : 'Demo' NAME : 'ST_Settings'] [STRUCT]\nTYPE ST_Settings :\nSTRUCT", project.StructBlocks.Single().DeclarationText);
@@ -54,6 +61,8 @@ namespace Vortex.Tests
 
             // The connector's package reference, found in the global packages folder with its own dependencies.
             Assert.Contains(((PlcProject)project).Twin.References, r => r.ReferencePath.EndsWith(Path.Combine("netstandard.library", "1.6.1")));
+            Assert.Equal("1.0.0.5", ((PlcProject)project).Twin.GetAssemblyVersion());
+            Assert.Equal(new[] { ("Tc3_Module", "3.3.21.0", "Beckhoff"), ("AxisLib", "1.2.0.0", "Vortex.Library") }, ((PlcProject)project).GetPlcReferences());
         }
 
         [Fact]
@@ -64,14 +73,18 @@ namespace Vortex.Tests
             var output = Directory.CreateDirectory(Path.Combine(sample, "out", "Demo", "src")).FullName;
             Directory.CreateDirectory(Path.Combine(sample, "out", "Demo", "loc"));
             File.WriteAllText(Path.Combine(output, "Demo.g.cs"), "// generated");
+            var library = Directory.CreateDirectory(Path.Combine(sample, "out", "Demo", "lib")).FullName;
+            File.WriteAllText(Path.Combine(library, "version.info"), "1.0.0.0");
             var config = OutputProjectConfig.Create();
             config.SourceOutputDirectory = output;
+            config.LibraryOutputDirectory = library;
 
             project.AddOrUpdateConnectorProject(config);
             project.GenerateLocalizationResources(config, new List<(string, string, string)> { ("Start", "string", "Start motor"), ("START", "string", "other") });
 
             var connector = Path.Combine(sample, "DemoConnector");
             Assert.Equal("// generated", File.ReadAllText(Path.Combine(connector, "out", "_generated", "Demo.g.cs")));
+            Assert.Equal("1.0.0.0", File.ReadAllText(Path.Combine(connector, "out", "_meta", "version.info")));
             var data = XDocument.Load(Path.Combine(connector, "Properties", "Localizations.resx")).Root.Elements("data").Single();
             Assert.Equal(("Start", "Start motor"), ((string)data.Attribute("name"), (string)data.Element("value")));
         }

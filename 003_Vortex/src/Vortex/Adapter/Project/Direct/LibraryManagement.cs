@@ -202,17 +202,18 @@ namespace Vortex.Adapter.Project.Direct
             }
             catch (IOException ex)
             {
-                // An IOException is logged, except "Library already exists", which is silent.
-                // Neither is rethrown. Other exceptions are logged and rethrown.
+                // An IOException is logged and rethrown, except "Library already exists", which is
+                // silent and not rethrown. Other exceptions are logged and rethrown.
                 if (!ex.Message.Contains("Library already exists"))
                 {
                     Reporter.Instance.Logger.Warning("Failed to install library '" + libraryFile.LibraryName + "' " + ex.Message);
+                    throw;
                 }
             }
             catch (Exception ex)
             {
                 Reporter.Instance.Logger.Warning("Failed to install library '" + libraryFile.LibraryName + "' " + ex.Message);
-                throw ex;
+                throw;
             }            
         }
 

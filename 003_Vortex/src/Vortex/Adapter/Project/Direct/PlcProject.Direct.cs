@@ -159,7 +159,8 @@ namespace Vortex.Adapter.Project.Direct
                 var itemGroups = projectXDocument.Root.Elements(XName.Get("ItemGroup", ns.NamespaceName));
 
                 // Takes every child of any ItemGroup that holds a LibraryReference, not only the
-                // LibraryReference elements.
+                // LibraryReference elements. An Include of fewer than three comma-separated parts
+                // is skipped.
                 var libRefs = itemGroups.Where(a => a.Elements(XName.Get("LibraryReference", ns.NamespaceName)).Any()).Elements();
                 foreach (var lib in libRefs)
                 {
@@ -167,7 +168,8 @@ namespace Vortex.Adapter.Project.Direct
                     if (value != null)
                     {
                         var vals = value.Split(',');
-                        result.Add((vals[0].Trim(), vals[1].Trim(), vals[2].Trim()));
+                        if (vals.Length > 2)
+                            result.Add((vals[0].Trim(), vals[1].Trim(), vals[2].Trim()));
                     }
                 }
 
@@ -190,8 +192,9 @@ namespace Vortex.Adapter.Project.Direct
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Reporter.Instance.Logger.Warning($"There was a problem reading the library references of the project '{Name}'.\n{ex}");
             }
 
             return result;

@@ -114,9 +114,9 @@ namespace Vortex.Adapter.Project.Direct
                 var caption = _dte.MainWindow.Caption;
                 var trimmedCaption = TrimSolutionCaption(caption);
 
-                // A window caption that differs from the solution file name is taken to mean a
-                // solution filter is loaded.
-                return solutionFileName != trimmedCaption;
+                // A window caption that differs from the solution file name, both trimmed alike, is
+                // taken to mean a solution filter is loaded.
+                return TrimSolutionCaption(solutionFileName) != trimmedCaption;
             }
         }
 

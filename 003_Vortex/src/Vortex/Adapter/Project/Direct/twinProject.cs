@@ -68,8 +68,8 @@ namespace Vortex.Adapter.Project.Direct
                     Directory.CreateDirectory(PropertiesDestinationDir);
                 }
 
-                // This resolves to the project directory itself. Because of that, the prefix check
-                // in UpdateMetaLibraryData is always true for it, and that check skips copying.
+                // This resolves to the project directory itself. UpdateMetaLibraryData copies the
+                // library metadata into its out\_meta folder.
                 MetaLibDestinationDir = Path.Combine(ProjectFileInfo.Directory.FullName);
 
                 // The document must be loaded before the references, because direct dependencies
@@ -224,7 +224,7 @@ namespace Vortex.Adapter.Project.Direct
 
         private void UpdateMetaLibraryData(OutputProjectConfig config)
         {
-            if (!MetaLibDestinationDir.StartsWith(ProjectFileInfo.Directory.FullName))
+            if (!config.LibraryOutputDirectory.StartsWith(ProjectFileInfo.Directory.FullName))
             {
                 string metaDataDir = Path.Combine(new string[] { MetaLibDestinationDir, "out", "_meta" });
 
@@ -298,7 +298,7 @@ namespace Vortex.Adapter.Project.Direct
                         var packagePath = PackageReferenceNugetPath(packageRef);
                         if (Directory.Exists(packagePath))
                         {
-                            var packageArchiveReader = Directory.GetFiles(packagePath)
+                            using var packageArchiveReader = Directory.GetFiles(packagePath)
                                               .Where(p => p.EndsWith(".nupkg"))
                                               .Select(a => new PackageArchiveReader(a))
                                               .FirstOrDefault();
@@ -804,7 +804,7 @@ namespace Vortex.Adapter.Project.Direct
                 return $"{v.Major}.{v.Minor}.{v.Patch}.0";
             }
 
-            else if (int.TryParse(v.BuildMetadataIdentifiers[0], out int x))
+            else if (int.TryParse(v.BuildMetadataIdentifiers.FirstOrDefault(), out int x))
             {
                 return $"{v.Major}.{v.Minor}.{v.Patch}.{v.BuildMetadataIdentifiers[0]}";
             }
