@@ -103,23 +103,29 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             {
                 string linkedFileName  = generatedFolder.ProjectItems.Item(i).Name;
                 bool removed = false;
+                int retries = 0;
                 // The loop runs only while the item is not among the generated files; a removal
-                // ends it, a failure rereads the name and retries, and a name that matches after a
-                // failure stops the retry.
+                // ends it, a failure rereads the name and retries, up to five times, after which
+                // the item is kept, and a name that matches after a failure stops the retry.
                 while (!files.Exists(p => p.Name == linkedFileName))
                 {
                     Reporter.Instance.Logger.Debug("Removing non-existing link to " + linkedFileName);
                     try
                     {
-                        // Removing shifts later items down by one and the index still advances, so
-                        // the item right after a removed one is not checked in this pass.
+                        // Removing shifts later items down by one, so the index steps back to check
+                        // the item that now takes the removed one's place.
                         generatedFolder.ProjectItems.Item(i).Remove();
                         removed = true;
+                        i--;
                         break;
                     }
                     catch (Exception )
                     {
                         Reporter.Instance.Logger.Debug("Retry Removing non-existing link to " + linkedFileName);
+                        if (++retries > 5)
+                        {
+                            break;
+                        }
                         linkedFileName = generatedFolder.ProjectItems.Item(i).Name;
                     }
                 }
@@ -366,9 +372,9 @@ namespace Vortex.Adapter.Project.Xml.Tc3
                     vsproject.Project.ProjectItems.AddFolder(propertiesFolderName);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                Console.WriteLine("a");
+                Reporter.Instance.Logger.Warning("Unable to create folder '" + propertiesFolderName + "' in project " + this.OutputProjectName + " " + e.Message);
             }
 
             foreach (EnvDTE.ProjectItem pi in vsproject.Project.ProjectItems)
@@ -890,13 +896,16 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             else
             {
                 int number;
-                if (int.TryParse(parsedVersion.BuildMetadataIdentifiers[0], out number))
+                // The fourth part is the build metadata's number, else the second pre-release
+                // label, else 0, e.g. "1.2.3-beta+4" and "1.2.3-beta.4" give 1.2.3.4, "1.2.3-beta"
+                // gives 1.2.3.0.
+                if (int.TryParse(parsedVersion.BuildMetadataIdentifiers.FirstOrDefault(), out number))
                 {
                     return $"{parsedVersion.Major}.{parsedVersion.Minor}.{parsedVersion.Patch}.{parsedVersion.BuildMetadataIdentifiers[0]}";
                 }
                 else
                 {
-                    return $"{parsedVersion.Major}.{parsedVersion.Minor}.{parsedVersion.Patch}.{parsedVersion.PreReleaseIdentifiers[1]}";
+                    return $"{parsedVersion.Major}.{parsedVersion.Minor}.{parsedVersion.Patch}.{parsedVersion.PreReleaseIdentifiers.ElementAtOrDefault(1) ?? "0"}";
                 }
 
             }
@@ -1069,14 +1078,15 @@ namespace Vortex.Adapter.Project.Xml.Tc3
                 var itemGroups = xDoc.Root.Elements(XName.Get("ItemGroup", ns.NamespaceName));
                 // Selects all children of every ItemGroup that contains at least one
                 // LibraryReference, so non-library items in the same group are visited too and
-                // skipped only when they lack Include.
+                // skipped when they lack Include or hold fewer than three comma-separated parts.
                 foreach (var elementList in itemGroups.Where(a => a.Elements(XName.Get("LibraryReference", ns.NamespaceName)).Any()).Elements())
                 {
                     var r = elementList.Attribute("Include")?.Value;
                     if (r != null)
                     {
                         var dll = r.Split(',');
-                        result.Add((dll[0].Trim(), dll[1].Trim(), dll[2].Trim()));
+                        if (dll.Length > 2)
+                            result.Add((dll[0].Trim(), dll[1].Trim(), dll[2].Trim()));
                     }
                 }
                 foreach (var elementList in itemGroups.Where(a => a.Elements(XName.Get("PlaceholderResolution", ns.NamespaceName)).Any()).Elements())

@@ -145,9 +145,9 @@ namespace Vortex.Tests
             Assert.False(Directory.Exists(Path.Combine(sample, "out", "Demo", "externals")));
             Assert.DoesNotContain(links, l => l.Contains("externals"));
 
-            // A second run drops the link to a source that is gone and replaces the resx, once each.
+            // A second run drops the links to two sources that are gone, one after the other, and replaces the resx, once each.
             var connectorFile = Path.Combine(sample, "DemoConnector", "DemoConnector.csproj");
-            File.WriteAllText(connectorFile, File.ReadAllText(connectorFile).Replace("<Compile ", "<Compile Include=\"..\\out\\Demo\\src\\Gone.cs\" Link=\"_generated\\Demo\\Gone.cs\" /><Compile ", StringComparison.Ordinal));
+            File.WriteAllText(connectorFile, File.ReadAllText(connectorFile).Replace("<Compile ", "<Compile Include=\"..\\out\\Demo\\src\\Gone.cs\" Link=\"_generated\\Demo\\Gone.cs\" /><Compile Include=\"..\\out\\Demo\\src\\Gone2.cs\" Link=\"_generated\\Demo\\Gone2.cs\" /><Compile ", StringComparison.Ordinal));
             Assert.True(RunThroughAutomationInterface(sample).ExitCode == 0);
             connector = XDocument.Load(connectorFile);
             Assert.Equal(links, connector.Descendants("Compile").Select(c => (string)c.Attribute("Link")).ToList());
@@ -182,6 +182,12 @@ namespace Vortex.Tests
             var links = XDocument.Load(Path.Combine(sample, "DemoConnector", "DemoConnector.csproj")).Descendants("Compile").Select(c => (string)c.Attribute("Link")).ToList();
             Assert.Contains("_generated\\externals\\Axes\\E_AxisState.cs", links);
             Assert.Contains("_generated\\externals\\Axes\\ST_AxisInfo.cs", links);
+
+            // A module description that is not there is named in the warning.
+            File.Delete(Path.Combine(sample, "Sample", "Demo", "Demo.tmc"));
+            (exitCode, log) = RunThroughAutomationInterface(sample, "-x");
+            Assert.True(exitCode == 0, log);
+            Assert.Contains("Unable to retrieve 'tmc' file '" + Path.Combine(sample, "Sample", "Demo", "Demo.tmc") + "'", log);
         }
 
         [Fact]
@@ -194,6 +200,13 @@ namespace Vortex.Tests
 
             var log = RunThroughAutomationInterface(sample, "-i").Output;
             Assert.True(XDocument.Load(plcProject).Descendants().Single(e => e.Name.LocalName == "ProjectVersion").Value == "2.3.4.0", log);
+            // A pre-release takes its fourth part from its second label, else 0.
+            foreach (var (from, to, expected) in new[] { ("2.3.4", "2.3.5-beta.6", "2.3.5.6"), ("2.3.5-beta.6", "2.3.6-beta", "2.3.6.0") })
+            {
+                File.WriteAllText(Path.Combine(connector, "DemoConnector.csproj"), File.ReadAllText(Path.Combine(connector, "DemoConnector.csproj")).Replace(">" + from + "<", ">" + to + "<"));
+                log = RunThroughAutomationInterface(sample, "-i").Output;
+                Assert.True(XDocument.Load(plcProject).Descendants().Single(e => e.Name.LocalName == "ProjectVersion").Value == expected, log);
+            }
 
             // The libraries go to the Release output and are copied to the active configuration's, as a build left it.
             Directory.CreateDirectory(Path.Combine(connector, "bin", "Debug"));

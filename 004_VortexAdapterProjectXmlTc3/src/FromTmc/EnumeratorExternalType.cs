@@ -37,12 +37,12 @@ namespace Vortex.Adapter.Project.Xml.Tc3.FromTmc
             }
             builder.Append(")");
             // With a base type, a pair ("A","1") and base INT gives "\tA := 1", then ")INT;" on
-            // one line, then END_TYPE; with no base type the closing line is only ")".
+            // one line, then END_TYPE; with no base type the closing line is ");".
             if (this.BaseType != null)
             {
-                builder.Append($"{this.BaseType};");
+                builder.Append($"{this.BaseType}");
             }
-            builder.AppendLine();
+            builder.AppendLine(";");
             builder.Append($"END_TYPE");
 
             return builder.ToString();

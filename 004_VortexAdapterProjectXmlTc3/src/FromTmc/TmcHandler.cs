@@ -29,8 +29,8 @@ namespace Vortex.Adapter.Project.Xml.Tc3.FromTmc
         
         
         /// <summary>
-        /// A file that cannot be loaded only logs a warning and yields a handler with a null XDoc
-        /// and an empty project list.
+        /// A file that cannot be loaded only logs a warning with the file and the reason, and yields
+        /// a handler with a null XDoc, no types and an empty project list.
         /// </summary>
         public static TmcHandler Create(string fileName, string rootProjectNamespace)
         {
@@ -38,12 +38,12 @@ namespace Vortex.Adapter.Project.Xml.Tc3.FromTmc
             {
                 return new TmcHandler(XDocument.Load(fileName), fileName, rootProjectNamespace);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                Reporter.Instance.Logger.Warning("Unable to retrieve 'tmc' file");
+                Reporter.Instance.Logger.Warning("Unable to retrieve 'tmc' file '" + fileName + "' " + e.Message);
             }
 
-            // On this path reading Types throws because XDoc is null.
+            // On this path XDoc is null, so Types yields nothing.
             return new TmcHandler()
             {
                 _externalProjects = new List<ExternalProject>()
@@ -80,6 +80,10 @@ namespace Vortex.Adapter.Project.Xml.Tc3.FromTmc
         {
             get
             {
+                if (XDoc == null)
+                {
+                    yield break;
+                }
                 var dataTypesElement = XDoc.Element("TcModuleClass").Element("DataTypes");
 
                 foreach (var dataType in dataTypesElement.Elements())
