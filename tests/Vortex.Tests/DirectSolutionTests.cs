@@ -62,6 +62,7 @@ namespace Vortex.Tests
             // The connector's package reference, found in the global packages folder with its own dependencies.
             Assert.Contains(((PlcProject)project).Twin.References, r => r.ReferencePath.EndsWith(Path.Combine("netstandard.library", "1.6.1")));
             Assert.Equal("1.0.0.5", ((PlcProject)project).Twin.GetAssemblyVersion());
+            Assert.Equal("1.0.0.0", TwinProject.GetVersionAsString("1.0.0-beta"));
             Assert.Equal(new[] { ("Tc3_Module", "3.3.21.0", "Beckhoff"), ("AxisLib", "1.2.0.0", "Vortex.Library") }, ((PlcProject)project).GetPlcReferences());
         }
 

@@ -811,7 +811,7 @@ namespace Vortex.Adapter.Project.Direct
 
             else
             {
-                return $"{v.Major}.{v.Minor}.{v.Patch}.{v.PreReleaseIdentifiers[1]}";
+                return $"{v.Major}.{v.Minor}.{v.Patch}.{v.PreReleaseIdentifiers.ElementAtOrDefault(1) ?? "0"}";
             }
 
         }
