@@ -321,7 +321,7 @@ namespace vortex.compiler
         /// </summary>
         public static ExpressionStatementSyntax CreateMemberConstruct(AstVarDeclaration member)
         {
-            var param = SyntaxFactory.ParseArgumentList($"('{member.GetHumanReadable()}', '{member.Identifier}')");
+            var param = SyntaxFactory.ParseArgumentList($"(@\"{member.GetHumanReadable()}\", @\"{member.Identifier}\")");
 
             if (member.VarType.IsComposed)
             {

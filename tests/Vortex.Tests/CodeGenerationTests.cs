@@ -2,9 +2,12 @@ using System.Linq;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.CodeAnalysis.CSharp.Syntax;
+using vortex.compiler;
+using vortex.compiler.Coding;
 using vortex.compiler.Compiler;
 using vortex.compiler.Compiler.VSolution;
 using vortex.compiler.Config;
+using vortex.compiler.Parser.Ast;
 using vortex.compiler.SourceProvider;
 using Xunit;
 
@@ -87,6 +90,25 @@ END_VAR"));
             Assert.Contains("Position:PlainerST_Point", Properties(shell.PlainCSharpDeclarationSyntaxNodes));
             Assert.Contains("Count:System.Int16", Properties(shell.PlainCSharpDeclarationSyntaxNodes));
 
+            // A coded member is found as a property of the onliner.
+            Assert.True(((CoderShellConstructible)shell).PropertyExists("Speed"));
+
+            // The base calls of both onliner constructors pass only the names they declare.
+            var constructors = ((TypeDeclarationSyntax)shell.OnlineCSharpDeclarationSyntaxNodes).Members.OfType<ConstructorDeclarationSyntax>().ToList();
+            Assert.Equal(2, constructors.Count);
+            foreach (var constructor in constructors)
+            {
+                Assert.All(constructor.Initializer.ArgumentList.Arguments,
+                    a => Assert.Contains(a.ToString(), constructor.ParameterList.Parameters.Select(p => p.Identifier.Text)));
+            }
+
+            // A member's construction passes its names as string literals.
+            var position = ((AstConstructibleBlockNode)fb.AstNode).VarDeclarationSection.VarDeclarationGroups
+                .SelectMany(g => g.VarDeclarationList).SelectMany(l => l.VarDeclarations).Single(v => v.Identifier == "Position");
+            var construct = SyntaxHelpers.CreateMemberConstruct(position);
+            Assert.False(construct.ContainsDiagnostics);
+            Assert.Equal("_Position = new ST_Point(@\"\", @\"Position\");", construct.NormalizeWhitespace().ToString());
+
             // The member's type is the struct's own generated types.
             var point = fb.VProject.Types.Single(t => t.TypeName == "ST_Point").AstNode.TypeDeclarationTrees;
             Assert.Equal("ST_Point", ((TypeDeclarationSyntax)point.OnlineCSharpDeclarationSyntaxNodes).Identifier.Text);
@@ -128,6 +150,10 @@ END_VAR"));
             Assert.Equal(": ShadowerFB_Base", Bases(shell.IShadowCSharpDeclarationSyntaxNodes).Trim());
             Assert.Equal(": PlainerFB_Base", Bases(shell.PlainCSharpDeclarationSyntaxNodes).Trim());
             Assert.Equal(new[] { "Done" }, Properties(shell.PlainCSharpDeclarationSyntaxNodes).Select(p => p.Split(':')[0]));
+            // The shadow copy starts with the base's copy.
+            var lazyShadow = ((TypeDeclarationSyntax)shell.OnlineCSharpDeclarationSyntaxNodes).Members.OfType<MethodDeclarationSyntax>()
+                .Single(m => m.Identifier.Text == "LazyCopy" && m.ReturnType.ToString() == "LazyShadow");
+            Assert.Equal("base.LazyCopy(mem);", lazyShadow.Body.Statements[0].ToString());
 
             var orphan = Compile("FB_Orphan", ("FB_Orphan", @"FUNCTION_BLOCK FB_Orphan EXTENDS FB_Missing
 VAR

@@ -1,5 +1,6 @@
 using System.Linq;
 using Vortex.Compiler.Parser;
+using Vortex.Connector;
 using vortex.compiler;
 using vortex.compiler.Compiler;
 using vortex.compiler.Messaging.CompilerMessaging;
@@ -34,6 +35,7 @@ FUNCTION_BLOCK FB_Axis EXTENDS FB_Base
 VAR_INPUT
     {Speed in mm/s} {attribute clr [ReadOnly()]} Speed : LREAL;
     Points : ARRAY[1..3] OF ST_Point; (* three *)
+    {attribute clr [ReadWrite()]} {attribute clr [Description(""C:\\Data \""A\"""")]} Target : LREAL;
 END_VAR
 VAR_OUTPUT
     Name : STRING(80); // text
@@ -59,6 +61,8 @@ END_VAR");
             Assert.Equal("ST_Point", inputs[1].VarType.Qualified.QualifiedName);
             Assert.Equal(new[] { "4" }, inputs[1].Array.UpperBounds);
             Assert.Equal(new[] { "[0]", "[1]", "[2]", "[3]" }, inputs[1].Array.Indexers);
+            Assert.False(inputs[2].IsReadOnly);
+            Assert.Equal(@"""C:\\Data \""A\""""", inputs[2].ClrAttributes[1].AttributeArguments.Single().AttributeValue);
 
             Assert.Equal("STRING", Members(groups[1])[0].VarType.BuiltInTypeName);
 
@@ -123,6 +127,7 @@ END_VAR").node);
             Assert.Equal(KnowableEnum.NotKnowable, type.Knowable);
             Assert.Equal(UnitHealth.Unhealthy, project.ProjectHealth);
             Assert.Null(type.AstNode);
+            Assert.Equal(TypeComplexityEnum.Class, type.TypeComplexity);
             Assert.Contains(Messenger.Messages, m => m.Type == "FB_Bad" && m.Line == 2);
 
             // A declaration the grammar takes but the nodes refuse is reported the same way.

@@ -36,7 +36,7 @@ namespace vortex.compiler.Coding
         internal void AddInterfacesList(SeparatedSyntaxList<BaseTypeSyntax> interfaces) => AddBaseTypes(interfaces);
 
         /// <summary>
-        /// True when the builder already declares an added property of that name.
+        /// True when the builder already declares a property of that name, an added one included.
         /// </summary>
         internal bool CheckAndDeclare(string memberName) => HasPropertyMethod(memberName);
 

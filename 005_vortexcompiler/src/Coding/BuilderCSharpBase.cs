@@ -87,9 +87,9 @@ namespace vortex.compiler.Coding
 
         internal bool HasPropertyMethod(string propertyName)
         {
-            // Only property declarations can match. A method with the same identifier is not
-            // counted.
-            return AddedPropertyMembers.ToList().Exists(p =>
+            // Searches the members the add methods fill and the added properties. Only property
+            // declarations can match. A method with the same identifier is not counted.
+            return propertiesMethodsMembers.Concat(AddedPropertyMembers).ToList().Exists(p =>
             {
                 var identProp = p as PropertyDeclarationSyntax;
                 return identProp?.Identifier.ToString() == propertyName;
@@ -171,8 +171,9 @@ namespace vortex.compiler.Coding
 
             var attributeToExport = string.Empty;
 
-            // AstNode must already be resolved here, since a null node throws on this loop.
-            foreach (var attribute in vType.AstNode.AddPropertyAttributes)
+            // AstNode must already be resolved here, since a null node throws on this loop. A
+            // block without added-property attributes has no list, and gives none.
+            foreach (var attribute in vType.AstNode.AddPropertyAttributes ?? Enumerable.Empty<AstAddPropertyAttribute>())
             {
                 var attributeName = attribute.AddedPropertyName;
 
@@ -185,15 +186,16 @@ namespace vortex.compiler.Coding
                 // "Foo(x)" gives "x". A name with no "(" makes Substring throw.
                 attributeToExport = vType.AddPropertyAttributes.Contains(attributeName.Substring(attributeName.IndexOf("(") + 1, attributeName.IndexOf(")")- attributeName.IndexOf("(") - 1).Replace("{", ""))
                                     ? string.Concat(attributeToExport, attributeName.Substring(0,attributeName.IndexOf("(")))
-                                    : string.Concat(attributeName.Substring(0,attributeName.IndexOf("(")), "(", attributeValue, attributeType, $"{attribute.AddedPropertyValue}{(char)30})]");
+                                    : string.Concat(attributeToExport, attributeName.Substring(0,attributeName.IndexOf("(")), "(", attributeValue, attributeType, $"{attribute.AddedPropertyValue}{(char)30})]");
             }
 
             foreach (AttributeListSyntax attributes in attributeToExport.GetAttributeList())
                 AddAttribute(attributes);
 
-            // add TcOpen NameSpace + Type + Complexity
+            // add TcOpen NameSpace + Type + Complexity; the argument is a verbatim string, since
+            // its text spans lines
             AddAttribute(SyntaxApi.AttributeList("TcOpenNsAttribute".ToNameSyntax(),
-                                         @"""{{attribute '{0}' := '{1}'}}
+                                         @"@""{{attribute '{0}' := '{1}'}}
                                          {{attribute '{2}' := '{3}'}}
                                          {{attribute '{4}' := '{5}'}} """.FormatWith("TcOpen.Ns", vType.DefaultNamespace,
                                                                                      "TcOpen.Type", vType.TypeName,

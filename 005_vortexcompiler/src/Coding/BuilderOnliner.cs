@@ -583,13 +583,13 @@ namespace vortex.compiler.Coding
 
             ConstructorDeclarationSyntax constructorDeclarationSyntax3 = constructorDeclarationSyntax2;
             // Same base-initializer rule as the online constructor, but this constructor declares
-            // no parameters of its own.
+            // no parameters of its own, so it passes none.
             if (!AstConstructible.IsExtendedByKnownType)
             {
                 constructorDeclarationSyntax3 = constructorDeclarationSyntax3.WithInitializer(
                     SyntaxFactory.ConstructorInitializer(
                         SyntaxKind.BaseConstructorInitializer,
-                        SyntaxFactory.ParseArgumentList("(cookie, inputIdentityToken, copyDirectiveInternal)")));
+                        SyntaxFactory.ParseArgumentList("()")));
             }
 
             return memberAccumulator.Add(constructorDeclarationSyntax3);
@@ -618,7 +618,7 @@ namespace vortex.compiler.Coding
                 constructorDeclarationSyntax3 = constructorDeclarationSyntax3.WithInitializer(
                     SyntaxFactory.ConstructorInitializer(
                         SyntaxKind.BaseConstructorInitializer,
-                        SyntaxFactory.ParseArgumentList("(cookie, inputIdentityToken, copyDirectiveInternal)")));
+                        SyntaxFactory.ParseArgumentList("(instance)")));
             }
 
             return memberAccumulator.Add(constructorDeclarationSyntax3);

@@ -178,12 +178,13 @@ namespace vortex.compiler.Coding
 
             if (!v.Var.VarType.IsBuiltIn)
             {
-                stmts.Add(ExpressionStatement(InvocationExpression(MemberAccessExpression(SyntaxKind.SimpleMemberAccessExpression, IdentifierName(v.Var.VarType.OnlinerTypeName), IdentifierName(v.Var.Identifier)))));
+                stmts.Add(ExpressionStatement(InvocationExpression(MemberAccessExpression(SyntaxKind.SimpleMemberAccessExpression, IdentifierName(v.Var.Identifier), IdentifierName(CopyMethodName)))
+                    .WithArgumentList(ArgumentList(SingletonSeparatedList(Argument(MemberAccessExpression(SyntaxKind.SimpleMemberAccessExpression, IdentifierName(v.Var.Identifier), IdentifierName(CopySourceName))))))));
             }
 
             if (!v.Var.VarType.IsComposed)
             {
-                stmts.Add(ExpressionStatement(InvocationExpression(MemberAccessExpression(SyntaxKind.SimpleMemberAccessExpression, IdentifierName(v.Var.VarType.OnlinerTypeName), IdentifierName(v.Var.Identifier)))));
+                stmts.Add(ExpressionStatement(InvocationExpression(MemberAccessExpression(SyntaxKind.SimpleMemberAccessExpression, IdentifierName(v.Var.Identifier), IdentifierName(LazyCopyMethodName)))));
             }
         }
         private void CodeLazyCopyMethods(VComplexType vtype, CoderShellConstructible coderShell)

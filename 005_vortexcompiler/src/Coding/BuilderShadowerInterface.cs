@@ -201,11 +201,11 @@ namespace vortex.compiler.Coding
             List<SyntaxToken> modifiers = new List<SyntaxToken>();
             List<StatementSyntax> statements = new List<StatementSyntax>();
             // With an extended known type, LazyCopy hides the inherited method. It also puts the
-            // LazyCopy(mem) statement ahead of this type's member statements.
+            // base.LazyCopy(mem) statement ahead of this type's member statements.
             if (AstConstructible.IsExtendedByKnownType)
             {
                 newModifiers.Add(Token(SyntaxKind.NewKeyword));
-                statements.Add(ParseStatement($"{LazyCopyMethodName}(mem);"));
+                statements.Add(ParseStatement($"base.{LazyCopyMethodName}(mem);"));
             }
 
             modifiers.AddRange(publicModifiers);

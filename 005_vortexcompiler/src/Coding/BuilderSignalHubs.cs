@@ -51,7 +51,7 @@ namespace vortex.compiler.Coding
 
                 //namespace.EditorInputRGB_Struct InputRGB { get; set; }
                 var st = $"{AstConstructible.Namespace}." +
-                         $"{var.DeclaringVType.TypeName}.{var.Identifier}";
+                         $"{var.GetComplexType().TypeName}";
 
                 var propStructType = string.IsNullOrEmpty(st) ? "" : st;
                 var prop = SF.PropertyDeclaration(

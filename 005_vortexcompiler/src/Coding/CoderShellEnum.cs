@@ -68,7 +68,8 @@ namespace vortex.compiler.Coding
             if (VSolution.Solution.Config.IsLibraryCapable)
             {
                 AttributeContent = string.Empty;
-                foreach (var propertyAttr in vType.AstNode.AddPropertyAttributes)
+                // An enum without added-property attributes has no list, and gives no entries.
+                foreach (var propertyAttr in vType.AstNode.AddPropertyAttributes ?? Enumerable.Empty<AstAddPropertyAttribute>())
                 {
                     string NodeParam;
                     string PropertyContent;

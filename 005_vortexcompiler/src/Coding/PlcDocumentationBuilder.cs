@@ -58,7 +58,7 @@ namespace vortex.compiler.Coding
                 stringBuilder.Append($"/// {trimmedElemss}{Environment.NewLine}");
             }
 
-            stringBuilder.Append("</summary>");
+            stringBuilder.Append("/// </summary>");
             foreach (var openProps in openingProps)
             {
                 // The leading newline in this text is dropped by the split in
@@ -87,7 +87,7 @@ namespace vortex.compiler.Coding
                 stringBuilder.Append($"/// {trimmedElemss}{Environment.NewLine}");
             }
 
-            stringBuilder.Append("</summary>");
+            stringBuilder.Append("/// </summary>");
             stringBuilder.Append(EmbedInCommentClosingTags($"{Environment.NewLine}<returns><!--Returns-- type=\"{xprops.type}\" desc=\"{xprops.description}\" -->"));
             return stringBuilder.ToString();
         }
@@ -228,12 +228,12 @@ namespace vortex.compiler.Coding
 
             if (v.ToLower() == "int")
             {
-                return SyntaxKind.NumericLiteralToken;
+                return SyntaxKind.IntKeyword;
             }
 
             if (v.ToLower() == "double")
             {
-                return SyntaxKind.PublicKeyword;
+                return SyntaxKind.DoubleKeyword;
             }
 
             return SyntaxKind.PublicKeyword;

@@ -212,7 +212,7 @@ namespace vortex.compiler.Compiler {
         }
 
         internal CoderShellEnum GetEnumDefinition() {
-            return AstNode.GetConcreteTypeDefinition() as CoderShellEnum;
+            return AstNode?.GetConcreteTypeDefinition() as CoderShellEnum;
         }
 
         /// <summary>

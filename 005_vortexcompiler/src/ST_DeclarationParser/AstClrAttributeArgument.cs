@@ -1,5 +1,7 @@
 using Irony.Parsing;
+using Microsoft.CodeAnalysis.CSharp;
 using System;
+using System.Globalization;
 using Vortex.Compiler.Parser;
 using vortex.compiler.Compiler;
 using vortex.compiler.Parser.Ast;
@@ -52,14 +54,14 @@ namespace vortex.compiler.ST_DeclarationParser
             else if (_namespace == Nonterminals.CSharpNumberLiteral.Name)
             {
                 ArgumentType = ArgumentTypeEnum.NumberLiteral;
-                AttributeValue = TreeNodeHelpers.GetTheOnlyNode(treeNode, _namespace).Token.ValueString;
+                AttributeValue = Convert.ToString(TreeNodeHelpers.GetTheOnlyNode(treeNode, _namespace).Token.Value, CultureInfo.InvariantCulture);
             }
             else if (_namespace == Nonterminals.CSharpStringLiteral.Name)
             {
                 ArgumentType = ArgumentTypeEnum.StringLiteral;
-                // The token value is wrapped in double quotes so it is emitted as a C# string
-                // literal.
-                AttributeValue = $"\"{TreeNodeHelpers.GetTheOnlyNode(treeNode, _namespace).Token.ValueString}\"";
+                // The token value (its escapes already resolved) is written back as a quoted,
+                // escaped C# string literal.
+                AttributeValue = SymbolDisplay.FormatLiteral(TreeNodeHelpers.GetTheOnlyNode(treeNode, _namespace).Token.ValueString, true);
             }
         }
 

@@ -37,7 +37,7 @@ namespace vortex.compiler.Parser.Ast
             IsPointered = TreeNodeHelpers.GetTheOnlyNodeOrNull(treeNode, VortexGrammar.GetNodeName_POINTERED()) != null;
 
             var physicalAddressPointerNode = TreeNodeHelpers.GetTheOnlyNodeOrNull(treeNode, VortexGrammar.GetNodeName_PHYSICAL_ADDRESS_POINTER());
-            _physicalAddressPointer = physicalAddressPointerNode == null ? null : physicalAddressPointerNode.Token.Text;
+            _physicalAddressPointer = physicalAddressPointerNode == null ? null : physicalAddressPointerNode.Token.Text.Trim();
 
             CodeSysAttributes = TreeNodeHelpers
                 .GetAllNodes(treeNode, VortexGrammar.GetNodeName_CODESYS_ATTRIBUTE())
@@ -232,7 +232,7 @@ namespace vortex.compiler.Parser.Ast
 
         public bool IsReadOnly {
             get {
-                return ClrAttributes.Exists(delegate (AstClrAttribute x) { return x.AttributeIdentifier.Identifier == Constants.ReadOnly || x.AttributeIdentifier.Identifier == Constants.ReadWrite; } );
+                return ClrAttributes.Exists(delegate (AstClrAttribute x) { return x.AttributeIdentifier.Identifier == Constants.ReadOnly; } );
             }
         }
 
