@@ -136,6 +136,22 @@ END_TYPE"));
         }
 
         [Fact]
+        public void LibraryCapableTypesWithoutAddedPropertiesCarryTheNamespaceAttribute()
+        {
+            Solution.Config.IsLibraryCapable = true;
+            try
+            {
+                var fb = Compile("FB_Base", ("FB_Base", Base));
+                var attribute = ((TypeDeclarationSyntax)fb.AstNode.TypeDeclarationTrees.OnlineCSharpDeclarationSyntaxNodes).AttributeLists
+                    .SelectMany(l => l.Attributes).Single(a => a.Name.ToString() == "TcOpenNsAttribute");
+                Assert.Contains("{attribute 'TcOpen.Type' := 'FB_Base'}", attribute.ArgumentList.Arguments.Single().ToString());
+                var mode = Compile("E_Mode", ("E_Mode", "TYPE E_Mode :\n(\n    Idle\n);\nEND_TYPE"));
+                Assert.IsType<EnumDeclarationSyntax>(mode.AstNode.TypeDeclarationTrees.EnumCSharpDeclarationSyntaxNodes);
+            }
+            finally { Solution.Config.IsLibraryCapable = false; }
+        }
+
+        [Fact]
         public void ExtendingKnownBlockBuildsOnItAndUnknownIsNotKnowable()
         {
             var axis = Compile("FB_Axis", ("FB_Base", Base), ("FB_Axis", @"FUNCTION_BLOCK FB_Axis EXTENDS FB_Base

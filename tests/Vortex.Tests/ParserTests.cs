@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Vortex.Compiler.Parser;
 using Vortex.Connector;
@@ -30,12 +31,16 @@ namespace Vortex.Tests
         [Fact]
         public void FunctionBlock()
         {
+            // A culture with a decimal comma, which the generated attributes do not take.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             var (type, node) = Parse(@"{attribute 'hide'}
 FUNCTION_BLOCK FB_Axis EXTENDS FB_Base
 VAR_INPUT
     {Speed in mm/s} {attribute clr [ReadOnly()]} Speed : LREAL;
     Points : ARRAY[1..3] OF ST_Point; (* three *)
-    {attribute clr [ReadWrite()]} {attribute clr [Description(""C:\\Data \""A\"""")]} Target : LREAL;
+    {attribute clr [ReadWrite()]} {attribute clr [Description(""C:\\Data \""A\"""")]} {attribute clr [Range(0.5, 10)]} Target : LREAL;
+    bIn AT %I* : BOOL;
 END_VAR
 VAR_OUTPUT
     Name : STRING(80); // text
@@ -63,12 +68,15 @@ END_VAR");
             Assert.Equal(new[] { "[0]", "[1]", "[2]", "[3]" }, inputs[1].Array.Indexers);
             Assert.False(inputs[2].IsReadOnly);
             Assert.Equal(@"""C:\\Data \""A\""""", inputs[2].ClrAttributes[1].AttributeArguments.Single().AttributeValue);
+            Assert.Equal("0.5", inputs[2].ClrAttributes[2].AttributeArguments.First().AttributeValue);
+            Assert.Equal("Input", inputs[3].PhysicalAddressType);
 
             Assert.Equal("STRING", Members(groups[1])[0].VarType.BuiltInTypeName);
 
             var local = Members(groups[2]).Single();
             Assert.Equal(new[] { "count", "limit" }, local.Identifiers);
             Assert.Equal("5", local.InitValue.Trim());
+            CultureInfo.CurrentCulture = culture;
         }
 
         [Fact]
