@@ -4,7 +4,7 @@ namespace Vortex.Adapter.Project
 {
     public class ControllerLibrary
     {
-        private string _compnany = "Vortex.Library";
+        private string _company = "Vortex.Library";
         public string MetaPath { get; set; }
         public string ControllerLibraryFile { get; set; }
 
@@ -18,8 +18,8 @@ namespace Vortex.Adapter.Project
         /// </summary>
         public string Company
         {
-            get { return _compnany; }
-            set { _compnany = value; }
+            get { return _company; }
+            set { _company = value; }
         }
         public string LocalizationFolder { get; set; }
         public bool IsProjectReference { get; set; }
