@@ -510,16 +510,16 @@ namespace Vortex.Adapter.Project.Xml.Tc3
                                 }
                                 if (metaLibAttribute != null)
                                 {
-                                    FileInfo matajson = fileInfo;
+                                    FileInfo metaFile = fileInfo;
                                      result.Add(new ControllerLibrary
                                     {
-                                        MetaPath = matajson?.FullName,
+                                        MetaPath = metaFile?.FullName,
                                         LocalizationFolder = System.IO.Path.GetFullPath(Path.Combine(parentFolder.FullName, "..", "..", "..", "assets", "loc")) is var z && System.IO.Directory.Exists(z) ? z : null,
                                         ControllerLibraryFile = plcLibFile?.FullName,
                                         LibraryName = plcLibFile?.Name.Replace(".library", string.Empty).Replace(".compiled-library", string.Empty),
                                         Version = version,
                                     });
-                                    Reporter.Instance.Logger.Information("Loading reference meta file from dll: '" + matajson.FullName+"'");
+                                    Reporter.Instance.Logger.Information("Loading reference meta file from dll: '" + metaFile.FullName+"'");
                                 }
                                 else if (plcLibFile != null)
                                 {
@@ -530,16 +530,16 @@ namespace Vortex.Adapter.Project.Xml.Tc3
                                         plcLibFile.Name.Replace(".library", ".json"):
                                         plcLibFile.Name.Replace(".compiled-library", ".json");
                                     var  jsonLibFile = parentFolder.EnumerateFiles().AsQueryable().Where(p => p.Name==metalibFileName).FirstOrDefault();
-                                     FileInfo matajson = jsonLibFile;
+                                     FileInfo metaFile = jsonLibFile;
                                      result.Add(new ControllerLibrary
                                     {
-                                        MetaPath = matajson?.FullName,
+                                        MetaPath = metaFile?.FullName,
                                         LocalizationFolder = System.IO.Path.GetFullPath(Path.Combine(parentFolder.FullName, "..", "..", "..", "assets", "loc")) is var z && System.IO.Directory.Exists(z) ? z : null,
                                         ControllerLibraryFile = plcLibFile?.FullName,
                                         LibraryName = plcLibFile?.Name.Replace(".library", string.Empty).Replace(".compiled-library", string.Empty),
                                         Version = version,
                                     });
-                                    Reporter.Instance.Logger.Information($"Loading reference meta file from meta file: '{matajson?.FullName}' libary: '{plcLibFile}'");
+                                    Reporter.Instance.Logger.Information($"Loading reference meta file from meta file: '{metaFile?.FullName}' libary: '{plcLibFile}'");
                                 }
                             }
                            
@@ -1170,12 +1170,12 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             LoadLibraryCache();
             if (this.XmlPlcProjectSource != null && this.XmlPlcProjectSource.ProjectPath != null)
             {
-                var currentProjectRefereneces= GetPlcReferences(this.XmlPlcProjectSource.ProjectPath);
+                var currentProjectReferences= GetPlcReferences(this.XmlPlcProjectSource.ProjectPath);
                 foreach (var reference in this.References)
                 {
                     // Matching also requires the company to equal VortexCompanyName, so a
                     // same-version reference from another company is replaced.
-                    var exists = currentProjectRefereneces.Where(
+                    var exists = currentProjectReferences.Where(
                         p=>p.Item1==reference.LibraryName&& p.Item2==reference.Version && p.Item3==VortexCompanyName).Any();
                     var cached= installedLibrariesCache.Where(p => p.Item1 == reference.LibraryName && p.Item2 == reference.Version).Any();
                     if(!exists || !cached)
