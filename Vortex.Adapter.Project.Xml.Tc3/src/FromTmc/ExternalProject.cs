@@ -117,15 +117,15 @@ namespace Vortex.Adapter.Project.Xml.Tc3.FromTmc
 
         private IEnumerable<IImplementationBlock> GetFunctionBlocks()
         {
-            var enums = Types.Where(p => p is FunctionBlockOrStructExternalType);
+            var functionBlocks = Types.Where(p => p is FunctionBlockOrStructExternalType);
             var blocks = new List<IImplementationBlock>();
 
-            foreach (var @enum in enums)
+            foreach (var functionBlock in functionBlocks)
             {
                 blocks.Add(new ImplementationBlock(new ImplementationSourceItem()
                 {
-                    Name = @enum.TypeName,
-                    Declaration = @enum.EmitDeclarations()
+                    Name = functionBlock.TypeName,
+                    Declaration = functionBlock.EmitDeclarations()
                 }, Namespace));
             }
 
