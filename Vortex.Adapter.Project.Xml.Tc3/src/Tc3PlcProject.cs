@@ -586,10 +586,10 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             vsproject.Project.Save();//must have locked could register getting version stamps
             // The previous configuration is kept so it can be restored after the library save,
             // including when the save fails.
-            var cache=this.ParentSolution.SetBuildConfiguration("Release|any cpu", this.GetVsLangProject().Project.UniqueName);
-            var out_dir=this.GetMirrorProjectsOutputPath();
+            var previousConfiguration=this.ParentSolution.SetBuildConfiguration("Release|any cpu", this.GetVsLangProject().Project.UniqueName);
+            var outputDir=this.GetMirrorProjectsOutputPath();
             var  libFileName= this.Name + ".library";
-            var libFileName2 = this.Name + ".compiled-library";
+            var compiledLibFileName = this.Name + ".compiled-library";
             // A failed object check only warns; the library save is still attempted.
             if(!this.IECProject.CheckAllObjects())
             {
@@ -602,8 +602,8 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             {
                 Reporter.Instance.Logger.Information(
                 "Tc3 Library compile process for project " + this.Namespace + "." + this.Name + " version "+GetLibraryInfo(XmlPlcProjectSource.ProjectPath).Item1+" started...");
-                this.IECProject.SaveAsLibrary(Path.Combine(out_dir, libFileName), false);
-                this.IECProject.SaveAsLibrary(Path.Combine(out_dir, libFileName2), false);
+                this.IECProject.SaveAsLibrary(Path.Combine(outputDir, libFileName), false);
+                this.IECProject.SaveAsLibrary(Path.Combine(outputDir, compiledLibFileName), false);
                 Reporter.Instance.Logger.Information(
                     "Tc3 Library compile process for project " + this.Namespace + "." + this.Name + " done.");
                 //this blew up ^when it attempted to save existing plclib file
@@ -616,11 +616,11 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             }
             // Output path is read again here, after the configuration is restored, so the copy
             // goes to the active configuration's output folder.
-            this.ParentSolution.SetBuildConfiguration(cache, this.GetVsLangProject().Project.UniqueName);
+            this.ParentSolution.SetBuildConfiguration(previousConfiguration, this.GetVsLangProject().Project.UniqueName);
             try
             {
-                File.Copy(Path.Combine(out_dir, libFileName), Path.Combine(this.GetMirrorProjectsOutputPath(), libFileName), true);
-                File.Copy(Path.Combine(out_dir, libFileName2), Path.Combine(this.GetMirrorProjectsOutputPath(), libFileName2), true);
+                File.Copy(Path.Combine(outputDir, libFileName), Path.Combine(this.GetMirrorProjectsOutputPath(), libFileName), true);
+                File.Copy(Path.Combine(outputDir, compiledLibFileName), Path.Combine(this.GetMirrorProjectsOutputPath(), compiledLibFileName), true);
             }
             catch (Exception)
             {
