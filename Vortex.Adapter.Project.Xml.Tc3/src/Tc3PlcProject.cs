@@ -1084,9 +1084,9 @@ namespace Vortex.Adapter.Project.Xml.Tc3
                     var r = elementList.Attribute("Include")?.Value;
                     if (r != null)
                     {
-                        var dll = r.Split(',');
-                        if (dll.Length > 2)
-                            result.Add((dll[0].Trim(), dll[1].Trim(), dll[2].Trim()));
+                        var parts = r.Split(',');
+                        if (parts.Length > 2)
+                            result.Add((parts[0].Trim(), parts[1].Trim(), parts[2].Trim()));
                     }
                 }
                 foreach (var elementList in itemGroups.Where(a => a.Elements(XName.Get("PlaceholderResolution", ns.NamespaceName)).Any()).Elements())
@@ -1094,8 +1094,8 @@ namespace Vortex.Adapter.Project.Xml.Tc3
                     var r = elementList.Element(XName.Get("Resolution", ns.NamespaceName));
                     if (r != null)
                     {
-                        var dll = r.Value.Split(new char[] { ',', '(', ')' });
-                        result.Add((dll[0].Trim(), dll[1].Trim(), dll[2].Trim()));
+                        var parts = r.Value.Split(new char[] { ',', '(', ')' });
+                        result.Add((parts[0].Trim(), parts[1].Trim(), parts[2].Trim()));
                     }
 
                 }
