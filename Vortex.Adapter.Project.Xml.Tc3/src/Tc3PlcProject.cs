@@ -81,8 +81,7 @@ namespace Vortex.Adapter.Project.Xml.Tc3
                     retries++;
                     // The kind value is the Visual Studio physical folder kind, so the folder also
                     // exists on disk and not only in the project tree.
-                    var result= projectItem.ProjectItems.AddFolder(name, physicalFolderKind);
-                    return result;
+                    return projectItem.ProjectItems.AddFolder(name, physicalFolderKind);
                 }
                 catch (Exception e)
                 {
@@ -153,8 +152,7 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             get
             {
                 string name = this.Name + " Project";
-                var r=(TCatSysManagerLib.ITcPlcIECProject2)_source.LookupChild(name);
-                return r;
+                return (TCatSysManagerLib.ITcPlcIECProject2)_source.LookupChild(name);
             }
         }
         private ITcSmTreeItem PlcProject
@@ -162,8 +160,7 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             get
             {
                 string name = this.Name + " Project";
-                var r = _source.LookupChild(name);
-                return r;
+                return _source.LookupChild(name);
             }
         }
         private ITcPlcLibraryManager LibraryManager
@@ -402,7 +399,6 @@ namespace Vortex.Adapter.Project.Xml.Tc3
                         if (!hasResFile)
                         {
                             var item = pi.ProjectItems.AddFromFileCopy(filePath);
-                            var bla=item.Properties.Cast<EnvDTE.Property>().ToList();
                             item.Properties.Item("CustomTool").Value = "ResXFileCodeGenerator";
                         }
                         break;
@@ -742,7 +738,6 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             string title = string.Empty;
             string defaultNamespace = string.Empty;
             
-            XDocument xDocument = XDocument.Load(projectFile);
             XDocument xDoc = XDocument.Load(projectFile);
             var ns = xDoc.Root.GetDefaultNamespace();
             xDoc.Root.SetAttributeValue("xmlns", ns);
@@ -995,23 +990,23 @@ namespace Vortex.Adapter.Project.Xml.Tc3
         }
         public IEnumerable<IDeclarationBlock> GlobalVariableTables
         {
-            get { return this.GetGlobalVariableTables(); ; }
+            get { return this.GetGlobalVariableTables(); }
         }
         public IEnumerable<IDeclarationBlock> StructBlocks
         {
-            get { return this.GetStructBlocks(); ; }
+            get { return this.GetStructBlocks(); }
         }
         public IEnumerable<IDeclarationBlock> UnionBlocks
         {
-            get { return this.GetUnionBlocks(); ; }
+            get { return this.GetUnionBlocks(); }
         }
         public IEnumerable<IDeclarationBlock> AliasBlocks
         {
-            get { return this.GetAliasBlocks(); ; }
+            get { return this.GetAliasBlocks(); }
         }
         public IEnumerable<IDeclarationBlock> EnumBlocks
         {
-            get { return this.GetEnumBlocks(); ; }
+            get { return this.GetEnumBlocks(); }
         }
         public IEnumerable<IImplementationBlock> ProgramBlocks
         {
@@ -1071,8 +1066,6 @@ namespace Vortex.Adapter.Project.Xml.Tc3
             try
             {
                 XDocument xDoc = XDocument.Load(projectFile);
-
-                xDoc = XDocument.Load(projectFile);
                 var ns = xDoc.Root.GetDefaultNamespace();
                 xDoc.Root.SetAttributeValue("xmlns", ns);
                 var itemGroups = xDoc.Root.Elements(XName.Get("ItemGroup", ns.NamespaceName));

@@ -23,7 +23,6 @@ namespace Vortex.Adapter.Project.Xml.Tc3.FromTmc
             builder.AppendLine($"TYPE {this.TypeName} :");
             builder.AppendLine("(");
             int enumCount = 0;
-            this.Enumerators.Count();
             // Every enumerator but the last ends with a comma; an empty list still yields "(" and
             // ")" with nothing between them.
             foreach (var e in this.Enumerators)
