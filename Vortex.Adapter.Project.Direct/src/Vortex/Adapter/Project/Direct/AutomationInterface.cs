@@ -200,7 +200,7 @@ namespace Vortex.Adapter.Project.Direct
                     catch(Exception) { }
                 }
 
-                RetrieveProjectsTcRecursivelly(VsInstance.Get.DTE.Solution.Projects.Item(i).ProjectItems, listOfProjects);
+                RetrieveProjectsTcRecursively(VsInstance.Get.DTE.Solution.Projects.Item(i).ProjectItems, listOfProjects);
             }
 
             return listOfProjects;
@@ -210,7 +210,7 @@ namespace Vortex.Adapter.Project.Direct
         /// Descends into subprojects of project items so that nested projects are found. Only
         /// InvalidCastException is swallowed here.
         /// </summary>
-        private void RetrieveProjectsTcRecursivelly(ProjectItems projectItems, List<Project> listOfProjects)
+        private void RetrieveProjectsTcRecursively(ProjectItems projectItems, List<Project> listOfProjects)
         {
             if (projectItems != null)
             {
@@ -229,7 +229,7 @@ namespace Vortex.Adapter.Project.Direct
                             catch (InvalidCastException)
                             {  }
                         }
-                        RetrieveProjectsTcRecursivelly(projectItems.Item(i).SubProject.ProjectItems,listOfProjects);
+                        RetrieveProjectsTcRecursively(projectItems.Item(i).SubProject.ProjectItems,listOfProjects);
                     }                
                 }
             }

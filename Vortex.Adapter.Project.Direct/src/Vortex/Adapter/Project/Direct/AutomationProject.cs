@@ -29,7 +29,7 @@ namespace Vortex.Adapter.Project.Direct
                     projectAutomator = new AutomationProject
                     {
                        ProjectLibraryManager = new LibraryManagement(projectName),
-                       LibraryEmmiter = new PlcLibraryEmitter(projectName)
+                       LibraryEmitter = new PlcLibraryEmitter(projectName)
                     };
                 }
                 catch (Exception ex)
@@ -54,6 +54,6 @@ namespace Vortex.Adapter.Project.Direct
 
         public LibraryManagement ProjectLibraryManager { get; private set; }
 
-        public PlcLibraryEmitter LibraryEmmiter { get; private set; }
+        public PlcLibraryEmitter LibraryEmitter { get; private set; }
     }
 }

@@ -78,7 +78,7 @@ namespace Vortex.Adapter.Project.Direct
                     {
                         // A connector name like "FooConnector.csproj" maps to the controller
                         // project "Foo"; names without that suffix are matched unchanged.
-                        string connectorProjectName = projectReference.ProjecFileInfo.Name;
+                        string connectorProjectName = projectReference.ProjectFileInfo.Name;
                         string searchToken = "Connector.csproj";
                         string plcProjectName = connectorProjectName.EndsWith(searchToken) ? connectorProjectName.Substring(0, connectorProjectName.Length - searchToken.Length) : connectorProjectName;
 
@@ -154,11 +154,11 @@ namespace Vortex.Adapter.Project.Direct
             var collectedPLCProjects = new List<string>();
 
             // Both .tsproj and .tspproj are read as XAE projects.
-            foreach (var tcProjecFile in SolutionProjects.Where(p => p.FullName.EndsWith(".tsproj") || p.FullName.EndsWith(".tspproj")).Select(f => f))
+            foreach (var tcProjectFile in SolutionProjects.Where(p => p.FullName.EndsWith(".tsproj") || p.FullName.EndsWith(".tspproj")).Select(f => f))
             {
                 try
                 {
-                    using (System.IO.StreamReader sr = new System.IO.StreamReader(tcProjecFile.FullName))
+                    using (System.IO.StreamReader sr = new System.IO.StreamReader(tcProjectFile.FullName))
                     {
                         var tcSmProject = new System.Xml.Serialization.XmlSerializer(typeof(Tc3Xml.TcSmProject)).Deserialize(sr) as Tc3Xml.TcSmProject;
 
@@ -167,29 +167,29 @@ namespace Vortex.Adapter.Project.Direct
                         // An empty PrjFilePath marks a detached controller project whose path must
                         // be read from its _Config\PLC file. Null from that lookup reaches
                         // Path.Combine below.
-                        var plcProjectPaths = plc.Select(p => string.IsNullOrEmpty(p.PrjFilePath) ? GetDetachedPlcProject(tcProjecFile.FullName, p) : ToLocalPath(p.PrjFilePath));
+                        var plcProjectPaths = plc.Select(p => string.IsNullOrEmpty(p.PrjFilePath) ? GetDetachedPlcProject(tcProjectFile.FullName, p) : ToLocalPath(p.PrjFilePath));
 
                         // Paths are resolved against the XAE project folder; an absolute path from
                         // the detached lookup is kept as is by Path.Combine.
-                        collectedPLCProjects.AddRange(plcProjectPaths.Select(prj => Path.Combine(tcProjecFile.DirectoryName, prj)));
+                        collectedPLCProjects.AddRange(plcProjectPaths.Select(prj => Path.Combine(tcProjectFile.DirectoryName, prj)));
                     }
                 }
                 catch (Exception)
                 {
                     // Any read or parse failure is replaced with this message; the inner exception
                     // is not kept.
-                    throw new Exception($"Unable to retrieve xae project '{tcProjecFile}'");
+                    throw new Exception($"Unable to retrieve xae project '{tcProjectFile}'");
                 }
             }
 
             return collectedPLCProjects;
         }
 
-        private string GetDetachedPlcProject(string tcProjecFile, Tc3Xml.TcSmProjectProjectProject plcProj)
+        private string GetDetachedPlcProject(string tcProjectFile, Tc3Xml.TcSmProjectProjectProject plcProj)
         {
             try
             {
-                var projectFileInfo = new FileInfo(tcProjecFile);
+                var projectFileInfo = new FileInfo(tcProjectFile);
                 var detachedTcPlcFile = new FileInfo(Path.Combine(projectFileInfo.DirectoryName, "_Config", "PLC", ToLocalPath(plcProj.File)));
                 var projRoot = System.Xml.Linq.XDocument.Load(detachedTcPlcFile.FullName).Root;
 
@@ -208,7 +208,7 @@ namespace Vortex.Adapter.Project.Direct
             }
             catch (Exception)
             {
-                throw new Exception($"Unable to retrieve one of the independent plc project from '{tcProjecFile}'");
+                throw new Exception($"Unable to retrieve one of the independent plc project from '{tcProjectFile}'");
             }
         }
 

@@ -253,7 +253,7 @@ namespace Vortex.Adapter.Project.Direct
             
             
             // Automation is known to be non-null here, so libCreated always has a value.
-            var libCreated = Automation?.LibraryEmmiter.CreateLibrary(Name, Path.Combine(OutputConfig.LibraryOutputDirectory, Name), assemblyVer, plcProjectVer);
+            var libCreated = Automation?.LibraryEmitter.CreateLibrary(Name, Path.Combine(OutputConfig.LibraryOutputDirectory, Name), assemblyVer, plcProjectVer);
             
             if (libCreated.Value)
             {

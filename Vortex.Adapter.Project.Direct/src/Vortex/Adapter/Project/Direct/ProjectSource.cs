@@ -16,7 +16,7 @@ namespace Vortex.Adapter.Project.Direct
     {
         #region Properties
 
-        public string ProjecFilePath { get; }
+        public string ProjectFilePath { get; }
         public FileInfo ProjectFileInfo { get; }
         public string ProjectRootDirectory => ProjectFileInfo.DirectoryName;
         public XDocument ProjectDocument { get; private set; }
@@ -35,7 +35,7 @@ namespace Vortex.Adapter.Project.Direct
 
         private ProjectSource(string plcProjectFile)
         {
-            this.ProjecFilePath = plcProjectFile;
+            this.ProjectFilePath = plcProjectFile;
             this.ProjectFileInfo = new FileInfo(plcProjectFile);
         }
 
@@ -59,7 +59,7 @@ namespace Vortex.Adapter.Project.Direct
             RetrieveProjectProperties();
             CreateProjectFileList();
 
-            TranferFilesIntoDtos();
+            TransferFilesIntoDtos();
 
             return this;
         }
@@ -78,7 +78,7 @@ namespace Vortex.Adapter.Project.Direct
         /// <summary>
         /// A missing file stops the whole load. Objects read from earlier files stay in the lists.
         /// </summary>
-        private void TranferFilesIntoDtos()
+        private void TransferFilesIntoDtos()
         {
             // first read all the project files via a type-unspecific xml serializer
             foreach(var file in ProjectFiles)
@@ -118,7 +118,7 @@ namespace Vortex.Adapter.Project.Direct
         }
         private void LoadDocument()
         {
-            this.ProjectDocument = XDocument.Load(ProjecFilePath);
+            this.ProjectDocument = XDocument.Load(ProjectFilePath);
         }
 
         /// <summary>

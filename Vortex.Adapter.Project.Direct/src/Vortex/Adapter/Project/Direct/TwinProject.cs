@@ -418,18 +418,18 @@ namespace Vortex.Adapter.Project.Direct
             public IEnumerable<IReference> References { get; internal set; } = new List<IReference>();
             public ProjectReference(string directory, string projectPath, TwinProject prj)
             {
-                ProjecFileInfo = new FileInfo(Path.GetFullPath(Path.Combine(directory, DirectSolution.ToLocalPath(projectPath))));
+                ProjectFileInfo = new FileInfo(Path.GetFullPath(Path.Combine(directory, DirectSolution.ToLocalPath(projectPath))));
                 _prj = prj;
             }
 
             public TwinProject Twin => _prj;
-            public FileInfo ProjecFileInfo { get; }
-            public string ProjectFilePath => ProjecFileInfo.FullName;
+            public FileInfo ProjectFileInfo { get; }
+            public string ProjectFilePath => ProjectFileInfo.FullName;
             /// <summary>
             /// The project's folder, not the project file, identifies a project reference. This is
             /// what matching against the package cache layout and the _meta lookup expect.
             /// </summary>
-            public string ReferencePath => ProjecFileInfo.Directory.FullName;
+            public string ReferencePath => ProjectFileInfo.Directory.FullName;
 
             public string Version
             {
@@ -583,7 +583,7 @@ namespace Vortex.Adapter.Project.Direct
             FileInfo metaProjectSetting = null;
 
             var VersionFi = referenceDirectory.EnumerateFiles("version.info", SearchOption.AllDirectories).FirstOrDefault();
-            var comapnyFi = referenceDirectory.EnumerateFiles("company.info", SearchOption.AllDirectories).FirstOrDefault();
+            var companyFi = referenceDirectory.EnumerateFiles("company.info", SearchOption.AllDirectories).FirstOrDefault();
             var titleFi = referenceDirectory.EnumerateFiles("title.info", SearchOption.AllDirectories).FirstOrDefault();
             var placeholderFi = referenceDirectory.EnumerateFiles("placeholder.info", SearchOption.AllDirectories).FirstOrDefault();
 
@@ -623,9 +623,9 @@ namespace Vortex.Adapter.Project.Direct
                     version = asr.ReadToEnd();
                 }
 
-                if (comapnyFi != null)
+                if (companyFi != null)
                 {
-                    using (StreamReader sr = new StreamReader(comapnyFi.FullName))
+                    using (StreamReader sr = new StreamReader(companyFi.FullName))
                     {
                         company = sr.ReadToEnd();
                     }
@@ -697,7 +697,7 @@ namespace Vortex.Adapter.Project.Direct
 
             // Try to find metadata
             var VersionFi = metaDirectory.EnumerateFiles("version.info", SearchOption.AllDirectories).FirstOrDefault();
-            var comapnyFi = metaDirectory.EnumerateFiles("company.info", SearchOption.AllDirectories).FirstOrDefault();
+            var companyFi = metaDirectory.EnumerateFiles("company.info", SearchOption.AllDirectories).FirstOrDefault();
             var titleFi = metaDirectory.EnumerateFiles("title.info", SearchOption.AllDirectories).FirstOrDefault();
             var placeholderFi = metaDirectory.EnumerateFiles("placeholder.info", SearchOption.AllDirectories).FirstOrDefault();
 
@@ -720,7 +720,7 @@ namespace Vortex.Adapter.Project.Direct
                 // The owning project's own source metadata is used as the default. Any .info file
                 // found under _meta overrides the corresponding value.
                 var version = this.PlcProject.Source.GetPlcProjectVersionInfo();
-                var comapany = this.PlcProject.Source.GetPlcCompanyInfo();
+                var company = this.PlcProject.Source.GetPlcCompanyInfo();
                 var title = this.PlcProject.Source.GetPlcTitleInfo();
                 var placeholder = this.PlcProject.Source.GetPlcPlaceholderInfo();
 
@@ -731,11 +731,11 @@ namespace Vortex.Adapter.Project.Direct
                         version = sr.ReadToEnd();
                     }
                 }
-                if (comapnyFi != null)
+                if (companyFi != null)
                 {
-                    using (StreamReader sr = new StreamReader(comapnyFi.FullName))
+                    using (StreamReader sr = new StreamReader(companyFi.FullName))
                     {
-                        comapany = sr.ReadToEnd();
+                        company = sr.ReadToEnd();
                     }
                 }
                 if (titleFi != null)
@@ -770,7 +770,7 @@ namespace Vortex.Adapter.Project.Direct
                                         ? metadataFile.Name.Replace(".library", string.Empty).Replace(".compiled-library", string.Empty)
                                         : null,
                     Version = version,
-                    Company = comapany,
+                    Company = company,
                     Title = title,
                     Placeholder = placeholder,
                     IsProjectReference = true,

@@ -38,7 +38,7 @@ namespace Vortex.Adapter.Project.Direct
         private void GetMeDte(string solutionFile)
         {
             // When disabled, the environment is never looked up: _dte stays null, Culture stays
-            // null and IsFiltredSolution returns false.
+            // null and IsFilteredSolution returns false.
             if (!DoRequireOpenSolution)
                 return;
 
@@ -61,14 +61,14 @@ namespace Vortex.Adapter.Project.Direct
             }
 
 
-            DetermineCutlure();
+            DetermineCulture();
 
 
             MessageFilter.Revoke();
         }
 
 
-        private void DetermineCutlure()
+        private void DetermineCulture()
         {
             // Only a German command name yields "de"; every other interface language falls back to
             // "en".
@@ -103,7 +103,7 @@ namespace Vortex.Adapter.Project.Direct
         public string Culture { get; private set; }
 
 
-        public bool IsFiltredSolution
+        public bool IsFilteredSolution
         {
             get
             {
