@@ -154,7 +154,7 @@ namespace Vortex.Adapter.Project.Direct
             var collectedPLCProjects = new List<string>();
 
             // Both .tsproj and .tspproj are read as XAE projects.
-            foreach (var tcProjectFile in SolutionProjects.Where(p => p.FullName.EndsWith(".tsproj") || p.FullName.EndsWith(".tspproj")).Select(f => f))
+            foreach (var tcProjectFile in SolutionProjects.Where(p => p.FullName.EndsWith(".tsproj") || p.FullName.EndsWith(".tspproj")))
             {
                 try
                 {

@@ -69,7 +69,7 @@ namespace Vortex.Adapter.Project.Direct
 
         public PlcProject CreatePlcProject(DirectSolution solution)
         {
-            return new PlcProject(this, (DirectSolution)solution);
+            return new PlcProject(this, solution);
         }
 
         #endregion // Methods
@@ -197,7 +197,7 @@ namespace Vortex.Adapter.Project.Direct
                 return PlcObjects.ToList().FindAll(p => 
                     (p.Item is TcPlcObjectPou pouItem) && 
                     (p.Item as TcPlcObjectPou).BlockType() == BlockTypeEnum.PROGRAM).ConvertAll(p => 
-                    new ImplementationBlock((ITcPlcImplementation)(p.Item as TcPlcObjectPou),Namespace));
+                    new ImplementationBlock(p.Item as TcPlcObjectPou,Namespace));
             }
         }
 
@@ -212,7 +212,7 @@ namespace Vortex.Adapter.Project.Direct
                 return Duts.ToList().FindAll(p => 
                     (p !=null) && 
                     p.BlockType() == BlockTypeEnum.STRUCT).ConvertAll(p =>
-                    new DeclarationBlock((ITcPlcDeclaration)(p),Namespace));
+                    new DeclarationBlock(p,Namespace));
             }
         }
         public IEnumerable<IDeclarationBlock> EnumBlocks
@@ -220,7 +220,7 @@ namespace Vortex.Adapter.Project.Direct
             get
             {
                 return Duts.ToList().FindAll(p => p != null && p.BlockType() == BlockTypeEnum.ENUM).ConvertAll(p =>
-                    new DeclarationBlock((ITcPlcDeclaration)p, Namespace));
+                    new DeclarationBlock(p, Namespace));
             }
         }
         public IEnumerable<IDeclarationBlock> UnionBlocks
@@ -228,7 +228,7 @@ namespace Vortex.Adapter.Project.Direct
             get
             {
                 return Duts.ToList().FindAll(p => p != null && p.BlockType() == BlockTypeEnum.UNION).ConvertAll(p =>
-                    new DeclarationBlock((ITcPlcDeclaration)p, Namespace));
+                    new DeclarationBlock(p, Namespace));
             }
         }
         public IEnumerable<IDeclarationBlock> AliasBlocks
@@ -236,7 +236,7 @@ namespace Vortex.Adapter.Project.Direct
             get
             {
                 return Duts.ToList().FindAll(p => p != null && p.BlockType() == BlockTypeEnum.ALIAS).ConvertAll(p =>
-                    new DeclarationBlock((ITcPlcDeclaration)p, Namespace));
+                    new DeclarationBlock(p, Namespace));
             }
         }
         /// <summary>
@@ -247,7 +247,7 @@ namespace Vortex.Adapter.Project.Direct
             get
             {
                 return Gvls.ToList().FindAll(p => p != null).ConvertAll(p =>
-                    new DeclarationBlock((ITcPlcDeclaration)p, Namespace));
+                    new DeclarationBlock(p, Namespace));
             }
         }
 
@@ -256,7 +256,7 @@ namespace Vortex.Adapter.Project.Direct
             get
             {
                 return Pous.ToList().FindAll(p => p != null && p.BlockType() == BlockTypeEnum.FUNCTION_BLOCK).ConvertAll(p =>
-                    new ImplementationBlock((ITcPlcImplementation)p, Namespace));
+                    new ImplementationBlock(p, Namespace));
             }
         }
         #endregion //IPropertySource Members

@@ -226,7 +226,7 @@ namespace Vortex.Adapter.Project.Direct
         {
             if (!config.LibraryOutputDirectory.StartsWith(ProjectFileInfo.Directory.FullName))
             {
-                string metaDataDir = Path.Combine(new string[] { MetaLibDestinationDir, "out", "_meta" });
+                string metaDataDir = Path.Combine(MetaLibDestinationDir, "out", "_meta");
 
                 if (!Directory.Exists(metaDataDir))
                 {
@@ -469,10 +469,9 @@ namespace Vortex.Adapter.Project.Direct
         {
             try
             {
-                var csprojDocument = projectDocument;
                 var directory = FileDirectory(pathToCsproj);
-                var packages = PackageReferences(csprojDocument, pathToCsproj);
-                var prj = ProjectReferences(csprojDocument, directory, twinProject);
+                var packages = PackageReferences(projectDocument, pathToCsproj);
+                var prj = ProjectReferences(projectDocument, directory, twinProject);
 
                 return packages.Concat(prj);
             }
