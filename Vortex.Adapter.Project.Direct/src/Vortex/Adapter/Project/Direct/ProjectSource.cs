@@ -299,7 +299,7 @@ namespace Vortex.Adapter.Project.Direct
             else
             {
                 // Fixed default, used when the project has no Company element.
-                return "Vortex.Library";
+                return Constants.VortexCompanyName;
             }
         }
 

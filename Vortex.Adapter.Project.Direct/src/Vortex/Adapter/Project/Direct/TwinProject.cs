@@ -613,7 +613,7 @@ namespace Vortex.Adapter.Project.Direct
                    .FullName;
 
                 var version = "unknown-version";
-                var company = "Vortex.Library";
+                var company = Constants.VortexCompanyName;
                 string title = null;
                 string placeholder = null;
 
