@@ -148,7 +148,7 @@ namespace vortex.compiler.Coding
             // The return of p must stay last so that every copied statement runs before the method
             // exits.
             cStatementSyntaxes.Add(
-                SyntaxFacotryAppendix.ReturnStatement("p")
+                SyntaxFactoryAppendix.ReturnStatement("p")
             );
 
             if (createIdentifierName == null)
@@ -280,7 +280,7 @@ namespace vortex.compiler.Coding
                                 .WithVariables(
                                     SyntaxFactory.SingletonSeparatedList<VariableDeclaratorSyntax>(
                                         SyntaxFactory.VariableDeclarator(
-                                                SyntaxFactory.Identifier(SyntaxFacotryAppendix.PlainerPrefix +
+                                                SyntaxFactory.Identifier(SyntaxFactoryAppendix.PlainerPrefix +
                                                                          varDeclaration.Identifier))
                                             .WithInitializer(variableValue != null
                                                 ? SyntaxFactory.EqualsValueClause(

@@ -6,7 +6,7 @@ namespace vortex.compiler.Coding
     /// <summary>
     /// Short forms of SyntaxFactory calls the builders repeat.
     /// </summary>
-    public static class SyntaxFacotryAppendix
+    public static class SyntaxFactoryAppendix
     {
         /// <summary>
         /// Prefix of the readonly field that holds a constant in the plain class.
