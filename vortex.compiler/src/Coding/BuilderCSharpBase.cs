@@ -19,9 +19,9 @@ namespace vortex.compiler.Coding
     {
         #region Public Constructors
 
-        public BuilderCSharpBase(AstConstructibleBlockNode astContructible)
+        public BuilderCSharpBase(AstConstructibleBlockNode astConstructible)
         {
-            AstConstructible = astContructible;
+            AstConstructible = astConstructible;
         }
 
         #endregion Public Constructors

@@ -26,7 +26,7 @@ namespace vortex.compiler.Coding
             CreateVortexerObjectMembers();
             CreateNameMembers();
             CodeFirstPlainShadowingStatement();
-            CreateMashallingMethodDefinitions();
+            CreateMarshallingMethodDefinitions();
             CreateOnlineMethodDefinitions();
             CreateCopyFromShadowToConnectedMethodDefinitions();
             CreatePlainToNonconnectedCopyMethodDefinition();

@@ -32,7 +32,7 @@ namespace vortex.compiler.Coding
         string mInterfaceOnlyTypeName = typeof(ITranslator).FullName;
 
 
-        public BuilderOnliner(AstConstructibleBlockNode astContructible) : base(astContructible)
+        public BuilderOnliner(AstConstructibleBlockNode astConstructible) : base(astConstructible)
         {
         }
 
@@ -203,7 +203,7 @@ namespace vortex.compiler.Coding
             AssetPhase1Code(0, statement);
         }
 
-        void CreateMashallingMethodDefinitions()
+        void CreateMarshallingMethodDefinitions()
         {
             // When a known type is extended, the base already has a member with this name, and the
             // `new` modifier hides it explicitly so the generated code compiles without the hiding

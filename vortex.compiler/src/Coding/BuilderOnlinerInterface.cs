@@ -51,8 +51,8 @@ namespace vortex.compiler.Coding
             }
         }
 
-        public BuilderOnlinerInterface(AstConstructibleBlockNode astContructible)
-                    : base(astContructible)
+        public BuilderOnlinerInterface(AstConstructibleBlockNode astConstructible)
+                    : base(astConstructible)
         {
         }
         #region IBuilderCSharpCoder

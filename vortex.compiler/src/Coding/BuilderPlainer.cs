@@ -33,7 +33,7 @@ namespace vortex.compiler.Coding
 
         private readonly List<IBuilderPlainerCopyMethod> _copyMethods = new List<IBuilderPlainerCopyMethod>();
 
-        public BuilderPlainer(AstConstructibleBlockNode astContructible) : base(astContructible)
+        public BuilderPlainer(AstConstructibleBlockNode astConstructible) : base(astConstructible)
         {
         }
 

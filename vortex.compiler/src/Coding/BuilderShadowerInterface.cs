@@ -26,8 +26,8 @@ namespace vortex.compiler.Coding
         private readonly string FnCopyToOnlineAssign = "FnCopyShadowerShall";
         private readonly List<StatementSyntax> addedSetterBodies = new List<StatementSyntax>();
 
-        public BuilderShadowerInterface(AstConstructibleBlockNode astContructible)
-            : base(astContructible)
+        public BuilderShadowerInterface(AstConstructibleBlockNode astConstructible)
+            : base(astConstructible)
         {
         }
 

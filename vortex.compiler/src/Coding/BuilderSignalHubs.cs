@@ -17,8 +17,8 @@ namespace vortex.compiler.Coding
 
         public string TypeName => $"{AstConstructible.Namespace}.{AstConstructible.Name}";
         // C'tor
-        public BuilderSignalHubs(AstConstructibleBlockNode astContructible)
-            : base(astContructible) { }
+        public BuilderSignalHubs(AstConstructibleBlockNode astConstructible)
+            : base(astConstructible) { }
 
 
         private SyntaxList<StatementSyntax> Instances

@@ -20,8 +20,8 @@ namespace vortex.compiler.Coding
 
         private readonly List<AstVarDeclaration> _mediatorVars = new List<AstVarDeclaration>();
 
-        public BuilderSignalRTsMediator(AstConstructibleBlockNode astContructible)
-             : base(astContructible) { }
+        public BuilderSignalRTsMediator(AstConstructibleBlockNode astConstructible)
+             : base(astConstructible) { }
 
 
         public void CodeCrossObjects(VComplexType vtype, CoderShellConstructible coderShell)

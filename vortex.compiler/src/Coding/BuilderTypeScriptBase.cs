@@ -6,9 +6,9 @@ namespace vortex.compiler.Coding
 {
     public class BuilderTypeScriptBase
     {
-        public BuilderTypeScriptBase(AstConstructibleBlockNode astContructible)
+        public BuilderTypeScriptBase(AstConstructibleBlockNode astConstructible)
         {
-            AstConstructible = astContructible;
+            AstConstructible = astConstructible;
         }
 
         protected AstConstructibleBlockNode AstConstructible { get; private set; }

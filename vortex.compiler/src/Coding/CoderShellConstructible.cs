@@ -32,15 +32,15 @@ namespace vortex.compiler.Coding
 
         #region ctor
 
-        public CoderShellConstructible(AstConstructibleBlockNode astContructible)
+        public CoderShellConstructible(AstConstructibleBlockNode astConstructible)
         {
-            astConstructible = astContructible;
+            this.astConstructible = astConstructible;
 
 
-            onliner = new BuilderOnliner(astContructible);
-            onlinerInterface = new BuilderOnlinerInterface(astContructible);
-            shadowerInterface = new BuilderShadowerInterface(astContructible);
-            plainer = new BuilderPlainer(astContructible);
+            onliner = new BuilderOnliner(astConstructible);
+            onlinerInterface = new BuilderOnlinerInterface(astConstructible);
+            shadowerInterface = new BuilderShadowerInterface(astConstructible);
+            plainer = new BuilderPlainer(astConstructible);
 
             _constructibleCSharpCoder.Add(typeof(BuilderOnliner), onliner);
             _constructibleCSharpCoder.Add(typeof(BuilderOnlinerInterface), onlinerInterface);
