@@ -30,7 +30,7 @@ namespace vortex.compiler
         public const string PhysicalAddress = "PhysicalAddress";
         public const string PhysicalAddressNamespace = "Vortex.Connector";
         public const string PhysicalAddressPlcType = "%I*";
-        public const string PhysicalAddressProjectType_S0Share = "%Q*";
+        public const string PhysicalAddressProjectType = "%Q*";
         public const string PhysicalAddressPlcTypeArg = "Input";
         public const string PhysicalAddressProjectTypeArg = "Output";
         #endregion

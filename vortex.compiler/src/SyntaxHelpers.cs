@@ -124,23 +124,23 @@ namespace vortex.compiler
         /// </summary>
         public static bool AddedAttributeMemberExists(VComplexType attachedType, AstAddPropertyAttribute attribute, bool exists = false)
         {
-            var localVariables = attachedType;
+            var type = attachedType;
             while (true)
             {
-                if (localVariables == null) return exists;
+                if (type == null) return exists;
 
                 // Each level is parsed and compiled before its Knowable and AstNode are read.
-                localVariables.ParseAndCompile();
+                type.ParseAndCompile();
 
-                if (localVariables.Knowable != KnowableEnum.Source) break;
+                if (type.Knowable != KnowableEnum.Source) break;
 
-                exists = localVariables.AstNode.AddedPropertyExists(attribute.AddedPropertyName);
+                exists = type.AstNode.AddedPropertyExists(attribute.AddedPropertyName);
                 if (exists)
                 {
                     return true;
                 }
 
-                localVariables = localVariables.AstNode.VTypeExtended;
+                type = type.AstNode.VTypeExtended;
 
             }
 
@@ -451,7 +451,7 @@ namespace vortex.compiler
 
         internal static SyntaxTrivia NoProperties() =>
             PragmaWarning(new List<string> { "CS0169", "CS0114", "CS0108", "CS1570" });
-        internal static SyntaxTrivia PragmaWarning(IEnumerable<string> i)
+        internal static SyntaxTrivia PragmaWarning(IEnumerable<string> errorCodes)
         {
             var triviaNormalization = SyntaxFactory.PragmaWarningDirectiveTrivia(
                 SyntaxFactory.Token(SyntaxKind.DisableKeyword), true);
@@ -459,7 +459,7 @@ namespace vortex.compiler
             return SyntaxFactory.Trivia(
                 triviaNormalization.WithErrorCodes(
                     SyntaxFactory.SeparatedList<ExpressionSyntax>(
-                        i.Select(p => SyntaxFactory.IdentifierName(p)))));
+                        errorCodes.Select(p => SyntaxFactory.IdentifierName(p)))));
 
         }
 

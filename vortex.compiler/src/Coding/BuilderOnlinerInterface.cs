@@ -65,11 +65,11 @@ namespace vortex.compiler.Coding
             CodeVMemberMethods(block);
         }
 
-        private void CodeVMemberMethods(AstConstructibleBlockNode hd)
+        private void CodeVMemberMethods(AstConstructibleBlockNode block)
         {
             var currentMethods = MemberMethods;
 
-            AddMethods(currentMethods.AddRange(SyntaxHelpers.CreateAddedPropertiesInterface(hd)));
+            AddMethods(currentMethods.AddRange(SyntaxHelpers.CreateAddedPropertiesInterface(block)));
         }
 
 

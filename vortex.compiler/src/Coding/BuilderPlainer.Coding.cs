@@ -64,7 +64,7 @@ namespace vortex.compiler.Coding
         /// <summary>
         /// Drops what the plain class collected, so the block can be coded again.
         /// </summary>
-        internal void CleanBackulsFiles()
+        internal void ClearCollectedCode()
         {
             _constructMembers = default(SyntaxList<MemberDeclarationSyntax>);
             _constructStatements = default(SyntaxList<StatementSyntax>);

@@ -124,36 +124,36 @@ namespace vortex.compiler.Coding
             base.ConstructMembers(members.Add(MakeVariableArrayProperty(node)));
         }
 
-        private void BuildCopyPlainMethods(VComplexType vtype, CoderShellConstructible l,
+        private void BuildCopyPlainMethods(VComplexType vtype, CoderShellConstructible coderShell,
             List<StatementSyntax> arrayCodeStatements)
         {
-            var createIdentifierName = vtype.GetConstructibleDefinition().GetPlainer().TypeName;
+            var plainerTypeName = vtype.GetConstructibleDefinition().GetPlainer().TypeName;
             var complexType = vtype.AstNode;
 
-            List<StatementSyntax> cStatementSyntaxes = new List<StatementSyntax>();
+            List<StatementSyntax> statements = new List<StatementSyntax>();
 
             if (AstConstructible.IsExtendedByKnownType)
             {
                 // The base call goes first, so inherited members are filled before this type's own
                 // statements run.
-                cStatementSyntaxes.Add(
+                statements.Add(
                     SyntaxFactory.ParseStatement("base." + CreatePlainerTypeMethodName + "(p);"));
             }
 
 
-            cStatementSyntaxes.AddRange(arrayCodeStatements);
+            statements.AddRange(arrayCodeStatements);
             
 
 
             // The return of p must stay last so that every copied statement runs before the method
             // exits.
-            cStatementSyntaxes.Add(
+            statements.Add(
                 SyntaxFactoryAppendix.ReturnStatement("p")
             );
 
-            if (createIdentifierName == null)
+            if (plainerTypeName == null)
             {
-                createIdentifierName = "";
+                plainerTypeName = "";
             }
 
             var methodName = CreatePlainerTypeMethodName;
@@ -166,22 +166,22 @@ namespace vortex.compiler.Coding
             // builder's TypeName. For Name "Drive" the parameter list is "(PlainerDrive p)".
             MethodDeclarationSyntax methodDeclaration =
                 SyntaxFactory.MethodDeclaration(
-                        SyntaxFactory.ParseTypeName(createIdentifierName),
+                        SyntaxFactory.ParseTypeName(plainerTypeName),
                         methodName)
                     .WithParameterList(
                         SyntaxFactory.ParseParameterList("(" + TypeName + " p)"))
                     .WithBody(
                         SyntaxFactory.Block(
-                            cStatementSyntaxes))
+                            statements))
                     .WithModifiers(
                         SyntaxFactory.TokenList(
                             SyntaxFactory.Token(SyntaxKind
                                 .PublicKeyword)));
 
-            BuilderOnliner builderOnliner = l.GetOnliner();
+            BuilderOnliner builderOnliner = coderShell.GetOnliner();
             // The generated method is added to the onliner's member list, not to this plainer's.
             SyntaxList<MemberDeclarationSyntax> onlinerMembers =
-                ((BuilderCSharpBase) l.GetOnliner()).ConstructMembers();
+                ((BuilderCSharpBase) coderShell.GetOnliner()).ConstructMembers();
             ((BuilderCSharpBase) builderOnliner).ConstructMembers(
                 onlinerMembers.Add(methodDeclaration)
             );

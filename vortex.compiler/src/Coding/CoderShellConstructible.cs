@@ -49,14 +49,14 @@ namespace vortex.compiler.Coding
 
             // The copy runs after all registrations. A builder added to a language map later would
             // never be reached by the Code* calls.
-            foreach (var dem in _constructibleCSharpCoder)
+            foreach (var coder in _constructibleCSharpCoder)
             {
-                _allBuilderCoders.Add(dem.Key, dem.Value);
+                _allBuilderCoders.Add(coder.Key, coder.Value);
             }
 
-            foreach (var dem in _constructibleTypeScriptCoder)
+            foreach (var coder in _constructibleTypeScriptCoder)
             {
-                _allBuilderCoders.Add(dem.Key, dem.Value);
+                _allBuilderCoders.Add(coder.Key, coder.Value);
             }
         }
 
@@ -182,14 +182,14 @@ namespace vortex.compiler.Coding
             // Every builder finishes CodeCrossObjects before any builder starts
             // CreateDeclarations, so declarations can refer to cross objects made by other
             // builders. Merging the two loops would lose that.
-            foreach (var bui in _allBuilderCoders)
+            foreach (var builder in _allBuilderCoders)
             {
-                bui.Value.CodeCrossObjects(vtype, this);
+                builder.Value.CodeCrossObjects(vtype, this);
             }
 
-            foreach (var iA in _allBuilderCoders)
+            foreach (var builder in _allBuilderCoders)
             {
-                iA.Value.CreateDeclarations(vtype, this);
+                builder.Value.CreateDeclarations(vtype, this);
             }
         }
 
@@ -210,11 +210,11 @@ namespace vortex.compiler.Coding
                 List<Microsoft.CodeAnalysis.CSharp.Syntax.TypeDeclarationSyntax> list = new List<Microsoft.CodeAnalysis.CSharp.Syntax.TypeDeclarationSyntax>();
 
                 // Builders with no declaration yet are skipped, so the list may be empty.
-                foreach (var iA in _constructibleCSharpCoder)
+                foreach (var builder in _constructibleCSharpCoder)
                 {
-                    if (iA.Value.DeclarationSyntax != null)
+                    if (builder.Value.DeclarationSyntax != null)
                     {
-                        list.Add(iA.Value.DeclarationSyntax);
+                        list.Add(builder.Value.DeclarationSyntax);
                     }
                 }
                 return list;
@@ -227,13 +227,13 @@ namespace vortex.compiler.Coding
             {
                 List<string> sources = new List<string>();
 
-                foreach (var iA in _constructibleTypeScriptCoder)
+                foreach (var builder in _constructibleTypeScriptCoder)
                 {
-                    if (iA.Value.DeclarationSyntax != null)
+                    if (builder.Value.DeclarationSyntax != null)
                     {
                         // One builder can yield several declarations, and each becomes its own
                         // source string.
-                        foreach (var syntax in iA.Value.DeclarationSyntax)
+                        foreach (var syntax in builder.Value.DeclarationSyntax)
                         {
                             sources.Add(syntax.ToString());
                         }
@@ -263,10 +263,10 @@ namespace vortex.compiler.Coding
         BuilderPlainer plainer;
         BuilderShadowerInterface shadowerInterface;
 
-        internal void CleanBackulsFiles()
+        internal void ClearCollectedCode()
         {
             // Only the plainer builder takes part.
-            plainer.CleanBackulsFiles();
+            plainer.ClearCollectedCode();
         }
 
         #endregion

@@ -14,7 +14,7 @@ namespace vortex.compiler.Coding
             AddMetaLibraryDescriptors(vtype);
             TypeDeclaration = SyntaxFactory.EnumDeclaration(vtype.TypeName)
                 .WithModifiers(SyntaxFactory.TokenList(SyntaxFactory.Token(SyntaxKind.PublicKeyword)))
-                .WithMembers(_enumMembers_)
+                .WithMembers(_enumMembers)
                 .AddAttributeLists(Attributes.ToArray());
         }
     }

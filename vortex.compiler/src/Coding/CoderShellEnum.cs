@@ -29,8 +29,8 @@ namespace vortex.compiler.Coding
             }
         }
 
-        SeparatedSyntaxList<EnumMemberDeclarationSyntax> _enumMembers_;
-        SyntaxList<AttributeListSyntax> _attributes_;
+        SeparatedSyntaxList<EnumMemberDeclarationSyntax> _enumMembers;
+        SyntaxList<AttributeListSyntax> _attributes;
 
         public void AddEnumeratorMember(AstEnumItem enumMember)
         {
@@ -39,14 +39,14 @@ namespace vortex.compiler.Coding
             // are added therefore fixes their values.
             if (enumMember.Value == null)
             {
-                var mem1 = SyntaxFactory.EnumMemberDeclaration(SyntaxFactory.Identifier(enumMember.Identifier));
-                mem1 = mem1.WithLeadingTrivia(SyntaxFactory.Trivia(SyntaxHelpers.GetCoderShellDocumentationCommentTrivia(enumMember.DocumentationComment)));
+                var member = SyntaxFactory.EnumMemberDeclaration(SyntaxFactory.Identifier(enumMember.Identifier));
+                member = member.WithLeadingTrivia(SyntaxFactory.Trivia(SyntaxHelpers.GetCoderShellDocumentationCommentTrivia(enumMember.DocumentationComment)));
                 // Syntax lists are immutable, so Add returns a new list that must be stored back.
-                _enumMembers_ = this._enumMembers_.Add(mem1);
+                _enumMembers = this._enumMembers.Add(member);
             }
             else
             {
-                EnumMemberDeclarationSyntax mem2 = SyntaxFactory.EnumMemberDeclaration
+                EnumMemberDeclarationSyntax member = SyntaxFactory.EnumMemberDeclaration
                     (
                         default(SyntaxList<AttributeListSyntax>),
                         SyntaxFactory.Identifier(enumMember.Identifier),
@@ -55,8 +55,8 @@ namespace vortex.compiler.Coding
                             SyntaxFactory.LiteralExpression(SyntaxKind.NumericLiteralExpression, SyntaxFactory.Literal(enumMember.Value))
                         )
                     );
-                mem2 = mem2.WithLeadingTrivia(SyntaxFactory.Trivia(SyntaxHelpers.GetCoderShellDocumentationCommentTrivia(enumMember.DocumentationComment)));
-                _enumMembers_ = this._enumMembers_.Add(mem2);
+                member = member.WithLeadingTrivia(SyntaxFactory.Trivia(SyntaxHelpers.GetCoderShellDocumentationCommentTrivia(enumMember.DocumentationComment)));
+                _enumMembers = this._enumMembers.Add(member);
             }
         }
 
@@ -73,13 +73,13 @@ namespace vortex.compiler.Coding
                 {
                     string NodeParam;
                     string PropertyContent;
-                    string _value_ = SyntaxHelpers.GetCleanString(propertyAttr.AddedPropertyValue);
-                    if (_value_ == "Common")
+                    string value = SyntaxHelpers.GetCleanString(propertyAttr.AddedPropertyValue);
+                    if (value == "Common")
                     {
                         NodeParam = string.Empty;
                     }
                     else
-                    if (_value_ == "Detailed")
+                    if (value == "Detailed")
                     {
                         NodeParam = string.Format("OverviewType.{0}, ", propertyAttr.AddedPropertyValue);
                     }
@@ -88,7 +88,7 @@ namespace vortex.compiler.Coding
                         // Any value other than Common or Detailed becomes a member name. For
                         // example, "Foo" gives "DescriptorTypeEnum.Foo, ", so the cleaned value
                         // must be a valid identifier.
-                        NodeParam = $"DescriptorTypeEnum.{_value_}, ";
+                        NodeParam = $"DescriptorTypeEnum.{value}, ";
                     }
                     // The trailing newline ends the "// end" line comment, so the next entry or
                     // the closing brace of the array is not swallowed into that comment once the
@@ -137,11 +137,11 @@ namespace vortex.compiler.Coding
         {
             get
             {
-                return _attributes_;
+                return _attributes;
             }
             set
             {
-                _attributes_ = value;
+                _attributes = value;
             }
         }
 

@@ -11,14 +11,14 @@ namespace vortex.compiler.Coding
         {
             // The type name ProjectName + TwinObjectSuffix matches the partial class name written
             // by GetConnectorSource.
-            var ct = project.UpdateOrAddVType(
+            var connectorType = project.UpdateOrAddVType(
                 new SType(project.ProjectName + TwinObjectSuffix,
                 GetConnectorSource(project)));
 
-            ct.MakeConnectorType();
-            ct.ParseAndCompile();
+            connectorType.MakeConnectorType();
+            connectorType.ParseAndCompile();
 
-            return ct.AstNode.TypeDeclarationTrees.CSharpDeclarationSyntaxNodes;
+            return connectorType.AstNode.TypeDeclarationTrees.CSharpDeclarationSyntaxNodes;
         }
 
         /// <summary>
@@ -36,13 +36,13 @@ namespace vortex.compiler.Coding
                 namespace {project.DefaultNamespace}{{
                     public partial class {project.ProjectName}{TwinObjectSuffix}" + "{";
 
-            foreach (VComplexType ct in project.RootTypes)
+            foreach (VComplexType rootType in project.RootTypes)
             {
                 // Example: root type Motor gets an empty partial class attributed with hub type
                 // MotorTwinCATHub.
                 model += $@"
-                              [SignalR(HubType = typeof({ct.TypeName}TwinCATHub))]
-                                  public partial class {ct.TypeName} " + " : ICodePropertyMembers { }";
+                              [SignalR(HubType = typeof({rootType.TypeName}TwinCATHub))]
+                                  public partial class {rootType.TypeName} " + " : ICodePropertyMembers { }";
             }
 
             // Closes the outer partial class and the namespace.

@@ -234,8 +234,8 @@ namespace vortex.compiler.Compiler {
 
         internal bool IsCompiled() => compiled;
 
-        private void PostCompileAndFlag(bool dy) {
-            compiled = dy;
+        private void PostCompileAndFlag(bool isCompiled) {
+            compiled = isCompiled;
         }
 
         public string TypeName { get; private set; }

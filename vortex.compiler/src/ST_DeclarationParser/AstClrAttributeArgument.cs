@@ -14,16 +14,16 @@ namespace vortex.compiler.ST_DeclarationParser
     /// </summary>
     public class AstClrAttributeArgument : AstNodeBase
     {
-        private string _namespace;
+        private string _termName;
 
         protected override void InitMe(DefaultAstContext context, ParseTreeNode treeNode)
         {
             // The child's term name selects the kind. A name matching none of the four branches
             // leaves ArgumentType at NumberLiteral, the enum's zero value, and AttributeValue
             // null.
-            _namespace = treeNode.ChildNodes[0].Term.Name;
+            _termName = treeNode.ChildNodes[0].Term.Name;
             
-            if (_namespace == Nonterminals.CSharpQualifiedIdentifier.Name)
+            if (_termName == Nonterminals.CSharpQualifiedIdentifier.Name)
             {
                 try 
                 {
@@ -37,7 +37,7 @@ namespace vortex.compiler.ST_DeclarationParser
                     throw new Exception("Unknown CLR attribute type.");
                 }
             }
-            else if (_namespace == Nonterminals.CSharpTypeOfExpression.Name)
+            else if (_termName == Nonterminals.CSharpTypeOfExpression.Name)
             {
                 ArgumentType = ArgumentTypeEnum.TypeOfExpression;
                 try 
@@ -51,17 +51,17 @@ namespace vortex.compiler.ST_DeclarationParser
                     throw new Exception("Unknown CLR attribute type.");
                 }
             }
-            else if (_namespace == Nonterminals.CSharpNumberLiteral.Name)
+            else if (_termName == Nonterminals.CSharpNumberLiteral.Name)
             {
                 ArgumentType = ArgumentTypeEnum.NumberLiteral;
-                AttributeValue = Convert.ToString(TreeNodeHelpers.GetTheOnlyNode(treeNode, _namespace).Token.Value, CultureInfo.InvariantCulture);
+                AttributeValue = Convert.ToString(TreeNodeHelpers.GetTheOnlyNode(treeNode, _termName).Token.Value, CultureInfo.InvariantCulture);
             }
-            else if (_namespace == Nonterminals.CSharpStringLiteral.Name)
+            else if (_termName == Nonterminals.CSharpStringLiteral.Name)
             {
                 ArgumentType = ArgumentTypeEnum.StringLiteral;
                 // The token value (its escapes already resolved) is written back as a quoted,
                 // escaped C# string literal.
-                AttributeValue = SymbolDisplay.FormatLiteral(TreeNodeHelpers.GetTheOnlyNode(treeNode, _namespace).Token.ValueString, true);
+                AttributeValue = SymbolDisplay.FormatLiteral(TreeNodeHelpers.GetTheOnlyNode(treeNode, _termName).Token.ValueString, true);
             }
         }
 

@@ -7,7 +7,7 @@ namespace vortex.compiler.ST_DeclarationParser
 
     public partial class DeclarationGrammar : Grammar
     {
-        private static DeclarationGrammar adp;
+        private static DeclarationGrammar instance;
 
         public readonly NonTerminal BLOCK = new NonTerminal("BLOCK", typeof(AstConstructibleBlockNode));
         public readonly NonTerminal FB = new NonTerminal("FB", typeof(AstNodeFB));
@@ -545,11 +545,11 @@ namespace vortex.compiler.ST_DeclarationParser
         {
             get
             {
-                if (adp == null)
+                if (instance == null)
                 {
-                    adp = new DeclarationGrammar();
+                    instance = new DeclarationGrammar();
                 }
-                return adp;
+                return instance;
             }
         }
     }

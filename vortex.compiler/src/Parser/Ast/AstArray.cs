@@ -164,9 +164,9 @@ namespace vortex.compiler.Parser.Ast
                 {
                     var tmpList = new List<int>();
 
-                    foreach (var itemm in item)
+                    foreach (var value in item)
                     {
-                        tmpList.Add(itemm);
+                        tmpList.Add(value);
                     }
 
                     tmpList.Add(j);

@@ -16,8 +16,8 @@ namespace vortex.compiler.Parser.Ast
         {
             // The base type is resolved and stored in VTypeExtended before any var block or method
             // is coded.
-            var vb = vtype.VProject.GetExtendingType(Extends);
-            VTypeExtended = vb;
+            var extendedType = vtype.VProject.GetExtendingType(Extends);
+            VTypeExtended = extendedType;
 
             // Add our var blocks.
             VarDeclarationSection.Code(context, vtype);
@@ -62,11 +62,11 @@ namespace vortex.compiler.Parser.Ast
             {
                 CodeSysAttributes = blockAttributes.GetAllNodes(Grammar.Instance.CODESYS_ATTRIBUTE.Name).ConvertAll(attr => attr.AstNode as AstCodeSysAttribute);
                 ClrAttributes = blockAttributes.GetAllNodes(Grammar.Instance.ClrAttribute.Name).ConvertAll(attr => attr.AstNode as AstClrAttribute);
-                var addHidderProperties = blockAttributes.GetAllNodes(Grammar.Instance.AddPropertyAttribute.Name).ConvertAll(attr => attr.AstNode as AstAddPropertyAttribute);
+                var addProperties = blockAttributes.GetAllNodes(Grammar.Instance.AddPropertyAttribute.Name).ConvertAll(attr => attr.AstNode as AstAddPropertyAttribute);
                 // An empty result never replaces AddPropertyAttributes, while the two lists above
                 // are always replaced, even with empty lists.
-                if (addHidderProperties.Count > 0)
-                    AddPropertyAttributes = addHidderProperties;
+                if (addProperties.Count > 0)
+                    AddPropertyAttributes = addProperties;
             }
 
             // Get access modifier

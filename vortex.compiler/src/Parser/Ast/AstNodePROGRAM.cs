@@ -36,11 +36,11 @@ namespace vortex.compiler.Parser.Ast
             {
                 CodeSysAttributes = blockAttributes.GetAllNodes(Grammar.Instance.CODESYS_ATTRIBUTE.Name).ConvertAll(attr => attr.AstNode as AstCodeSysAttribute);
                 ClrAttributes = blockAttributes.GetAllNodes(Grammar.Instance.ClrAttribute.Name).ConvertAll(attr => attr.AstNode as AstClrAttribute);
-                var addHidderProperties = blockAttributes.GetAllNodes(Grammar.Instance.AddPropertyAttribute.Name).ConvertAll(attr => attr.AstNode as AstAddPropertyAttribute);
+                var addProperties = blockAttributes.GetAllNodes(Grammar.Instance.AddPropertyAttribute.Name).ConvertAll(attr => attr.AstNode as AstAddPropertyAttribute);
                 // AddPropertyAttributes is set only when at least one such attribute exists; the
                 // CodeSys and CLR lists are replaced even when empty.
-                if (addHidderProperties.Count > 0)
-                    AddPropertyAttributes = addHidderProperties;
+                if (addProperties.Count > 0)
+                    AddPropertyAttributes = addProperties;
             }
 
             // Get access modifier

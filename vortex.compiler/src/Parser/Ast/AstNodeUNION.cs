@@ -35,9 +35,9 @@ namespace vortex.compiler.Parser.Ast
             return varDeclarationList;
         }
 
-        private void SetVarDeclarationList(AstVarDeclarationList cs)
+        private void SetVarDeclarationList(AstVarDeclarationList list)
         {
-            varDeclarationList = cs;
+            varDeclarationList = list;
         }
 
         protected override void InitMe(DefaultAstContext context, ParseTreeNode treeNode)

@@ -151,7 +151,7 @@ namespace vortex.compiler.Parser.Ast
                 {
                     return Constants.PhysicalAddressPlcTypeArg;
                 }
-                if (_physicalAddressPointer.ToString() == Constants.PhysicalAddressProjectType_S0Share)
+                if (_physicalAddressPointer.ToString() == Constants.PhysicalAddressProjectType)
                 {
                     return Constants.PhysicalAddressProjectTypeArg;
                 }
