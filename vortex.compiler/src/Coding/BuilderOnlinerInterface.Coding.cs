@@ -33,11 +33,11 @@ namespace vortex.compiler.Coding
             {
                 if (member.IsArray)
                 {
-                    CodeAssigningLazyCopyMethod(member.Array, vtypeLazyCopyInterfaceMethods);
+                    CodeAssigningLazyCopyMethod(member.Array, lazyCopyStatements);
                 }
                 else
                 {
-                    CodeAssigningLazyCopyMethod(member, vtypeLazyCopyInterfaceMethods);
+                    CodeAssigningLazyCopyMethod(member, lazyCopyStatements);
                 }
             }
         }

@@ -18,7 +18,7 @@ namespace vortex.compiler.Coding
         private static readonly string CopyMethodName;
         private static readonly string CopySourceName;
 
-        private readonly List<StatementSyntax> vtypeLazyCopyInterfaceMethods = new List<StatementSyntax>();
+        private readonly List<StatementSyntax> lazyCopyStatements = new List<StatementSyntax>();
 
         public string TypeName
         {
@@ -211,7 +211,7 @@ namespace vortex.compiler.Coding
             mtokens.AddRange(hidingTokens);
             // Member statements go after the optional base call, so inherited state is copied
             // before this type's own members.
-            stmts.AddRange(this.vtypeLazyCopyInterfaceMethods);
+            stmts.AddRange(this.lazyCopyStatements);
 
             MethodDeclarationSyntax memberDecl = MethodDeclaration(
                     PredefinedType(

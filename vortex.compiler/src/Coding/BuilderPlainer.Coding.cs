@@ -59,7 +59,7 @@ namespace vortex.compiler.Coding
                             SyntaxKind.SimpleAssignmentExpression, field, SyntaxFactory.IdentifierName("value"))))));
         }
 
-        private SyntaxKind MakeStaticModifierToken(AstArray array) => GetAccessModifier(array);
+        private SyntaxKind MakeAccessModifierToken(AstArray array) => GetAccessModifier(array);
 
         /// <summary>
         /// Drops what the plain class collected, so the block can be coded again.

@@ -200,7 +200,7 @@ namespace vortex.compiler.Coding
         {
             PropertyDeclarationSyntax p = SyntaxFactory.PropertyDeclaration(SyntaxFactory.ParseTypeName(var.PlainerTypeName),
                     SyntaxFactory.Identifier(var.Var.Identifier))
-                .AddModifiers(SyntaxFactory.Token(MakeStaticModifierToken(var)));
+                .AddModifiers(SyntaxFactory.Token(MakeAccessModifierToken(var)));
             return p
                 .AddAccessorListAccessors(
                     SyntaxFactory.AccessorDeclaration(SyntaxKind.GetAccessorDeclaration)

@@ -150,7 +150,7 @@ namespace vortex.compiler.ST_DeclarationParser
         public readonly NonTerminal VARIABLE_ATTRIBUTES = new NonTerminal("VARIABLE_ATTRIBUTES");
         public readonly NonTerminal ClrArgument = new NonTerminal("ClrArgument", typeof(AstClrAttributeArgument));
         public readonly NonTerminal ClrArguments = new NonTerminal("ClrArguments");
-        public readonly Terminal attribute;
+        public readonly Terminal commentOpen;
         public readonly Terminal assign;
         public readonly Terminal apos;
         public readonly Terminal curlyOpen;
@@ -202,7 +202,7 @@ namespace vortex.compiler.ST_DeclarationParser
             bracketClose = ToTerm(")");
             curlyOpen = ToTerm("{");
             curlyClose = ToTerm("}");
-            attribute = ToTerm("(*");
+            commentOpen = ToTerm("(*");
             squareOpen = ToTerm("[");
             squareClose = ToTerm("]");
             colon = ToTerm(":");

@@ -12,7 +12,7 @@ namespace vortex.compiler.ST_DeclarationParser
         /// <summary>
         /// The access modifier of a public type.
         /// </summary>
-        public static AstNodeBase.AccessModifiersEnum ModifierEnum => AstNodeBase.AccessModifiersEnum.Public;
+        public static AstNodeBase.AccessModifiersEnum PublicModifier => AstNodeBase.AccessModifiersEnum.Public;
 
         public static string GetNodeName_CommaSeparatedIdentifiers() => G.CommaSeparatedIdentifiers.Name;
         public static string GetNodeName_IDENTIFIER() => G.IDENTIFIER.Name;

@@ -29,7 +29,7 @@ namespace vortex.compiler.connector
         {
             get
             {
-                return required_namespaces;
+                return requiredNamespaces;
             }
         }
         public IEnumerable<string> RequiredReferences
@@ -46,7 +46,7 @@ namespace vortex.compiler.connector
         {
             get => requiredBlockInterfaces;
         }
-        private List<string> required_namespaces = new List<string>();
+        private List<string> requiredNamespaces = new List<string>();
         /// <summary>
         /// These three maps must keep the same set of keys. The lookup methods assume that a name
         /// registered in one map is also registered in the others.
@@ -67,7 +67,7 @@ namespace vortex.compiler.connector
             });
             // These namespaces are handed to the generated code so that it can use short type
             // names.
-            required_namespaces.AddRange(new[]
+            requiredNamespaces.AddRange(new[]
             {
                 "Vortex.Connector",
                 "Vortex.Connector.ValueTypes"

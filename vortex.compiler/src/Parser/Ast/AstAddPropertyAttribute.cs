@@ -12,7 +12,7 @@ namespace vortex.compiler.Parser.Ast
         /// <summary>
         /// Builds the attribute directly from a name and value, without a parse node.
         /// </summary>
-        internal static AstAddPropertyAttribute AstLetAttributeFactory(string name, object val) =>
+        internal static AstAddPropertyAttribute AstAddPropertyAttributeFactory(string name, object val) =>
             new AstAddPropertyAttribute { AddedPropertyName = name, AddedPropertyValue = val };
 
         protected override void InitMe(DefaultAstContext context, ParseTreeNode treeNode)

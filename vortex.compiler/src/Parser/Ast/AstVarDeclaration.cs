@@ -285,6 +285,6 @@ namespace vortex.compiler.Parser.Ast
         /// Requires VarType; a type that is not built-in is public only when its complex type is
         /// known and was declared with the public modifier.
         /// </summary>
-        public bool IsTypePublic { get { return (VarType.IsBuiltIn || (GetComplexType().Knowable != KnowableEnum.NotKnowable && GetComplexType().AstNode.Modifier == VortexGrammar.ModifierEnum)); } }
+        public bool IsTypePublic { get { return (VarType.IsBuiltIn || (GetComplexType().Knowable != KnowableEnum.NotKnowable && GetComplexType().AstNode.Modifier == VortexGrammar.PublicModifier)); } }
     }
 }
