@@ -181,8 +181,8 @@ namespace vortex.compiler.Coding
             BuilderOnliner builderOnliner = coderShell.GetOnliner();
             // The generated method is added to the onliner's member list, not to this plainer's.
             SyntaxList<MemberDeclarationSyntax> onlinerMembers =
-                ((BuilderCSharpBase) coderShell.GetOnliner()).ConstructMembers();
-            ((BuilderCSharpBase) builderOnliner).ConstructMembers(
+                coderShell.GetOnliner().ConstructMembers();
+            builderOnliner.ConstructMembers(
                 onlinerMembers.Add(methodDeclaration)
             );
         }
@@ -226,7 +226,7 @@ namespace vortex.compiler.Coding
             if (variable.VarType.IsComposed)
             {
                 ConstructStatement(
-                    (StatementSyntax) SyntaxHelpers.CreateParameterlessConstruct(variable,
+                    SyntaxHelpers.CreateParameterlessConstruct(variable,
                         variable.VarType.PlainerTypeName)
                 );
             }

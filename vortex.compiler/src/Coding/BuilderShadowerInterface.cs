@@ -66,7 +66,7 @@ namespace vortex.compiler.Coding
             SetMembers(members.Add(CreatePropertyDeclaration(member)));
             // This setter statement goes to the onliner's LazyCopy body, not to the interface.
             AddSetterBody(member, this.addedSetterBodies);
-            ((BuilderCSharpBase)coderShell.GetOnliner()).AddMember((MemberDeclarationSyntax)CreateOnlinerPropertyDeclaration(member));
+            coderShell.GetOnliner().AddMember(CreateOnlinerPropertyDeclaration(member));
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace vortex.compiler.Coding
             members = GetMembers();
             SetMembers(members.Add(CreatePropertyDeclaration(member)));
             AddSetterBody(member, this.addedSetterBodies);
-            ((BuilderCSharpBase)coderShell.GetOnliner()).AddMember((MemberDeclarationSyntax)CreateOnlinerPropertyDeclaration(member));
+            coderShell.GetOnliner().AddMember(CreateOnlinerPropertyDeclaration(member));
         }
 
         /// <inheritdoc />
@@ -104,7 +104,7 @@ namespace vortex.compiler.Coding
             // The default SeparatedSyntaxList is empty, so the only base type added here is this
             // type's shadower interface.
             baseTypes = default(SeparatedSyntaxList<BaseTypeSyntax>);
-            ((BuilderCSharpBase)onliner).SetBaseList(baseTypes.Add(SimpleBaseType(ParseTypeName(vtype.GetConstructibleDefinition().GetShadower().TypeName))));
+            onliner.SetBaseList(baseTypes.Add(SimpleBaseType(ParseTypeName(vtype.GetConstructibleDefinition().GetShadower().TypeName))));
         }
 
         /// <summary>
@@ -219,8 +219,8 @@ namespace vortex.compiler.Coding
                 .WithBody(Block(statements))
                 .WithModifiers(TokenList(modifiers));
             var onliner = coderShell.GetOnliner();
-            var members = ((BuilderCSharpBase)coderShell.GetOnliner()).GetMembers();
-            ((BuilderCSharpBase)onliner).SetMembers(members.Add(method));
+            var members = coderShell.GetOnliner().GetMembers();
+            onliner.SetMembers(members.Add(method));
         }
 
         /// <summary>

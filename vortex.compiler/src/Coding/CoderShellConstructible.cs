@@ -196,7 +196,7 @@ namespace vortex.compiler.Coding
         public bool PropertyExists(string memberName)
         {
             // Only the onliner builder is consulted; the other builders are not asked.
-            return ((BuilderCSharpBase)onliner).CheckAndDeclare(memberName);
+            return onliner.CheckAndDeclare(memberName);
         }
 
         #endregion
