@@ -193,7 +193,7 @@ namespace vortex.compiler.Coding
 
         private void CreateLazyCopyMethod(VComplexType vtype, CoderShellConstructible coderShell)
         {
-            // 1) public LazyShadow LazyCopy()
+            // public LazyShadow LazyCopy()
             string typeName = "LazyShadow";
             List<SyntaxToken> publicModifiers = new List<SyntaxToken>();
             publicModifiers.Add(Token(SyntaxKind.PublicKeyword));
