@@ -156,18 +156,12 @@ namespace vortex.compiler.Coding
                 plainerTypeName = "";
             }
 
-            var methodName = CreatePlainerTypeMethodName;
-            if (methodName == null)
-            {
-                methodName = "";
-            }
-
             // The return type is the plainer name of vtype, and the parameter type is this
             // builder's TypeName. For Name "Drive" the parameter list is "(PlainerDrive p)".
             MethodDeclarationSyntax methodDeclaration =
                 SyntaxFactory.MethodDeclaration(
                         SyntaxFactory.ParseTypeName(plainerTypeName),
-                        methodName)
+                        CreatePlainerTypeMethodName)
                     .WithParameterList(
                         SyntaxFactory.ParseParameterList("(" + TypeName + " p)"))
                     .WithBody(
