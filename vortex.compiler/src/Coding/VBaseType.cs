@@ -23,9 +23,9 @@ namespace vortex.compiler.Coding
         {
         }
 
-        static void AddNow(string t)
+        static void AddNow(string typeName)
         {
-            _all.Add(new VBaseType() { TypeName = t });
+            _all.Add(new VBaseType() { TypeName = typeName });
         }
 
         IEnumerable<VBaseType> All()

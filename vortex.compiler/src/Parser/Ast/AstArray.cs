@@ -134,17 +134,17 @@ namespace vortex.compiler.Parser.Ast
             {
                 // resultList is replaced through ref on each pass, so each dimension extends every
                 // earlier combination.
-                var result = getList(EndIndex[i], ref resultList);
+                AddDimension(EndIndex[i], ref resultList);
             }
 
             return resultList;
         }
 
-        private List<List<int>> getList(int i, ref List<List<int>> resultList)
+        private List<List<int>> AddDimension(int endIndex, ref List<List<int>> resultList)
         {
             if (resultList.Count() == 0)
             {
-                for (var k = 0; k <= i; k++)
+                for (var k = 0; k <= endIndex; k++)
                 {
                     var list = new List<int>();
                     list.Add(k);
@@ -158,7 +158,7 @@ namespace vortex.compiler.Parser.Ast
 
             // The new dimension's value is the outer loop, so earlier indices vary fastest. For
             // example, EndIndex {1, 1} gives [0,0], [1,0], [0,1], [1,1].
-            for (var j = 0; j <= i; j++)
+            for (var j = 0; j <= endIndex; j++)
             {
                 foreach (var item in resultList)
                 {
@@ -206,17 +206,17 @@ namespace vortex.compiler.Parser.Ast
         /// </summary>
         private string GetIECArrayElementType()
         {
-            var sb = Constants.ARRAYMARKER;
+            var text = Constants.ARRAYMARKER;
 
             foreach (var bound in UpperBounds)
             {
-                if (sb == Constants.ARRAYMARKER)
-                    sb += bound;
+                if (text == Constants.ARRAYMARKER)
+                    text += bound;
                 else
-                    sb += $",{bound}";
+                    text += $",{bound}";
             }
 
-            return sb + Constants.ENDARRAY;
+            return text + Constants.ENDARRAY;
         }
 
         private string GetNumberLiteral(ParseTreeNode node)
