@@ -59,9 +59,9 @@ namespace vortex.compiler
             var sb = new StringBuilder();
             sb.AppendLine();
 
-            foreach (var property in splitUsings.Where(property => property.Trim() != string.Empty))
+            foreach (var segment in splitUsings.Where(segment => segment.Trim() != string.Empty))
             {
-                sb.Append($"using {property};\n");
+                sb.Append($"using {segment};\n");
             }
 
             // Without a variable type, only the using lines are returned.
@@ -95,9 +95,9 @@ namespace vortex.compiler
             var sb = new StringBuilder();
             sb.AppendLine();
 
-            foreach (var property in splitUsings.Where(property => property.Trim() != string.Empty))
+            foreach (var segment in splitUsings.Where(segment => segment.Trim() != string.Empty))
             {
-                sb.Append($"using {property};\n");
+                sb.Append($"using {segment};\n");
             }
 
             return sb.ToString();
@@ -453,11 +453,11 @@ namespace vortex.compiler
             PragmaWarning(new List<string> { "CS0169", "CS0114", "CS0108", "CS1570" });
         internal static SyntaxTrivia PragmaWarning(IEnumerable<string> errorCodes)
         {
-            var triviaNormalization = SyntaxFactory.PragmaWarningDirectiveTrivia(
+            var pragma = SyntaxFactory.PragmaWarningDirectiveTrivia(
                 SyntaxFactory.Token(SyntaxKind.DisableKeyword), true);
 
             return SyntaxFactory.Trivia(
-                triviaNormalization.WithErrorCodes(
+                pragma.WithErrorCodes(
                     SyntaxFactory.SeparatedList<ExpressionSyntax>(
                         errorCodes.Select(p => SyntaxFactory.IdentifierName(p)))));
 

@@ -382,7 +382,7 @@ namespace vortex.compiler.Coding
         {
             SyntaxList<MemberDeclarationSyntax> memberDeclarationList = GetMemberDeclarationSyntaxList();
 
-            PropertyDeclarationSyntax me = CodeStaticArrayPropertyProxy(astArray);
+            PropertyDeclarationSyntax property = CodeStaticArrayPropertyProxy(astArray);
 
             SyntaxTrivia[] items = new SyntaxTrivia[1];
 
@@ -401,7 +401,7 @@ namespace vortex.compiler.Coding
             items[0] = SyntaxFactory.Comment(SyntaxHelpers.CleanDocumentComment(docComment));
 
             // WithLeadingTrivia replaces any existing leading trivia with the cleaned doc comment.
-            SetMemberDeclarationSyntaxList(memberDeclarationList.Add(me.WithLeadingTrivia(items)));
+            SetMemberDeclarationSyntaxList(memberDeclarationList.Add(property.WithLeadingTrivia(items)));
         }
 
         void CodeGetInstanceMethod(AstVarDeclaration var, CodeContext context)
