@@ -148,7 +148,7 @@ internal sealed class EnvironmentReporter : ReportSection
 
                 if (Utilities.ListContainsMatch(assemblyNamesList, assembly.FullName, StringComparison.OrdinalIgnoreCase))
                 {
-                    loadedAssembliesList.Add((JsonNode)Utilities.BuildAssemblyReport(assembly));
+                    loadedAssembliesList.Add(Utilities.BuildAssemblyReport(assembly));
                 }
 
                 ++assemblyCount;
@@ -185,7 +185,7 @@ internal sealed class EnvironmentReporter : ReportSection
                 {
                     if (Utilities.ListContainsMatch(processNamesList, process.ProcessName, StringComparison.OrdinalIgnoreCase))
                     {
-                        processesList.Add((JsonNode)Utilities.BuildProcessReport(process, false));
+                        processesList.Add(Utilities.BuildProcessReport(process, false));
                     }
                 }
                 catch

@@ -228,10 +228,10 @@ internal sealed class LicenseReportWriter : ReportSection
     private void WriteAttribute(JsonObject attribute, UsageRecord value)
     {
         attribute.AddProperty(Configuration.CategoryAttribute, value.Category);
-        attribute.AddProperty(Configuration.CreatedAttribute, (object)value.Created);
-        attribute.AddIfNotNull(Configuration.LastUsedAttribute, (object)value.LastUsed);
-        attribute.AddIfNotNull(Configuration.ActiveSpanAttribute, (object)value.ActiveSpan);
-        attribute.AddProperty(Configuration.CountAttribute, (object)value.Count);
+        attribute.AddProperty(Configuration.CreatedAttribute, value.Created);
+        attribute.AddIfNotNull(Configuration.LastUsedAttribute, value.LastUsed);
+        attribute.AddIfNotNull(Configuration.ActiveSpanAttribute, value.ActiveSpan);
+        attribute.AddProperty(Configuration.CountAttribute, value.Count);
     }
 
     private void WhenIsObservedAddListener(IEnumerable<IObjectListener> listeners)

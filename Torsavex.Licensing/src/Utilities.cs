@@ -253,7 +253,7 @@ internal static class Utilities
             var innerException = exception.InnerException;
             while (innerException != null)
             {
-                innerExceptions.Add((JsonNode)BuildExceptionReport(innerException, false));
+                innerExceptions.Add(BuildExceptionReport(innerException, false));
                 innerException = innerException.InnerException;
             }
             d.AddProperty("InnerExceptions", innerExceptions.ToArray());
@@ -347,7 +347,7 @@ internal static class Utilities
                 {
                     if (self.BaseAddress != main?.BaseAddress)
                     {
-                        list.Add((JsonNode)BuildModuleReport(self));
+                        list.Add(BuildModuleReport(self));
                     }
                 }
                 catch
