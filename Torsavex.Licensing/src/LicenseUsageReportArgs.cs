@@ -24,7 +24,7 @@ internal sealed class EnvironmentReportSection : ReportSection
         this.Target.AddProperty("IsDebuggerAttached", Debugger.IsAttached);
 
         using Process currentProcess = Process.GetCurrentProcess();
-        this.Target.AddProperty("ProcessDateTimeStarted", Utilities.BuildProcessReport(currentProcess, environmentReportOptions.CollectLoadeModules));
+        this.Target.AddProperty("ProcessDateTimeStarted", Utilities.BuildProcessReport(currentProcess, environmentReportOptions.CollectLoadedModules));
     }
 }
 

@@ -287,7 +287,7 @@ internal static class Utilities
         return d;
     }
 
-    public static JsonObject BuildProcessReport(Process process, bool print = false)
+    public static JsonObject BuildProcessReport(Process process, bool includeModules = false)
     {
         JsonObject d = new JsonObject();
         d.AddProperty(StringDecoder.DecodeString("", 57452), process.Id);
@@ -335,7 +335,7 @@ internal static class Utilities
         d.AddProperty("PeakPagedMemorySize64", process.PeakPagedMemorySize64);
         d.AddProperty("VirtualMemorySize64", process.VirtualMemorySize64);
         d.AddProperty("PeakVirtualMemorySize64", process.PeakVirtualMemorySize64);
-        if (print && (process.Modules != null))
+        if (includeModules && (process.Modules != null))
         {
             var modules = process.Modules;
             var main = process.MainModule;

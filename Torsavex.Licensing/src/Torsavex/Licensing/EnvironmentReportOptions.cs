@@ -30,7 +30,7 @@ namespace Torsavex.Licensing
       this.CollectVirtualMachineInformation = true;
       this.CollectLoadedAssemblies = false;
       this.AssemblyNames = new List<string>();
-      this.CollectLoadeModules = false;
+      this.CollectLoadedModules = false;
       this.CollectEnvironmentVariables = false;
       this.EnvironmentVariables = new List<string>();
       this.CollectProcessInformation = false;
@@ -110,7 +110,7 @@ namespace Torsavex.Licensing
       }
     }
 
-    public bool CollectLoadeModules
+    public bool CollectLoadedModules
     {
       get
       {
