@@ -34,7 +34,7 @@ internal sealed class EnvironmentReporter : ReportSection
         GetEnvironmentVariables(environmentReport);
         GetProcesses(environmentReport);
 
-        AttachChildren(environmentReport);
+        AttachExceptions(environmentReport);
 
         Target.AddProperty(StringDecoder.DecodeString("", 59874), environmentReport);
     }

@@ -32,23 +32,23 @@ internal abstract class ReportSection : IRefreshable
 {
     private JsonObject target;
     
-    private readonly List<JsonObject> Exceptions;
+    private readonly List<JsonObject> exceptions;
     
     public abstract void Refresh();
-    public List<JsonObject> Children => Exceptions;
+    public List<JsonObject> Exceptions => exceptions;
     public JsonObject Target => target;
 
     public ReportSection(JsonObject target)
     {
         this.target = target;
-        this.Exceptions = new List<JsonObject>();
+        this.exceptions = new List<JsonObject>();
     }
     
-    protected void AttachChildren(JsonObject reporting)
+    protected void AttachExceptions(JsonObject report)
     {
-        if (this.Children.Count > 0)
+        if (this.Exceptions.Count > 0)
         {
-            reporting.AddProperty("Exceptions", this.Children);
+            report.AddProperty("Exceptions", this.Exceptions);
         }
     }
     
@@ -56,7 +56,7 @@ internal abstract class ReportSection : IRefreshable
     {
         try
         {
-            this.Children.Add(Utilities.BuildExceptionReport(ex, false, true));
+            this.Exceptions.Add(Utilities.BuildExceptionReport(ex, false, true));
         }
         catch(Exception)
         {

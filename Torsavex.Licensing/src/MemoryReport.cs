@@ -2,7 +2,7 @@ using Torsavex.Licensing;
 
 internal sealed class MemoryReport : ReportSection
 {
-    public MemoryReport(JsonObject id) : base(id)
+    public MemoryReport(JsonObject target) : base(target)
     {
     }
 

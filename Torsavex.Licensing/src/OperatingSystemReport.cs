@@ -2,7 +2,7 @@ using System;
 
 internal sealed class OperatingSystemReport : ReportSection
 {
-    public OperatingSystemReport(JsonObject id) : base(id)
+    public OperatingSystemReport(JsonObject target) : base(target)
     {
     }
 

@@ -2,7 +2,7 @@ using Torsavex.Licensing;
 
 internal sealed class ProcessorReport : ReportSection
 {
-    public ProcessorReport(JsonObject id) : base(id)
+    public ProcessorReport(JsonObject target) : base(target)
     {
     }
 

@@ -42,7 +42,7 @@ internal sealed class SystemReportBuilder : ReportSection
             }
         }
 
-        AttachChildren(collector);
+        AttachExceptions(collector);
         Target.AddProperty("SystemReport", collector);
     }
 
