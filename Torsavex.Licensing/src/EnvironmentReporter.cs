@@ -140,18 +140,18 @@ internal sealed class EnvironmentReporter : ReportSection
         try
         {
             Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
-            int assemblyCount = 0;
+            int assemblyIndex = 0;
 
-            while (assemblyCount < assemblies.Length)
+            while (assemblyIndex < assemblies.Length)
             {
-                Assembly assembly = assemblies[assemblyCount];
+                Assembly assembly = assemblies[assemblyIndex];
 
                 if (Utilities.ListContainsMatch(assemblyNamesList, assembly.FullName, StringComparison.OrdinalIgnoreCase))
                 {
                     loadedAssembliesList.Add(Utilities.BuildAssemblyReport(assembly));
                 }
 
-                ++assemblyCount;
+                ++assemblyIndex;
             }
         }
         catch (Exception ex)
@@ -175,11 +175,11 @@ internal sealed class EnvironmentReporter : ReportSection
         try
         {
             Process[] processes = Process.GetProcesses();
-            int processCount = 0;
+            int processIndex = 0;
 
-            while (processCount < processes.Length)
+            while (processIndex < processes.Length)
             {
-                Process process = processes[processCount];
+                Process process = processes[processIndex];
 
                 try
                 {
@@ -192,7 +192,7 @@ internal sealed class EnvironmentReporter : ReportSection
                 {
                 }
                 process.Dispose();
-                ++processCount;
+                ++processIndex;
             }
         }
         catch (Exception ex)

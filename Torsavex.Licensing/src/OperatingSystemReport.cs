@@ -13,13 +13,13 @@ internal sealed class OperatingSystemReport : ReportSection
             var osVersion = Environment.OSVersion;
             if (osVersion == null) return;
 
-            JsonObject osInfoGenerator = new JsonObject();
-            osInfoGenerator.AddProperty("Platform", osVersion.Platform);
-            osInfoGenerator.AddProperty("Version", osVersion.Version);
-            osInfoGenerator.AddProperty("ServicePack", osVersion.ServicePack);
-            osInfoGenerator.AddProperty("Is64BitOperatingSystem", Environment.Is64BitOperatingSystem);
+            JsonObject osInfo = new JsonObject();
+            osInfo.AddProperty("Platform", osVersion.Platform);
+            osInfo.AddProperty("Version", osVersion.Version);
+            osInfo.AddProperty("ServicePack", osVersion.ServicePack);
+            osInfo.AddProperty("Is64BitOperatingSystem", Environment.Is64BitOperatingSystem);
 
-            Target.AddProperty("OsInfo", osInfoGenerator);
+            Target.AddProperty("OsInfo", osInfo);
         }
         catch (Exception ex)
         {

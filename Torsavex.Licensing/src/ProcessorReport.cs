@@ -11,14 +11,14 @@ internal sealed class ProcessorReport : ReportSection
         var sys = LicenseServices.Current.GetService(typeof(ISystemInformation)) as ISystemInformation;
         if (sys == null) return;
 
-        JsonObject processorGenerator = new JsonObject();
-        processorGenerator.AddIfNotEmpty("ProcessorId", sys.ProcessorId);
-        processorGenerator.AddIfNotEmpty("ProcessorName", sys.ProcessorName);
-        processorGenerator.AddIfNotEmpty("ProcessorType", sys.ProcessorType);
-        processorGenerator.AddProperty("ProcessorFeatures", sys.ProcessorFeatures);
-        processorGenerator.AddProperty("ProcessorCount", sys.ProcessorCount);
-        processorGenerator.AddProperty("LogicalProcessorCount", sys.LogicalProcessorCount);
+        JsonObject processorInfo = new JsonObject();
+        processorInfo.AddIfNotEmpty("ProcessorId", sys.ProcessorId);
+        processorInfo.AddIfNotEmpty("ProcessorName", sys.ProcessorName);
+        processorInfo.AddIfNotEmpty("ProcessorType", sys.ProcessorType);
+        processorInfo.AddProperty("ProcessorFeatures", sys.ProcessorFeatures);
+        processorInfo.AddProperty("ProcessorCount", sys.ProcessorCount);
+        processorInfo.AddProperty("LogicalProcessorCount", sys.LogicalProcessorCount);
 
-        Target.AddProperty("ProcessorInfo", new JsonObject[] { processorGenerator });
+        Target.AddProperty("ProcessorInfo", new JsonObject[] { processorInfo });
     }
 }

@@ -46,18 +46,18 @@ internal sealed class SystemReportBuilder : ReportSection
         Target.AddProperty("SystemReport", collector);
     }
 
-    private void AddSystemInformation(JsonObject generator)
+    private void AddSystemInformation(JsonObject report)
     {
         if (!_options.CollectSystemInformation) return;
         if (_systemInformation == null) return;
 
         try
         {
-            generator.AddIfNotEmpty("SystemName", _systemInformation.SystemName);
-            generator.AddIfNotEmpty("SystemManufacturer", _systemInformation.SystemManufacturer);
-            generator.AddIfNotEmpty("SystemProductName", _systemInformation.SystemProductName);
-            generator.AddIfNotEmpty("MotherboardSerialNumber", _systemInformation.MotherboardSerialNumber);
-            generator.AddIfNotEmpty("BiosSerialNumber", _systemInformation.BiosSerialNumber);
+            report.AddIfNotEmpty("SystemName", _systemInformation.SystemName);
+            report.AddIfNotEmpty("SystemManufacturer", _systemInformation.SystemManufacturer);
+            report.AddIfNotEmpty("SystemProductName", _systemInformation.SystemProductName);
+            report.AddIfNotEmpty("MotherboardSerialNumber", _systemInformation.MotherboardSerialNumber);
+            report.AddIfNotEmpty("BiosSerialNumber", _systemInformation.BiosSerialNumber);
         }
         catch (Exception ex)
         {
