@@ -30,8 +30,8 @@ internal sealed class UsageTracker : ILicenseCache, IObjectListener
         lock (syncRoot)
         {
             if (sessions.ContainsKey(requestID)) return;
-            var status = new LicenseSession { License = license };
-            sessions.Add(requestID, status);
+            var session = new LicenseSession { License = license };
+            sessions.Add(requestID, session);
         }
     }
 
@@ -41,8 +41,8 @@ internal sealed class UsageTracker : ILicenseCache, IObjectListener
         lock (syncRoot)
         {
             if (sessions.ContainsKey(requestID)) return;
-            var status = new LicenseSession() { Error = ex };
-            sessions.Add(requestID, status);
+            var session = new LicenseSession() { Error = ex };
+            sessions.Add(requestID, session);
         }
     }
 
@@ -53,68 +53,68 @@ internal sealed class UsageTracker : ILicenseCache, IObjectListener
         string fieldValue = (string)args[1];
         string requestID = (string)args[2];
         if (source is Field)
-            Helper_Update_Obs_Field(requestID, fieldType, fieldValue);
+            UpdateField(requestID, fieldType, fieldValue);
         else if (source is Feature)
-            Helper_Update_Obs_Feature(requestID, fieldType, fieldValue);
+            UpdateFeature(requestID, fieldType, fieldValue);
         else if (source is Restriction)
-            Helper_Update_Obs_Restriction(requestID, fieldType, fieldValue);
+            UpdateRestriction(requestID, fieldType, fieldValue);
     }
 
-    private void Helper_Update_Obs_Field( string requestID, string fieldType, string fieldValue )
+    private void UpdateField( string requestID, string fieldType, string fieldValue )
     {
         lock (syncRoot)
         {
-            var licenseStatus = FindStatus(requestID);
-            if (licenseStatus == null) return;
+            var session = FindSession(requestID);
+            if (session == null) return;
             UsageKey key = new UsageKey(fieldType, fieldValue);
-            UsageRecord status;
-            if (!licenseStatus.Fields.TryGetValue(key, out status)) {
-                status = new UsageRecord( key.Scope, key.Member );
-                licenseStatus.Fields.Add( key, status );
+            UsageRecord record;
+            if (!session.Fields.TryGetValue(key, out record)) {
+                record = new UsageRecord( key.Scope, key.Member );
+                session.Fields.Add( key, record );
             }
-            status.Touch();
+            record.Touch();
         }
     }
 
-    private void Helper_Update_Obs_Feature( string requestID, string fieldType, string fieldValue )
+    private void UpdateFeature( string requestID, string fieldType, string fieldValue )
     {
         lock (syncRoot)
         {
-            var licenseStatus = FindStatus(requestID);
-            if (licenseStatus == null) return;
+            var session = FindSession(requestID);
+            if (session == null) return;
             UsageKey key = new UsageKey(fieldType, fieldValue);
-            UsageRecord status;
-            if (!licenseStatus.Features.TryGetValue(key, out status)) {
-                status = new UsageRecord( key.Scope, key.Member );
-                licenseStatus.Features.Add( key, status );
+            UsageRecord record;
+            if (!session.Features.TryGetValue(key, out record)) {
+                record = new UsageRecord( key.Scope, key.Member );
+                session.Features.Add( key, record );
             }
-            status.Touch();
+            record.Touch();
         }
     }
 
-    private void Helper_Update_Obs_Restriction( string requestID, string fieldType, string fieldValue )
+    private void UpdateRestriction( string requestID, string fieldType, string fieldValue )
     {
         lock (syncRoot)
         {
-            LicenseSession licenseStatus = FindStatus(requestID);
-            if (licenseStatus == null) return;
+            LicenseSession session = FindSession(requestID);
+            if (session == null) return;
             UsageKey key = new UsageKey(fieldType, fieldValue);
-            UsageRecord status;
-            if (!licenseStatus.Restrictions.TryGetValue(key, out status)) {
-                status = new UsageRecord( key.Scope, key.Member );
-                licenseStatus.Restrictions.Add( key, status );
+            UsageRecord record;
+            if (!session.Restrictions.TryGetValue(key, out record)) {
+                record = new UsageRecord( key.Scope, key.Member );
+                session.Restrictions.Add( key, record );
             }
-            status.Touch();
+            record.Touch();
         }
     }
 
-    private LicenseSession FindStatus( string requestID )
+    private LicenseSession FindSession( string requestID )
     {
         if (requestID == null)
             return null;
-        LicenseSession licenseStatus;
-        if (sessions.TryGetValue(requestID, out licenseStatus))
-            return licenseStatus;
+        LicenseSession session;
+        if (sessions.TryGetValue(requestID, out session))
+            return session;
         return null;
     }
 
