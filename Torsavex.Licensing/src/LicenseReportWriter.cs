@@ -22,13 +22,13 @@ internal sealed class LicenseReportWriter : ReportSection
     public override void Refresh()
     {
         List<JsonObject> proformas = null;
-        var services = (ILicenseCache)Torsavex.Licensing.LicenseServices.Current.GetService(typeof(ILicenseCache));
-        if (services==null)
+        var cache = (ILicenseCache)Torsavex.Licensing.LicenseServices.Current.GetService(typeof(ILicenseCache));
+        if (cache==null)
         {
             return;
         }
 
-        _manager = services;
+        _cache = cache;
         
         proformas = new List<JsonObject>();
         GenerateLicences(proformas);
@@ -41,17 +41,17 @@ internal sealed class LicenseReportWriter : ReportSection
 
     private void GenerateLicences(List<JsonObject> proformas)
     {
-        foreach (var licence in _manager.Records)
+        foreach (var session in _cache.Records)
         {
             var proforma = new JsonObject();
             try
             {
-                GenerateLicence(proforma, licence);
+                GenerateLicence(proforma, session);
                 proformas.Add(proforma);
             }
-            catch (Exception bex)
+            catch (Exception ex)
             {
-                RecordException(bex);
+                RecordException(ex);
             }
         }
     }
@@ -103,7 +103,7 @@ internal sealed class LicenseReportWriter : ReportSection
             foreach (var restr in restrictions)
             {
                 var restrictionInfo = new JsonObject();
-                WhenIsObservedAddListener(restr.Listeners);
+                BeginTracking(restr.Listeners);
                 try
                 {
                     restrictionInfo.AddIfNotNull(Configuration.IdentityAttribute, restr.Id);
@@ -116,7 +116,7 @@ internal sealed class LicenseReportWriter : ReportSection
                 }
                 finally
                 {
-                    WhenIsObservedRemoveListener(restr.Listeners);
+                    EndTracking(restr.Listeners);
                 }
                 restrictionList.Add(restrictionInfo);
             }
@@ -132,7 +132,7 @@ internal sealed class LicenseReportWriter : ReportSection
             foreach (var feature in features)
             {
                 var featureInfo = new JsonObject();
-                WhenIsObservedAddListener(feature.Listeners);
+                BeginTracking(feature.Listeners);
                 try
                 {
                     featureInfo.AddIfNotNull(Configuration.IdentityAttribute, feature.Id);
@@ -145,7 +145,7 @@ internal sealed class LicenseReportWriter : ReportSection
                 }
                 finally
                 {
-                    WhenIsObservedRemoveListener(feature.Listeners);
+                    EndTracking(feature.Listeners);
                 }
                 featureList.Add(featureInfo);
             }
@@ -161,7 +161,7 @@ internal sealed class LicenseReportWriter : ReportSection
             foreach (Field field in fields)
             {
                 var fieldInfo = new JsonObject();
-                WhenIsObservedAddListener(field.Listeners);
+                BeginTracking(field.Listeners);
                 try
                 {
                     fieldInfo.AddIfNotNull(Configuration.IdentityAttribute, field.Id);
@@ -174,7 +174,7 @@ internal sealed class LicenseReportWriter : ReportSection
                 }
                 finally
                 {
-                    WhenIsObservedRemoveListener(field.Listeners);
+                    EndTracking(field.Listeners);
                 }
                 fieldList.Add(fieldInfo);
             }
@@ -201,9 +201,9 @@ internal sealed class LicenseReportWriter : ReportSection
             members.AddRange(_options.CollectMembers);
         }
         var attributeList = new List<JsonObject>();
-        foreach (var list in attributes)
+        foreach (var entry in attributes)
         {
-            var key = list.Key;
+            var key = entry.Key;
             if (key.Scope == name)
             {
                 if (members.Count != 0)
@@ -213,7 +213,7 @@ internal sealed class LicenseReportWriter : ReportSection
                         continue;
                     }
                 }
-                var value = list.Value;
+                var value = entry.Value;
                 var attribute = new JsonObject();
                 WriteAttribute(attribute, value);
                 attributeList.Add(attribute);
@@ -234,7 +234,7 @@ internal sealed class LicenseReportWriter : ReportSection
         attribute.AddProperty(Configuration.CountAttribute, value.Count);
     }
 
-    private void WhenIsObservedAddListener(IEnumerable<IObjectListener> listeners)
+    private void BeginTracking(IEnumerable<IObjectListener> listeners)
     {
         foreach (var listener in listeners)
         {
@@ -246,7 +246,7 @@ internal sealed class LicenseReportWriter : ReportSection
         }
     }
 
-    private void WhenIsObservedRemoveListener(IEnumerable<IObjectListener > listeners)
+    private void EndTracking(IEnumerable<IObjectListener > listeners)
     {
         foreach (var listener in listeners)
         {
@@ -262,6 +262,6 @@ internal sealed class LicenseReportWriter : ReportSection
 
     LicenseReportOptions _options;
 
-    ILicenseCache _manager;
+    ILicenseCache _cache;
 
 }
