@@ -5,17 +5,17 @@ using System.Text;
 
 internal sealed class JsonParser
 {
-    int m_maximumDepth = 0;
+    int maximumDepth = 0;
 
     public JsonParser() { }
 
-    public int NestingDepth { get { return m_maximumDepth; } set { m_maximumDepth = value; } }
+    public int NestingDepth { get { return maximumDepth; } set { maximumDepth = value; } }
 
     public JsonNode Parse(string str) 
     {
         JsonNode current = null;
         JsonProperty property = null;
-        bool isEscape = false;
+        bool isQuoted = false;
 
         StringBuilder sb = null;
 
@@ -102,7 +102,7 @@ internal sealed class JsonParser
                         {
                             if (property != null)
                             {
-                                property.Value = m_parseStringValue(sb, isEscape);
+                                property.Value = ParseValue(sb, isQuoted);
                             }
                             else throw new ErrorCodeException(string.Format("invalid property token [{0}] before '{{'.", sb) + "Failed to deserialize <" + str + "> startPosition [" + i + "], invalid obj context.", i);
                         }
@@ -115,9 +115,7 @@ internal sealed class JsonParser
                             }
                         }
 
-                        var popped1 = stack.Pop();
-
-                        current = popped1 as JsonObject;
+                        current = stack.Pop() as JsonObject;
 
                         if (null == current)
                             throw new ErrorCodeException("Failed to deserialize <" + str + "> startPosition [" + i + "], invalid. obj context.", i);
@@ -135,41 +133,39 @@ internal sealed class JsonParser
                         {
                             if (sb.Length != 0)
                             {
-                                current.Add(m_parseStringValue(sb, isEscape));
+                                current.Add(ParseValue(sb, isQuoted));
                             }
                         }
 
-                        var popped2 = stack.Pop();
-
-                        current = popped2;
+                        current = stack.Pop();
 
                         sb.Length = 0;
                     }
                     break;
                 case ':':
                     {
-                        if (sb.Length == 0 && false == isEscape)
+                        if (sb.Length == 0 && false == isQuoted)
                             throw new ErrorCodeException("Failed to deserialize <" + str + "> startPosition [" + i + "], invalid obj context.", i);
 
-                        if (false == isEscape)
+                        if (false == isQuoted)
                             throw new ErrorCodeException(string.Format("invalid property token[{0}].", sb) + "Failed to deserialize <" + str + "> startPosition [" + i + "], invalid obj context.", i);
 
                         var tokenValue = sb.ToString();//just getting strings
                         sb.Length = 0;
                         property = new JsonProperty(tokenValue, null);
 
-                        var containerTmp = current as JsonObject;
+                        var container = current as JsonObject;
                         if (false == (current is JsonObject))
                             throw new ErrorCodeException("token ':' only context for BsonProperty." + "Failed to deserialize <" + str + "> startPosition [" + i + "], invalid. obj context.", i);
 
-                        containerTmp.Add(property);
+                        container.Add(property);
                         current = property;
                     }
                     break;
                 case '"':
                     {
-                        isEscape = true;
-                        i = m_parseDoubleQuote(sb, i, str);
+                        isQuoted = true;
+                        i = ParseQuotedString(sb, i, str);
 
                         // next state, it has '}' comma, etc
                         if (current != null)
@@ -177,7 +173,7 @@ internal sealed class JsonParser
                             // current context
                             if (current.IsArray || current.IsProperty)
                             {
-                                current.Add(m_parseStringValue(sb, isEscape));
+                                current.Add(ParseValue(sb, isQuoted));
                                 sb.Length = 0;
                             }
 
@@ -197,7 +193,7 @@ internal sealed class JsonParser
                             if (current == null || current.IsObject)
                                 throw new ErrorCodeException("Failed to deserialize <" + str + "> startPosition [" + i + "], unrecognized token.", i);
 
-                            current.Add(m_parseStringValue(sb, isEscape));
+                            current.Add(ParseValue(sb, isQuoted));
                             sb.Length = 0;
                         }
 
@@ -216,7 +212,7 @@ internal sealed class JsonParser
                 default:
                     sb.Append(str[i]);
 
-                    isEscape = false;
+                    isQuoted = false;
 
                     break;
             }
@@ -231,11 +227,11 @@ internal sealed class JsonParser
     }
 
     // return string or value;
-    static private object m_parseStringValue(StringBuilder strValue, bool isEscape)
+    static private object ParseValue(StringBuilder strValue, bool isQuoted)
     {
         string value = strValue.ToString();
 
-        if (false == isEscape)
+        if (false == isQuoted)
         {
             // null, bool, number
 
@@ -265,7 +261,7 @@ internal sealed class JsonParser
     // \ u unicode -> ..  
     // \r \n \t \f
 
-    static private int m_parseDoubleQuote(StringBuilder strValue, int index, string str)
+    static private int ParseQuotedString(StringBuilder strValue, int index, string str)
     {
         var i = index + 1;
 
