@@ -183,8 +183,7 @@ namespace Torsavex.Licensing
         {
             var apiKey = this.Configuration.ApiKey;
 
-            var epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            var epochTimeSpan = DateTime.UtcNow - epoch;
+            var epochTimeSpan = DateTime.UtcNow - DateTime.UnixEpoch;
 
             byte[] data = new byte[8];
             new CryptoRandom().NextBytes(data);
