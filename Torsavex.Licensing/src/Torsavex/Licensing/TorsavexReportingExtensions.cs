@@ -51,15 +51,15 @@ namespace Torsavex.Licensing
                 return;
             }
 
-            var torsavexMan = TorsavexReporting.Instance;
-            if (torsavexMan == null)
+            var reporting = TorsavexReporting.Instance;
+            if (reporting == null)
             {
                 return;
             }
 
             if (args.ExceptionObject is Exception e)
             {
-                SendExceptionReport(torsavexMan, e);
+                SendExceptionReport(reporting, e);
             }
         }
         #endregion
@@ -102,13 +102,13 @@ namespace Torsavex.Licensing
 
         private static void HandleProcessExit(object sender, EventArgs args)
         {
-            var torsavexMan = TorsavexReporting.Instance;
-            if (torsavexMan == null)
+            var reporting = TorsavexReporting.Instance;
+            if (reporting == null)
             {
                 return;
             }
 
-            SendLicenseUsageReport(torsavexMan);
+            SendLicenseUsageReport(reporting);
         }
         #endregion
     }
