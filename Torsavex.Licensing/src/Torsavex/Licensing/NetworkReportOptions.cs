@@ -8,11 +8,11 @@ namespace Torsavex.Licensing
 
     public NetworkReportOptions()
     {
-      this.CollecAdapterInformation = true;
-      this.CollecDomainInformation = true;
+      this.CollectAdapterInformation = true;
+      this.CollectDomainInformation = true;
     }
 
-    public bool CollecAdapterInformation
+    public bool CollectAdapterInformation
     {
       get
       {
@@ -24,7 +24,7 @@ namespace Torsavex.Licensing
       }
     }
 
-    public bool CollecDomainInformation
+    public bool CollectDomainInformation
     {
       get
       {
