@@ -119,12 +119,12 @@ internal sealed partial class JsonWriter
         this.builder.Append('{');
         this.indentLevel++;
 
-        int num = 0;
+        int count = 0;
         foreach (DictionaryEntry dictionaryEntry in dictionary)
         {
             if (dictionaryEntry.Key is string)
             {
-                if (num++ > 0)
+                if (count++ > 0)
                 {
                     this.builder.Append(',');
                 }
@@ -149,10 +149,10 @@ internal sealed partial class JsonWriter
         this.builder.Append('[');
         this.indentLevel++;
 
-        int num = 0;
+        int count = 0;
         foreach (object value in items)
         {
-            if (num++ > 0)
+            if (count++ > 0)
             {
                 this.builder.Append(',');
             }
@@ -164,7 +164,7 @@ internal sealed partial class JsonWriter
         }
 
         this.indentLevel--;
-        if (this.Indented && num > 0)
+        if (this.Indented && count > 0)
         {
             this.WriteLineBreak();
         }
@@ -187,11 +187,10 @@ internal sealed partial class JsonWriter
 
     private void WriteEscaped(string value)
     {
-        string text = value;
         int i = 0;
-        while (i < text.Length)
+        while (i < value.Length)
         {
-            char c = text[i];
+            char c = value[i];
             switch (c)
             {
                 case '\b':
