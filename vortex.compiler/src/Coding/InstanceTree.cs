@@ -14,7 +14,7 @@ namespace vortex.compiler.Coding
             if (tree == null)
             {
                 tree = new InstanceTree();
-                tree.QualifedName(baseNode.QualifiedName);
+                tree.SetQualifiedName(baseNode.QualifiedName);
             }
             ConstructInstanceTree(baseNode, tree);
             return tree;
@@ -23,7 +23,7 @@ namespace vortex.compiler.Coding
         #region privates
     
         private AstNodeBase AstNode;
-        private string qualifedname;
+        private string qualifiedName;
         private List<InstanceTree> _children;
 
         private InstanceTree()
@@ -35,14 +35,14 @@ namespace vortex.compiler.Coding
             AstNode = node;
         }
 
-        internal string GetQualifedName()
+        internal string GetQualifiedName()
         {
-            return qualifedname;
+            return qualifiedName;
         }
 
-        private void QualifedName(string name)
+        private void SetQualifiedName(string name)
         {
-            qualifedname = name;
+            qualifiedName = name;
         }
 
         /// <summary>
@@ -57,13 +57,13 @@ namespace vortex.compiler.Coding
             return _children;
         }
 
-        private static InstanceTree InstanceTreeFactory(string baseQualifedname, AstVarDeclaration d)
+        private static InstanceTree InstanceTreeFactory(string baseQualifiedName, AstVarDeclaration d)
         {
             InstanceTree tree = new InstanceTree();
             tree.AstNode = d;
             // Child name is the parent name, a dot, then the identifier; "Main" and "motor" give
             // "Main.motor".
-            tree.QualifedName(baseQualifedname + @"." + d.Identifier);
+            tree.SetQualifiedName(baseQualifiedName + @"." + d.Identifier);
             return tree;
         }
 
