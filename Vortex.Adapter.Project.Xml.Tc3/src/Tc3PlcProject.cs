@@ -662,7 +662,7 @@ namespace Vortex.Adapter.Project.Xml.Tc3
         /// PropertyGroup, adding each element when absent, then saves the project file and a
         /// ".version.update" copy beside it.
         /// </summary>
-        public static XDocument UpdateLibraryInfo(string version, string projectFile, string projectName,string company = "Vortex.Library")
+        public static XDocument UpdateLibraryInfo(string version, string projectFile, string projectName,string company = VortexCompanyName)
         {
             Reporter.Instance.Logger.Information("Updating version info of project '"+projectName+"' to version '"+version+"("+company+")'  ("+projectFile+")");
             XDocument xDoc = XDocument.Load(projectFile);
